@@ -1,0 +1,67 @@
+using UnityEngine;
+using System.Collections.Generic;
+using ZenraTra;
+
+/// <summary>
+/// Editor mode that places paint drops. The button index is an offset from PatioDrop.
+/// </summary>
+public class LEM_PutPaintDrop : LevelEditorMode {
+	
+	int currentType;
+	
+	public List<UIRadioBtn> buttons;
+	
+	public override void Init () {
+		foreach (UIRadioBtn b in buttons) {
+			b.SetValueChangedDelegate(On_typeChanged);
+		}
+		
+		currentType = (int)LevelElement.eElementType.PatioDrop;
+		buttons[0].Value = true;
+	}
+	
+	void On_typeChanged (IUIObject uiobj) {
+		UIRadioBtn rb = (UIRadioBtn) uiobj;
+		
+		if (rb.Value) {
+			for (int i=0; i<buttons.Count; i++) {
+				if (rb == buttons[i]) {
+					SetMode(i);
+					break;
+				}
+			}
+		}
+	}
+	
+	void SetMode (int index) {
+		// Paint drop enum values must be contiguous from PatioDrop in button order. For example,
+		// button 1 gives PatioDrop + 1.
+		currentType = index + (int)LevelElement.eElementType.PatioDrop;
+	}	
+	
+	public override void OnBlockMouseDown (BlockEditor be){
+		if (LevelEditorLogic.instance.CanPutLevelElement((LevelElement.eElementType)currentType, be)) {
+			LevelElement obj = Object.Instantiate(Storage.Instance.GetLevelElementByType((LevelElement.eElementType)currentType)) as LevelElement;
+			LevelEditorLogic.instance.PutLevelElement (obj, be);
+		}
+	}
+
+	public override void OnBlockMouseUp (BlockEditor be){
+	}
+	
+	/// <summary>
+	/// Any release on a cell selects its paint drop.
+	/// </summary>
+	public override void OnBlockMouseUpAsButton (BlockEditor be){
+		LevelEditorLogic.instance.SetSelectedBlockEditor(be, be.GetPaintDrop);
+	}
+
+	public override void OnBlockMouseDrag (BlockEditor be){
+	
+	}
+
+	public override void OnBlockMouseOver (BlockEditor be){
+	
+	}
+	
+}

@@ -159,7 +159,7 @@ public class AnimatedElement : MonoBehaviour
 		}
 		// Velocity is zeroed while paused or finished, since the body would otherwise keep
 		// drifting.
-		if (CGame.gameMode.State == GameMode.eState.paused || CGame.gameMode.State == GameMode.eState.LevelCompleted)
+		if (CGame.gameMode.State == GameMode.eState.paused || CGame.gameMode.State == GameMode.eState.endgame)
 		{
 			base.rigidbody.angularVelocity = new Vector3(0f, 0f, 0f);
 			base.rigidbody.velocity = new Vector3(0f, 0f, 0f);

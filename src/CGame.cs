@@ -100,7 +100,7 @@ public class CGame : MonoBehaviour
         menuLayer.RefreshSyncGUI(SyncGUI.eType.syncronizing);
     }
     void onSyncFinished(bool b) {
-        menuLayer.RefreshSyncGUI(b ? SyncGUI.eType.syncronized : SyncGUI.eType.localmode);
+        menuLayer.RefreshSyncGUI(b ? SyncGUI.eType.success : SyncGUI.eType.failed);
 
         menuLayer.GetMapGUI().Init();
     }

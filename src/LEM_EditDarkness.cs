@@ -20,7 +20,7 @@ public class LEM_EditDarkness : LevelEditorMode {
 		}
 		
 		// Button 0 maps to the darkness type itself; the "- 1 + 1" matches SetMode(0).
-		currentType = (int)LevelElement.eElementType.darkness - 1 + 1;
+		currentType = (int)LevelElement.eElementType.LampInvisible - 1 + 1;
 		
 		buttons[0].Value = true;
 		LevelEditorLogic.instance.SetSelectedBlockEditor(null);
@@ -50,7 +50,7 @@ public class LEM_EditDarkness : LevelEditorMode {
 	{
 		// Button i maps to the enum value i places after darkness, so the buttons must follow the
 		// enum order.
-		currentType = (int)LevelElement.eElementType.darkness - 1 + (index + 1);
+		currentType = (int)LevelElement.eElementType.LampInvisible - 1 + (index + 1);
 	}
 	
 	/// <summary>

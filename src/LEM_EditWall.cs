@@ -25,7 +25,7 @@ public class LEM_EditWall : LevelEditorMode {
 			b.SetValueChangedDelegate(On_WallTypeChanged);
 		}
 		
-		currentWallType = (int)LevelElement.eElementType.walls - 1 + 1;
+		currentWallType = (int)LevelElement.eElementType.Wall_Turner_1 - 1 + 1;
 		
 		wallButtons[0].Value = true;
 	}
@@ -55,13 +55,13 @@ public class LEM_EditWall : LevelEditorMode {
 	{		
 		// Unlike the other modes there is no +1, so button 0 maps to the value just before walls;
 		// the buttons must follow the enum order from there.
-		currentWallType = ((int)LevelElement.eElementType.walls - 1) + wallIndex;
+		currentWallType = ((int)LevelElement.eElementType.Wall_Turner_1 - 1) + wallIndex;
 	}
 	
 	public override void OnBlockMouseDown(BlockEditor be)
 	{
 		// The remove type only deletes walls and never places one.
-		if (currentWallType==(int)LevelElement.eElementType.walls_remove)
+		if (currentWallType==(int)LevelElement.eElementType.Wall_Turner_1 - 1)
 		{
 			Wall w = be.GetWall;
 			if (w!=null)
@@ -138,7 +138,7 @@ public class LEM_EditWall : LevelEditorMode {
 		{
 			Wall w = be.GetWall;			
 			
-			if (currentWallType==(int)LevelElement.eElementType.walls_remove)
+			if (currentWallType==(int)LevelElement.eElementType.Wall_Turner_1 - 1)
 			{
 				if (w!=null)
 				{

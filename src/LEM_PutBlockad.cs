@@ -17,7 +17,7 @@ public class LEM_PutBlockad : LevelEditorMode {
 		}
 		
 		// Button 0 maps to the blockades type; button i to i values after it.
-		currentType = (int)LevelElement.eElementType.blockades - 1 + 1;
+		currentType = (int)LevelElement.eElementType.Wall_Blockad - 1 + 1;
 		
 		buttons[0].Value = true;
 	}
@@ -40,7 +40,7 @@ public class LEM_PutBlockad : LevelEditorMode {
 	
 	void SetMode(int index)
 	{		
-		currentType = ((int)LevelElement.eElementType.blockades - 1) + (index + 1);
+		currentType = ((int)LevelElement.eElementType.Wall_Blockad - 1) + (index + 1);
 	}
 	
 	public override void OnBlockMouseDown(BlockEditor be)

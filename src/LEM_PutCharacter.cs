@@ -17,7 +17,7 @@ public class LEM_PutCharacter : LevelEditorMode {
 		}
 		
 		// Button 0 maps to dratanex; button i to i values after it in the enum.
-		currentCharType = (int)LevelElement.eElementType.dratanex - 1 + 1;
+		currentCharType = (int)LevelElement.eElementType.Character_Friend_DrataNex - 1 + 1;
 		
 		charButtons[0].Value = true;
 	}
@@ -40,7 +40,7 @@ public class LEM_PutCharacter : LevelEditorMode {
 	
 	void SetMode(int charIndex)
 	{		
-		currentCharType = ((int)LevelElement.eElementType.dratanex - 1) + (charIndex + 1);
+		currentCharType = ((int)LevelElement.eElementType.Character_Friend_DrataNex - 1) + (charIndex + 1);
 	}
 	
 	public override void OnBlockMouseDown(BlockEditor be)

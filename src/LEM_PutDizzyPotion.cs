@@ -17,7 +17,7 @@ public class LEM_PutDizzyPotion : LevelEditorMode {
 		}
 		
 		// Button 0 maps to dizzy_potion; button i to i values after it.
-		currentType = (int)LevelElement.eElementType.dizzy_potion - 1 + 1;
+		currentType = (int)LevelElement.eElementType.DizzyPotion - 1 + 1;
 		
 		buttons[0].Value = true;
 	}
@@ -40,7 +40,7 @@ public class LEM_PutDizzyPotion : LevelEditorMode {
 	
 	void SetMode(int index)
 	{		
-		currentType = ((int)LevelElement.eElementType.dizzy_potion - 1) + (index + 1);
+		currentType = ((int)LevelElement.eElementType.DizzyPotion - 1) + (index + 1);
 	}
 	
 	public override void OnBlockMouseDown(BlockEditor be)

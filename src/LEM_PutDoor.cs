@@ -21,7 +21,7 @@ public class LEM_PutDoor : LevelEditorMode {
 			b.SetValueChangedDelegate(On_TypeChanged);
 		}
 		
-		currentType = (int)LevelElement.eElementType.doors - 1 + 1;
+		currentType = (int)LevelElement.eElementType.Escape_Door - 1 + 1;
 		
 		typeButtons[0].Value = true;
 	}
@@ -45,7 +45,7 @@ public class LEM_PutDoor : LevelEditorMode {
 	void SetMode(int index)
 	{		
 		// Button i maps to i values after doors in the enum order.
-		currentType = ((int)LevelElement.eElementType.doors - 1) + (index + 1);
+		currentType = ((int)LevelElement.eElementType.Escape_Door - 1) + (index + 1);
 	}
 	
 	public override void OnBlockMouseDown(BlockEditor be)

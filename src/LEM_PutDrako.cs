@@ -16,7 +16,7 @@ public class LEM_PutDrako : LevelEditorMode {
 			b.SetValueChangedDelegate(On_typeChanged);
 		}
 		
-		currentType = (int)LevelElement.eElementType.drako - 1 + 1;
+		currentType = (int)LevelElement.eElementType.Character_Enemy_Drako - 1 + 1;
 		
 		buttons[0].Value = true;
 	}
@@ -46,10 +46,10 @@ public class LEM_PutDrako : LevelEditorMode {
 		switch(index)
 		{
 			case 0:
-				currentType = (int)LevelElement.eElementType.drako;
+				currentType = (int)LevelElement.eElementType.Character_Enemy_Drako;
 				break;
 			case 1:
-				currentType = (int)LevelElement.eElementType.neander;
+				currentType = (int)LevelElement.eElementType.Neander;
 				break;
 		}
 	}

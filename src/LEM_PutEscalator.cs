@@ -43,7 +43,7 @@ public class LEM_PutEscalator : LevelEditorMode {
 			currentType = (int)LevelElement.eElementType.Escalator;
 			break;
 		case 1:
-			currentType = (int)LevelElement.eElementType.ImpactDisk;
+			currentType = (int)LevelElement.eElementType.ImpacktDisk;
 			break;
 		}
 	}	

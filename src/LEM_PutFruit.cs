@@ -20,7 +20,7 @@ public class LEM_PutFruit : LevelEditorMode {
 			b.SetValueChangedDelegate(On_TypeChanged);
 		}
 		
-		currentType = (int)LevelElement.eElementType.Cherry;
+		currentType = (int)LevelElement.eElementType.Fruit_Orange;
 		buttons[0].Value = true;
 	}
 	
@@ -40,7 +40,7 @@ public class LEM_PutFruit : LevelEditorMode {
 	void SetMode (int index) {
 		// The fruit enum values must stay contiguous and in button order. For example, button 2
 		// gives Cherry + 2.
-		currentType = index + (int)LevelElement.eElementType.Cherry;
+		currentType = index + (int)LevelElement.eElementType.Fruit_Orange;
 	}
 	
 	public override void Awake () {

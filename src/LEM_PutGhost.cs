@@ -20,7 +20,7 @@ public class LEM_PutGhost : LevelEditorMode {
 			b.SetValueChangedDelegate(On_GhostTypeChanged);
 		}
 		
-		currentGhostType = (int)(LevelElement.eElementType.Ignis);
+		currentGhostType = (int)(LevelElement.eElementType.Character_Enemy_Ghost_Blue);
 		ghostButtons[0].Value = true;
 	}
 	
@@ -40,7 +40,7 @@ public class LEM_PutGhost : LevelEditorMode {
 	void SetMode (int ghostIndex) {
 		// Ghost enum values must be contiguous from Ignis in button order. For example, button 1
 		// gives Ignis + 1.
-		currentGhostType = ghostIndex + (int)LevelElement.eElementType.Ignis;
+		currentGhostType = ghostIndex + (int)LevelElement.eElementType.Character_Enemy_Ghost_Blue;
 	}
 	
 	/// <summary>

@@ -20,7 +20,7 @@ public class LEM_PutKeyDoor : LevelEditorMode {
 			b.SetValueChangedDelegate(On_TypeChanged);
 		}
 		
-		currentType = (int)LevelElement.eElementType.Door;
+		currentType = (int)LevelElement.eElementType.Key_Door;
 		buttons[0].Value = true;
 	}
 	
@@ -43,7 +43,7 @@ public class LEM_PutKeyDoor : LevelEditorMode {
 	void SetMode (int index) {
 		switch (index) {
 		case 0:
-			currentType = (int)LevelElement.eElementType.Door;
+			currentType = (int)LevelElement.eElementType.Key_Door;
 			break;
 		case 1:
 			currentType = (int)LevelElement.eElementType.Key;
@@ -72,7 +72,7 @@ public class LEM_PutKeyDoor : LevelEditorMode {
 			// A newly placed door or key is selected at once, so its panel can be edited right
 			// away.
 			switch (currentType) {
-			case (int)LevelElement.eElementType.Door:
+			case (int)LevelElement.eElementType.Key_Door:
 				LevelEditorLogic.instance.SetSelectedBlockEditor(be, be.GetKeyDoor);
 				break;
 			case (int)LevelElement.eElementType.Key:

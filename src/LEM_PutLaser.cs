@@ -16,7 +16,7 @@ public class LEM_PutLaser : LevelEditorMode {
 			b.SetValueChangedDelegate(On_typeChanged);
 		}
 		
-		currentType = (int)LevelElement.eElementType.Laser_240;
+		currentType = (int)LevelElement.eElementType.Laser;
 		buttons[0].Value = true;
 	}
 	
@@ -35,7 +35,7 @@ public class LEM_PutLaser : LevelEditorMode {
 	
 	void SetMode (int index) {
 		// Laser enum values must be contiguous from Laser_240 in button order.
-		currentType = index + (int)LevelElement.eElementType.Laser_240;
+		currentType = index + (int)LevelElement.eElementType.Laser;
 	}	
 	
 	public override void OnBlockMouseDown (BlockEditor be){

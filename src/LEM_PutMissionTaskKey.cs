@@ -16,7 +16,7 @@ public class LEM_PutMissionTaskKey : LevelEditorMode {
 			b.SetValueChangedDelegate(On_typeChanged);
 		}
 		
-		currentType = (int)LevelElement.eElementType.ToBeesTouch;
+		currentType = (int)LevelElement.eElementType.MissionTaskKey;
 		buttons[0].Value = true;
 	}
 	
@@ -36,7 +36,7 @@ public class LEM_PutMissionTaskKey : LevelEditorMode {
 	void SetMode (int index) {
 		// Button index is an offset from BeesStory1, so those enum values must be contiguous in
 		// button order.
-		currentType = index + (int)LevelElement.eElementType.BeesStory1;
+		currentType = index + (int)LevelElement.eElementType.MissionTaskKey;
 	}	
 	
 	public override void OnBlockMouseDown (BlockEditor be){

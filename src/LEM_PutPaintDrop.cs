@@ -16,7 +16,7 @@ public class LEM_PutPaintDrop : LevelEditorMode {
 			b.SetValueChangedDelegate(On_typeChanged);
 		}
 		
-		currentType = (int)LevelElement.eElementType.PatioDrop;
+		currentType = (int)LevelElement.eElementType.PaintDrop;
 		buttons[0].Value = true;
 	}
 	
@@ -36,7 +36,7 @@ public class LEM_PutPaintDrop : LevelEditorMode {
 	void SetMode (int index) {
 		// Paint drop enum values must be contiguous from PatioDrop in button order. For example,
 		// button 1 gives PatioDrop + 1.
-		currentType = index + (int)LevelElement.eElementType.PatioDrop;
+		currentType = index + (int)LevelElement.eElementType.PaintDrop;
 	}	
 	
 	public override void OnBlockMouseDown (BlockEditor be){

@@ -22,7 +22,7 @@ public class LEM_PutPellet : LevelEditorMode {
 			b.SetValueChangedDelegate(On_TypeChanged);
 		}
 		
-		currentType = (int)(LevelElement.eElementType.PacDot);
+		currentType = (int)(LevelElement.eElementType.Yellow_Dot);
 		typeButtons[0].Value = true;
 		
 	}
@@ -42,7 +42,7 @@ public class LEM_PutPellet : LevelEditorMode {
 	
 	void SetMode(int index) {
 		// Pellet enum values must be contiguous from PacDot in button order.
-		currentType = index + (int) LevelElement.eElementType.PacDot;
+		currentType = index + (int) LevelElement.eElementType.Yellow_Dot;
 	}
 	
 	public override void OnBlockMouseDown (BlockEditor be){

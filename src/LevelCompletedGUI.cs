@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using HighlightingSystem;
 using ObjectSpace;
 using UnityEngine;
+using ZenraTra;
 
 public class LevelCompletedGUI : GUIPopup
 {
@@ -148,14 +149,14 @@ public class LevelCompletedGUI : GUIPopup
             this.btn_restart.transform.localPosition = new Vector3(0f, -105f, -1f);
             this.btn_continue.transform.localPosition = new Vector3(160f, -105f, -1f);
         }
-        this.ComponentAnimation_Prepare(this.go_anim_comps.transform);
-        this.ComponentAnimation_Prepare(this.ps_stars[0].transform);
-        this.ComponentAnimation_Prepare(this.ps_stars[1].transform);
-        this.ComponentAnimation_Prepare(this.ps_stars[2].transform);
-        this.ComponentAnimation_Prepare(this.btn_menu.transform);
-        this.ComponentAnimation_Prepare(this.btn_restart.transform);
-        this.ComponentAnimation_Prepare(this.btn_continue.transform);
-        this.ComponentAnimation_Prepare(this.btn_facebook.transform);
+        LayerGUI.ComponentAnimation_Prepare(this.go_anim_comps.transform);
+        LayerGUI.ComponentAnimation_Prepare(this.ps_stars[0].transform);
+        LayerGUI.ComponentAnimation_Prepare(this.ps_stars[1].transform);
+        LayerGUI.ComponentAnimation_Prepare(this.ps_stars[2].transform);
+        LayerGUI.ComponentAnimation_Prepare(this.btn_menu.transform);
+        LayerGUI.ComponentAnimation_Prepare(this.btn_restart.transform);
+        LayerGUI.ComponentAnimation_Prepare(this.btn_continue.transform);
+        LayerGUI.ComponentAnimation_Prepare(this.btn_facebook.transform);
         int starCount = 0;
         // Bits 256, 16 and 1 stand for the first, second and third star. The count gates the
         // fireworks (two or more) and the confetti (three).
@@ -183,7 +184,7 @@ public class LevelCompletedGUI : GUIPopup
         // A tap in Update sets forceShow, which here only drops this opening 0.2 s pause. It is
         // reset to false at the top of this coroutine.
         yield return new WaitForSeconds((!base.forceShow) ? 0.2f : 0f);
-        yield return base.StartCoroutine(this.ComponentAnimation_Show(this.go_anim_comps.transform, 0.2f));
+        yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Show(this.go_anim_comps.transform, 0.2f));
         this.ps_scorebgr.gameObject.SetActive(true);
         yield return new WaitForSeconds(0.05f);
         base.StartCoroutine(this.ShineAnim());
@@ -200,7 +201,7 @@ public class LevelCompletedGUI : GUIPopup
             this.starHitAnim.Play();
             SoundManager.Instance.Play(SoundManager.eSoundClip.GUI_ResultStar1, 1);
             SoundManager.Instance.Play(SoundManager.eSoundClip.Game_Particle, 1);
-            base.StartCoroutine(this.ComponentAnimation_Show(this.ps_stars[0].transform, 1f));
+            base.StartCoroutine(LayerGUI.ComponentAnimation_Show(this.ps_stars[0].transform, 1f));
         }
         if ((this._results.StarsFlag & 16) == 16)
         {
@@ -212,7 +213,7 @@ public class LevelCompletedGUI : GUIPopup
             this.starHitAnim.Play();
             SoundManager.Instance.Play(SoundManager.eSoundClip.GUI_ResultStar2, 1);
             SoundManager.Instance.Play(SoundManager.eSoundClip.Game_Particle, 1);
-            base.StartCoroutine(this.ComponentAnimation_Show(this.ps_stars[1].transform, 1f));
+            base.StartCoroutine(LayerGUI.ComponentAnimation_Show(this.ps_stars[1].transform, 1f));
         }
         if ((this._results.StarsFlag & 1) == 1)
         {
@@ -224,7 +225,7 @@ public class LevelCompletedGUI : GUIPopup
             this.starHitAnim.Play();
             SoundManager.Instance.Play(SoundManager.eSoundClip.GUI_ResultStar3, 1);
             SoundManager.Instance.Play(SoundManager.eSoundClip.Game_Particle, 1);
-            base.StartCoroutine(this.ComponentAnimation_Show(this.ps_stars[2].transform, 1f));
+            base.StartCoroutine(LayerGUI.ComponentAnimation_Show(this.ps_stars[2].transform, 1f));
         }
         if (starCount >= 2)
         {
@@ -244,13 +245,13 @@ public class LevelCompletedGUI : GUIPopup
         this._inited = true;
         if (!this._results.FirstCompleted)
         {
-            base.StartCoroutine(this.ComponentAnimation_Show(this.btn_menu.transform, 0.1f));
+            base.StartCoroutine(LayerGUI.ComponentAnimation_Show(this.btn_menu.transform, 0.1f));
         }
         if (!this._results.First3Star)
         {
-            base.StartCoroutine(this.ComponentAnimation_Show(this.btn_restart.transform, 0.1f));
+            base.StartCoroutine(LayerGUI.ComponentAnimation_Show(this.btn_restart.transform, 0.1f));
         }
-        base.StartCoroutine(this.ComponentAnimation_Show(this.btn_continue.transform, 0.1f));
+        base.StartCoroutine(LayerGUI.ComponentAnimation_Show(this.btn_continue.transform, 0.1f));
         // Characters start 1.3 s after the buttons, each after its own further 1 to 2 s delay.
         yield return new WaitForSeconds(1.3f);
         foreach (Transform t in this.characters)
@@ -271,39 +272,39 @@ public class LevelCompletedGUI : GUIPopup
         {
             if (!this._results.FirstCompleted)
             {
-                yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_menu.transform, 0.1f));
+                yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_menu.transform, 0.1f));
             }
             if (!this._results.First3Star)
             {
-                yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_restart.transform, 0f));
+                yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_restart.transform, 0f));
             }
-            yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_continue.transform, 0.1f));
+            yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_continue.transform, 0.1f));
         }
         else if (btn == 2)
         {
             if (!this._results.First3Star)
             {
-                yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_restart.transform, 0.1f));
+                yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_restart.transform, 0.1f));
             }
             if (!this._results.FirstCompleted)
             {
-                yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_menu.transform, 0f));
+                yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_menu.transform, 0f));
             }
-            yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_continue.transform, 0.1f));
+            yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_continue.transform, 0.1f));
         }
         else if (btn == 3)
         {
-            yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_continue.transform, 0.1f));
+            yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_continue.transform, 0.1f));
             if (!this._results.FirstCompleted)
             {
-                yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_menu.transform, 0.1f));
+                yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_menu.transform, 0.1f));
             }
             if (!this._results.First3Star)
             {
-                yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.btn_restart.transform, 0f));
+                yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.btn_restart.transform, 0f));
             }
         }
-        yield return base.StartCoroutine(this.ComponentAnimation_Hide(this.go_anim_comps.transform, 0.3f));
+        yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Hide(this.go_anim_comps.transform, 0.3f));
         yield break;
     }
 
@@ -717,7 +718,7 @@ public class LevelCompletedGUI : GUIPopup
         else
         {
             this.go_friends_comp.SetActive(false);
-            yield return base.StartCoroutine(this.ComponentAnimation_Show(this.btn_facebook.transform, 0.1f));
+            yield return base.StartCoroutine(LayerGUI.ComponentAnimation_Show(this.btn_facebook.transform, 0.1f));
         }
         yield break;
     }
@@ -905,7 +906,7 @@ public class LevelCompletedGUI : GUIPopup
             // The button is hidden before Login is called, so further taps can't start a second
             // login.
             this.btn_facebook.gameObject.SetActive(false);
-            PluginManager.social.Login(eSocialAdapter.Facebook);
+            PluginManager.social.Login(ZenraTra.Plugins.Social.SocialAdapterType.Facebook);
         }
     }
 }

@@ -574,7 +574,7 @@ public class MapGUI : GUIMenu {
 
         CGame.popupLayer.DestroyMapGUINewPacPopup();
 
-        if (mlg != null && mlg.LevelSaveData != null && MapLevel.GetNewCharacterOnLevel(mlg.LevelSaveData.mapIndex) != CharacterTypes.eID.none) {
+        if (mlg != null && mlg.LevelSaveData != null && MapLevel.GetNewCharacterOnLevel(mlg.LevelSaveData.mapIndex) != LevelElement.eElementType.None) {
             CGame.popupLayer.ShowMapGUINewPacPopup(mlg);
         }
     }

@@ -53,7 +53,7 @@ public class RevRec
 
         form.AddField("data",Util.Encrypt(MiniJSON_Old.JsonEncode(hash)));
         
-        ZenraTra.PluginManager.Instance.StartCoroutine(WWW_Call(form,url2));
+        PluginManager.Instance.StartCoroutine(WWW_Call(form,url2));
     }
 
     public static void SendTable1(string vg_id, string vg_type, string vg_qty, string cur_type, string cur_qty,string pluschar = "a",bool isVGTracking = false)
@@ -76,7 +76,7 @@ public class RevRec
         if (isVGTracking)
         {
             form.AddField("data", Util.Encrypt(MiniJSON_Old.JsonEncode(hash)));
-            ZenraTra.PluginManager.Instance.StartCoroutine(WWW_Call(form, url3));
+            PluginManager.Instance.StartCoroutine(WWW_Call(form, url3));
         }
         else
         {
@@ -86,7 +86,7 @@ public class RevRec
             form.AddField("publickey", PluginManager.ANDROID_PublicKey);
             form.AddField("purchaseid", GP_Id+ pluschar);
 
-            ZenraTra.PluginManager.Instance.StartCoroutine(WWW_Call(form, url));
+            PluginManager.Instance.StartCoroutine(WWW_Call(form, url));
         }
     }
 

@@ -398,18 +398,18 @@ public static class User
 		CGame.menuLayer.ChangeMapGUIGates();
 		Save();
 
-		ZenraTra.Plugins.Social.eAchievement achievementId = ZenraTra.Plugins.Social.eAchievement.episode_unlock_01;
+		eAchievement achievementId = eAchievement.episode_unlock_01;
 		switch(User.actualEpisodeId){
-		case ZenraTra.Episode.eID.episode_1: achievementId = ZenraTra.Plugins.Social.eAchievement.episode_unlock_01; break;
-		case ZenraTra.Episode.eID.episode_2: achievementId = ZenraTra.Plugins.Social.eAchievement.episode_unlock_02; break;
-		case ZenraTra.Episode.eID.episode_3: achievementId = ZenraTra.Plugins.Social.eAchievement.episode_unlock_03; break;
-		case ZenraTra.Episode.eID.episode_4: achievementId = ZenraTra.Plugins.Social.eAchievement.episode_unlock_04; break;
-		case ZenraTra.Episode.eID.episode_5: achievementId = ZenraTra.Plugins.Social.eAchievement.episode_unlock_05; break;
-		case ZenraTra.Episode.eID.episode_6: achievementId = ZenraTra.Plugins.Social.eAchievement.episode_unlock_06; break;
-		case ZenraTra.Episode.eID.episode_7: achievementId = ZenraTra.Plugins.Social.eAchievement.episode_unlock_07; break;
+		case ZenraTra.Episode.eID.episode_1: achievementId = eAchievement.episode_unlock_01; break;
+		case ZenraTra.Episode.eID.episode_2: achievementId = eAchievement.episode_unlock_02; break;
+		case ZenraTra.Episode.eID.episode_3: achievementId = eAchievement.episode_unlock_03; break;
+		case ZenraTra.Episode.eID.episode_4: achievementId = eAchievement.episode_unlock_04; break;
+		case ZenraTra.Episode.eID.episode_5: achievementId = eAchievement.episode_unlock_05; break;
+		case ZenraTra.Episode.eID.episode_6: achievementId = eAchievement.episode_unlock_06; break;
+		case ZenraTra.Episode.eID.episode_7: achievementId = eAchievement.episode_unlock_07; break;
 		}
-		for(int itId = (int)achievementId; itId >= (int)ZenraTra.Plugins.Social.eAchievement.episode_unlock_01; itId--){
-			PluginManager.social.ReportAchievement(ZenraTra.Plugins.Social.SocialAdapterType.GooglePlayServices, (ZenraTra.Plugins.Social.eAchievement)itId, 100);
+		for(int itId = (int)achievementId; itId >= (int)eAchievement.episode_unlock_01; itId--){
+			PluginManager.social.ReportAchievement(ZenraTra.Plugins.Social.SocialAdapterType.GooglePlayServices, (eAchievement)itId, 100);
 		}
 	}
 
@@ -725,7 +725,7 @@ public static class User
 	private static void LoadFromHashtable(Hashtable ht)
 	{
 		if(ht == null){
-			ZenraTra.Logger.Error("User: hashtable is null!");
+			Logger.Error("User: hashtable is null!");
 			IsPremium = ServerData.IsPremiumUser();
 			actualEpisodeId = ZenraTra.Episode.eID.episode_1;
 			actualMapIndex = 1;
@@ -788,7 +788,7 @@ public static class User
 
 		if(PluginManager.social != null && PluginManager.social.IsLoggedIn()){
             ZenraTra.ServerCommunication.SynchronizeUp(delegate(bool success) {
-                ZenraTra.Logger.Log("Server: SynchronizeUp - " + success);
+                Logger.Log("Server: SynchronizeUp - " + success);
             });
 		}
 	}
@@ -947,13 +947,13 @@ public static class User
 			ZenraTra.SocialPlayer.players.Add(acMeAsPlayer);
 		}
 
-		ZenraTra.Logger.Log("Merge ok");
+		Logger.Log("Merge ok");
 
 		needUpdateActualLevelSaveData = true;
 		CGame.menuLayer.RefreshMap();
 
 		ZenraTra.ServerCommunication.SynchronizeUp(delegate(bool success) {
-            ZenraTra.Logger.Log("Server: SynchronizeUp - " + success);
+            Logger.Log("Server: SynchronizeUp - " + success);
         });
 	}
 

@@ -32,7 +32,7 @@ public class UserSaveData : MonoBehaviour
 		_isVoiceEnabled = PlayerPrefs.GetInt("pmf_user_isvoiceenabled", 0) == 0;
 		_isNotificationEnabled = PlayerPrefs.GetInt("pmf_user_isnotificationenabled", 0) == 0;
 		_control = (eControl)PlayerPrefs.GetInt("pmf_user_control", (int)eControl.tilt_floor);
-		_tiltType = (ZenraTra.eTiltType)PlayerPrefs.GetInt("pmf_user_tiltType", 0);
+		_tiltType = (eTiltType)PlayerPrefs.GetInt("pmf_user_tiltType", 0);
 		// float.MaxValue is the value used when no position has been saved.
 		_lastPosOnMap = PlayerPrefs.GetFloat("pmf_user_last_pos_on_map", float.MaxValue);
 		// Unlike the three flags above, this and the later flags store 1 for true.
@@ -94,8 +94,8 @@ public class UserSaveData : MonoBehaviour
 		}
 	}
 
-	private static ZenraTra.eTiltType _tiltType;
-	public static ZenraTra.eTiltType TiltType
+	private static eTiltType _tiltType;
+	public static eTiltType TiltType
 	{
 		get { return _tiltType; }
 		set

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ZenraTra;
 
 public class Weather : MonoBehaviour
 {

@@ -7,6 +7,15 @@ namespace ZenraTra
 {
 public class Character : LevelElement
 {
+    /// <summary>
+    /// Sprite states: the PackedSprite state indexes.
+    /// </summary>
+    public enum eState
+    {
+        normal,
+        death
+    }
+
     private bool live = true;
     //---------------------------------------
 
@@ -766,7 +775,7 @@ public class Character : LevelElement
         // PookaCollideReplay.
         pookaLife--;
         CGame.gameMode.replayParams.events.Add(
-            new GameMode.ReplayParams.ReplayEvent(Level.eLevelEvent.onPookaCollide, new object[] { this }));
+            new GameMode.ReplayParams.ReplayEvent(Level.eLevelEvent.onPookaCollide, this));
     }
     //-------------------------------------
 
@@ -808,7 +817,7 @@ public class Character : LevelElement
             b.Collide((1 - Mathf.Clamp01(Vector2.Distance(b.transform.position, transform.position) / explodeRadius)) * 2500);
         }
         CGame.gameMode.replayParams.events.Add(
-            new GameMode.ReplayParams.ReplayEvent(Level.eLevelEvent.onPookaExplode, new object[] { this }));
+            new GameMode.ReplayParams.ReplayEvent(Level.eLevelEvent.onPookaExplode, this));
         Die();
     }
 

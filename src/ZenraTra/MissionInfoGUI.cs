@@ -263,12 +263,12 @@ namespace ZenraTra
 						// whose event has no item send nothing.
 						InboxItem.eItemId itemId = MissionSystem.ConvertMissionEventToItemId(missions[UnityEngine.Random.Range(0, missions.Count)].Event);
 						
-						if (itemId != InboxItem.eItemId.UNKNOWN)
+						if (itemId != InboxItem.eItemId.none)
 						{
 							PluginManager.social.SendNotification(
 								null,
 								new Dictionary<string, string> {
-								{ "iT", ((int)InboxItem.eType.ITEM_REQUEST).ToString() },
+								{ "iT", ((int)InboxItem.eInboxType.request).ToString() },
 								{ "item", ((int)itemId).ToString() },
 							});
 						}

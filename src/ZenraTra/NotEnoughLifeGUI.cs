@@ -162,14 +162,14 @@ namespace ZenraTra
 					PluginManager.social.SendNotification(
 						null,
 						new Dictionary<string, string> {
-							{ "iT", ((int)InboxItem.eType.ITEM_REQUEST).ToString() },
-							{ "item", ((int)InboxItem.eItemId.LIFE).ToString() },
+							{ "iT", ((int)InboxItem.eInboxType.request).ToString() },
+							{ "item", ((int)InboxItem.eItemId.life).ToString() },
 						});
 						
 					// Records the request sent so that CGame.OnSocialAppRequest can match it; the
 					// handler is added on every tap and never removed here.
-					CGame.lastInboxType = (int)InboxItem.eType.ITEM_REQUEST;
-					CGame.lastItemId = (int)InboxItem.eItemId.LIFE;
+					CGame.lastInboxType = (int)InboxItem.eInboxType.request;
+					CGame.lastItemId = (int)InboxItem.eItemId.life;
 					
 					ZenraTra.Plugins.Social.SocialManager.OnNotification += CGame.OnSocialAppRequest;
 				break;

@@ -50,7 +50,7 @@ namespace ZenraTra
             Debug.Log("1");
             // Reopens the map manager only when it was open and no game mode is running.
             if (CGame.menuLayer != null 
-            && CGame.menuLayer.GetMapManagerGUIOpenType() != eGUIOpenType.None  &&
+            && CGame.menuLayer.GetMapManagerGUIOpenType() != MapMenuManagerGUI.eOpenType.none  &&
             CGame.gameMode == null
             )
             {

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ZenraTra.Plugins.Social
+{
+	public interface INotificationProvider
+	{
+		void SendNotification(List<SocialFriend> to, Dictionary<string, string> pars);
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ZenraTra.Plugins.Social
+{
+	public class Leaderboard
+	{
+		public IList<Score> scores;
+	}
+}

@@ -1,0 +1,9 @@
+namespace ZenraTra.Plugins.Social
+{
+	/// <summary>
+	/// One entry of a Leaderboard.
+	/// </summary>
+	public class Score
+	{
+	}
+}

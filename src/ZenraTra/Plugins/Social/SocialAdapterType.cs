@@ -1,0 +1,11 @@
+namespace ZenraTra.Plugins.Social
+{
+	/// <summary>
+	/// The social networks that have an adapter.
+	/// </summary>
+	public enum SocialAdapterType
+	{
+		Facebook,
+		GooglePlayServices
+	}
+}

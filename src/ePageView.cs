@@ -1,0 +1,6 @@
+/// <summary>
+/// Pages for IAnalyticsAdapter.PageView; the game tracks no page yet.
+/// </summary>
+public enum ePageView
+{
+}

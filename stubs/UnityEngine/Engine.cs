@@ -1,0 +1,184 @@
+// Stand-in-only host API of the engine stand-in: the frame loop, scene building, input (see notes/common.md).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Engine
+	{
+		public static Func<int, bool> SceneBuilder;
+		public static string[] SceneNames = new string[0];
+		public static float FrameTime = 1f / 60f;
+		public static bool Placeholders = true;
+		public static List<string> OpenedURLs = new List<string>();
+		public static List<string> MoviesPlayed = new List<string>();    // Handheld.PlayFullScreenMovie keeps the paths
+
+		public static void Reset()
+		{
+			foreach (GameObject go in new List<GameObject>(Runtime.SceneObjects()))
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
+			Runtime.Reset();
+			Coroutines.Reset();
+			Invokes.Reset();
+			Physics.Reset();
+			Time.Reset();
+			Input.Reset();
+			Random.Reset();
+			PlayerPrefs.Forget();
+			Application.Reset();
+			OpenedURLs.Clear();
+			AudioListener.volume = 1f;
+			AudioListener.pause = false;
+			Input.multiTouchEnabled = true;
+			Screen.orientation = ScreenOrientation.LandscapeLeft;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			MoviesPlayed.Clear();
+		}
+
+		public static void Step()
+		{
+			Time.BeginFrame(FrameTime);
+			Input.BeginFrame();
+
+			while (Time.fixedTimeAcc + Time.fixedDeltaTime <= Time.time + 1E-6f)
+			{
+				Time.fixedTimeAcc += Time.fixedDeltaTime;
+				Time.inFixedStep = true;
+				foreach (Component c in Runtime.live.ToArray())
+					if (Ready(c) && c.started) Lifecycle.Call(c, "FixedUpdate");
+				Physics.Simulate(Time.fixedDeltaTime);
+				Coroutines.Run(Wait.FixedUpdate);
+				Time.inFixedStep = false;
+			}
+
+			Component[] snapshot = Runtime.live.ToArray();
+			foreach (Component c in snapshot)
+				if (Ready(c) && !c.started)
+				{
+					c.started = true;
+					Lifecycle.Call(c, "Start");
+				}
+			foreach (Component c in snapshot)
+				if (Ready(c) && c.started) Lifecycle.Call(c, "Update");
+			Coroutines.Run(Wait.Frame);
+			Invokes.Run();
+			foreach (Component c in Runtime.live.ToArray())
+				if (Ready(c) && c.started) Lifecycle.Call(c, "LateUpdate");
+			Coroutines.Run(Wait.EndOfFrame);
+			Runtime.ProcessDestroyQueue();
+			Application.ProcessPendingLoad();
+			Runtime.Compact();
+		}
+
+		static bool Ready(Component c) { return c.enabledCalled && !c.destroyed && c is MonoBehaviour; }
+
+		// Steps frames until that much time (unscaled frame time) has passed.
+		public static void Run(float seconds)
+		{
+			int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
+			for (int i = 0; i < frames; i++) Step();
+		}
+
+		public static IEnumerable<GameObject> SceneObjects() { return Runtime.SceneObjects(); }
+
+		public static void Pause(bool paused)
+		{
+			foreach (Component c in Runtime.live.ToArray())
+				if (!c.destroyed && c is MonoBehaviour && c.go.activeInHierarchy) Lifecycle.Call(c, "OnApplicationPause", paused);
+		}
+
+		public static void Quit()
+		{
+			foreach (Component c in Runtime.live.ToArray())
+				if (!c.destroyed && c is MonoBehaviour && c.go.activeInHierarchy) Lifecycle.Call(c, "OnApplicationQuit");
+		}
+
+		public static void SetMouse(Vector3 screenPos, bool down) { Input.SetMouse(screenPos, down); }
+		public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
+		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
+		public static void SetAcceleration(Vector3 a) { Input.acc = a; }
+	}
+
+	public static class Time
+	{
+		static float t, dt, unscaledDt, realtime, scale = 1f;
+		internal static float fixedTimeAcc;
+		internal static bool inFixedStep;
+		static int frames;
+
+		public static float time { get { return inFixedStep ? fixedTimeAcc : t; } }
+		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : dt; } }
+		public static float unscaledDeltaTime { get { return unscaledDt; } }
+		public static float smoothDeltaTime { get { return dt; } }
+		public static float fixedDeltaTime = 0.02f;
+		public static float fixedTime { get { return fixedTimeAcc; } }
+		public static float maximumDeltaTime = 0.3333333f;
+		public static float timeScale
+		{
+			get { return scale; }
+			set { scale = Math.Max(0f, value); }
+		}
+		public static float realtimeSinceStartup { get { return realtime; } }
+		public static float timeSinceLevelLoad { get { return t - levelLoadTime; } }
+		internal static float levelLoadTime;
+		public static int frameCount { get { return frames; } }
+
+		internal static void BeginFrame(float frameTime)
+		{
+			frames++;
+			unscaledDt = frameTime;
+			realtime += frameTime;
+			dt = frameTime * scale;
+			t += dt;
+		}
+
+		internal static void Reset()
+		{
+			t = dt = unscaledDt = realtime = 0f;
+			fixedTimeAcc = 0f;
+			levelLoadTime = 0f;
+			scale = 1f;
+			frames = 0;
+			inFixedStep = false;
+			fixedDeltaTime = 0.02f;
+		}
+	}
+
+	public static class Random
+	{
+		static System.Random rng = new System.Random(Seed());
+
+		static int Seed()
+		{
+			int s;
+			return int.TryParse(Environment.GetEnvironmentVariable("ZENRATRA_SEED"), out s) ? s : 0;
+		}
+		internal static void Reset() { rng = new System.Random(Seed()); }
+
+		public static int seed { set { rng = new System.Random(value); } }
+		public static float value { get { return (float)rng.NextDouble(); } }
+		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
+		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				float a = value * Mathf.PI * 2f, r = Mathf.Sqrt(value);
+				return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
+			}
+		}
+		public static Vector3 onUnitSphere
+		{
+			get
+			{
+				float z = Range(-1f, 1f), a = value * Mathf.PI * 2f, r = Mathf.Sqrt(1f - z * z);
+				return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z);
+			}
+		}
+		public static Vector3 insideUnitSphere { get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); } }
+		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
+	}
+}

@@ -1,0 +1,142 @@
+// Stand-in for the Unity engine's Input and Screen: state set by the host through Engine.Set*.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public static class Input
+	{
+		static Vector3 mousePos;
+		static bool mouseHeld, pendingDown, pendingUp, downThisFrame, upThisFrame;
+		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> keysPendingDown = new HashSet<KeyCode>(), keysPendingUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static Touch[] hostTouches = new Touch[0];
+		static Touch[] frameTouches = new Touch[0];
+		static bool touchesReported;
+		internal static Vector3 acc = new Vector3(0f, 0f, -1f);
+
+		public static bool multiTouchEnabled = true;
+
+		internal static void Reset()
+		{
+			mousePos = Vector3.zero;
+			mouseHeld = pendingDown = pendingUp = downThisFrame = upThisFrame = false;
+			keysHeld.Clear(); keysPendingDown.Clear(); keysPendingUp.Clear(); keysDown.Clear(); keysUp.Clear();
+			hostTouches = frameTouches = new Touch[0];
+			touchesReported = false;
+			acc = new Vector3(0f, 0f, -1f);
+		}
+
+		internal static void SetMouse(Vector3 pos, bool down)
+		{
+			mousePos = pos;
+			if (down && !mouseHeld) pendingDown = true;
+			if (!down && mouseHeld) pendingUp = true;
+			mouseHeld = down;
+		}
+
+		internal static void SetKey(KeyCode key, bool down)
+		{
+			if (down && !keysHeld.Contains(key)) { keysPendingDown.Add(key); keysHeld.Add(key); }
+			if (!down && keysHeld.Contains(key)) { keysPendingUp.Add(key); keysHeld.Remove(key); }
+		}
+
+		internal static void SetTouches(Touch[] touches)
+		{
+			hostTouches = touches ?? new Touch[0];
+			touchesReported = false;
+		}
+
+		// Edges for this frame; a touch the host set is reported once as given, then Began turns
+		// Stationary and Ended/Canceled ones go away.
+		internal static void BeginFrame()
+		{
+			downThisFrame = pendingDown; upThisFrame = pendingUp;
+			pendingDown = pendingUp = false;
+			keysDown.Clear(); keysDown.UnionWith(keysPendingDown); keysPendingDown.Clear();
+			keysUp.Clear(); keysUp.UnionWith(keysPendingUp); keysPendingUp.Clear();
+			if (touchesReported)
+			{
+				List<Touch> next = new List<Touch>();
+				foreach (Touch t in hostTouches)
+				{
+					if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) continue;
+					Touch n = t;
+					n.phase = TouchPhase.Stationary;
+					n.deltaPosition = Vector2.zero;
+					next.Add(n);
+				}
+				hostTouches = next.ToArray();
+			}
+			frameTouches = hostTouches;
+			touchesReported = true;
+		}
+
+		public static Vector3 mousePosition { get { return mousePos; } }
+		public static bool GetMouseButton(int button) { return button == 0 && (mouseHeld || downThisFrame && !upThisFrame); }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && downThisFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && upThisFrame; }
+		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
+		public static bool anyKey { get { return keysHeld.Count > 0 || mouseHeld; } }
+		public static bool anyKeyDown { get { return keysDown.Count > 0 || downThisFrame; } }
+		public static int touchCount { get { return frameTouches.Length; } }
+		public static Touch GetTouch(int index) { return frameTouches[index]; }
+		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
+		public static Vector3 acceleration { get { return acc; } }
+		public static float GetAxis(string axisName) { return 0f; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319,
+		Mouse0 = 323, Mouse1, Mouse2
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return 1024; } }
+		public static int height { get { return 768; } }
+		public static float dpi { get { return 240f; } }
+		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
+		public static bool autorotateToPortrait = true;
+		public static bool autorotateToPortraitUpsideDown = true;
+		public static bool autorotateToLandscapeLeft = true;
+		public static bool autorotateToLandscapeRight = true;
+		public static int sleepTimeout = SleepTimeout.SystemSetting;
+		public static bool fullScreen = true;
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static void SetResolution(int w, int h, bool full) { }
+	}
+
+	public struct Resolution { public int width, height, refreshRate; }
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public enum ScreenOrientation
+	{
+		Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4,
+		AutoRotation = 5, Landscape = 3
+	}
+	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+}

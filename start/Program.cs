@@ -105,9 +105,10 @@ namespace Start
 					return;
 				case "type":
 					if (a.Length < 2) break;
+					string[] typed = line.Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
 					UITextField field = Control<UITextField>(a[1], 1);
 					if (field != null)
-						field.Type(line.Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries).Length > 2 ? line.Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries)[2] : "");
+						field.Type(typed.Length > 2 ? typed[2] : "");
 					return;
 				case "slide":
 					if (a.Length < 3) break;

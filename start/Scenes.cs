@@ -76,6 +76,11 @@ namespace Start
 			MenuLayer menuLayer = cgame.GetComponent<CGame>().p_menuLayer;
 			SetupMapGUI(menuLayer.p_mapMenuManagerGUI.p_mapGUI, storage.GetComponent<Storage>());
 
+			// The game's slow-motion overlay is a coloured quad.
+			GameObject slowmo = cgame.GetComponent<CGame>().p_gameMode.slowmoEffect.gameObject;
+			slowmo.AddComponent<MeshFilter>().mesh.vertices = new Vector3[4];
+			slowmo.AddComponent<MeshRenderer>();
+
 			Activate(common);
 			Activate(localNotification, cgame);
 		}
@@ -394,9 +399,20 @@ namespace Start
 
 			logic.gridRenderer_prefab = Replace(logic.gridRenderer_prefab, Prefab("gridRenderer").AddComponent<LineRenderer>());
 			logic.shotLine_prefab = Replace(logic.shotLine_prefab, Prefab("shotLine").AddComponent<LineRenderer>());
-			logic.basicLevel_prefab = Replace(logic.basicLevel_prefab, Prefab("BasicLevel").AddComponent<Level>());
+			Level basicLevel = Prefab("BasicLevel").AddComponent<Level>();
+			// An empty level has no fruit.
+			basicLevel.orange = Replace(basicLevel.orange, null);
+			basicLevel.banana = Replace(basicLevel.banana, null);
+			logic.basicLevel_prefab = Replace(logic.basicLevel_prefab, basicLevel);
 			logic.block_prefab = Replace(logic.block_prefab, Prefab("Block").AddComponent<Block>());
-			logic.blockEditor_prefab = Replace(logic.blockEditor_prefab, Prefab("BlockEditor").AddComponent<BlockEditor>());
+			BlockEditor blockEditor = Prefab("BlockEditor").AddComponent<BlockEditor>();
+			// The selection highlight; the editor sets the block of each copy.
+			blockEditor.gameObject.AddComponent<MeshRenderer>();
+			blockEditor.block = Replace(blockEditor.block, null);
+			logic.blockEditor_prefab = Replace(logic.blockEditor_prefab, blockEditor);
+			// Set by the editor at run time.
+			logic.loadedLevel = Replace(logic.loadedLevel, null);
+			logic.darknessPlane = Replace(logic.darknessPlane, null);
 			logic.multipleSelectionButton_prefab = Replace(logic.multipleSelectionButton_prefab, Prefab("multipleSelectionButton").AddComponent<UIButton>());
 
 			// Modes are prefabs (instantiated on use); panels are screens.

@@ -1,6 +1,7 @@
 // Stand-in for EZ GUI's sprites (SpriteRoot, PackedSprite): they keep size, colour, UVs, visibility and animation state and draw nothing.
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteRoot : MonoBehaviour
 {
 	public float width;

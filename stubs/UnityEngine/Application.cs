@@ -89,7 +89,9 @@ namespace UnityEngine
 			level = index;
 			levelName = index < Engine.SceneNames.Length ? Engine.SceneNames[index] : "";
 			Time.levelLoadTime = Time.time;
-			if (Engine.SceneBuilder != null) Engine.SceneBuilder(index);
+			Placeholders.building = true;
+			try { if (Engine.SceneBuilder != null) Engine.SceneBuilder(index); }
+			finally { Placeholders.building = false; }
 			foreach (Component c in Runtime.live.ToArray())
 				if (!c.destroyed && c.go.activeInHierarchy && Lifecycle.Has(c, "OnLevelWasLoaded")) Lifecycle.Call(c, "OnLevelWasLoaded", index);
 			if (op != null) op.done = true;

@@ -272,9 +272,15 @@ namespace UnityEngine
 			return fs;
 		}
 
+		// True while the host builds a scene: what it adds to inactive objects stands for the scene file.
+		internal static bool building;
+
+		// Only the scene's and the prefabs' own components are filled, as the editor would have
+		// set them; a component the game adds at run time keeps its nulls, as in Unity.
 		internal static void Fill(Component c)
 		{
 			if (!Engine.Placeholders) return;
+			if (chain.Count == 0 && !c.go.Root().isAsset && !(building && !c.go.activeInHierarchy)) return;
 			Type type = c.GetType();
 			chain.Add(type);
 			try
@@ -314,6 +320,9 @@ namespace UnityEngine
 				g.tf.parentTf = owner.go.tf;
 				owner.go.tf.children.Add(g.tf);
 			}
+			// A blank part carries the blank art a prefab part has: a renderer and an animation.
+			if (type == null || !typeof(Renderer).IsAssignableFrom(type)) g.AddComponent(typeof(MeshRenderer));
+			if (type != typeof(Animation)) g.AddComponent(typeof(Animation));
 			return type == null ? (object)g : g.AddComponent(type);
 		}
 

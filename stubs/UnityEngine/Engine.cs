@@ -1,4 +1,4 @@
-// Stand-in-only host API of the engine stand-in: the frame loop, scene building, input (see notes/common.md).
+// Stand-in-only host API of the engine stand-in: the frame loop, scene building, input (see README.md).
 using System;
 using System.Collections.Generic;
 

@@ -83,6 +83,12 @@ namespace Start
 					if (st.Text.Length > 0)
 						sb.Append(Text(st.Text) + (st.IsHidden() ? " (hidden)" : ""));
 				}
+				else if (c is PackedSprite ps)
+				{
+					// A sprite whose state the game set, while drawn (e.g. a level's stars: 1 earned, 0 not).
+					if (ps.CurAnimIndex >= 0 && go.GetComponent<Renderer>() != null && go.GetComponent<Renderer>().enabled)
+						sb.Append(" [sprite " + ps.CurAnimIndex + "]");
+				}
 				else if (c is LevelElement le)
 					sb.Append(" [" + le.type + " at " + V(go.transform.position) + "]");
 				else if (c is Camera cam && cam.enabled)

@@ -75,11 +75,55 @@ namespace Start
 			Activate(storage);
 			MenuLayer menuLayer = cgame.GetComponent<CGame>().p_menuLayer;
 			SetupMapGUI(menuLayer.p_mapMenuManagerGUI.p_mapGUI, storage.GetComponent<Storage>());
+			// The options' credits are list items, each sized by its sprite.
+			OptionsGUI options = cgame.GetComponent<CGame>().p_popupLayer.p_optionsGUI;
+			foreach (Component credit in new Component[] { options.p_GameCreditsTitle, options.p_GameCreditsName, options.p_GameCreditsStartEmpty.transform, options.p_GameCreditsEmpty.transform })
+			{
+				credit.gameObject.AddComponent<UIListItemContainer>();
+				credit.gameObject.AddComponent<PackedSprite>().SetSize(0f, 20f);
+			}
 
 			// The game's slow-motion overlay is a coloured quad.
-			GameObject slowmo = cgame.GetComponent<CGame>().p_gameMode.slowmoEffect.gameObject;
+			GameMode gameMode = cgame.GetComponent<CGame>().p_gameMode;
+			GameObject slowmo = gameMode.slowmoEffect.gameObject;
 			slowmo.AddComponent<MeshFilter>().mesh.vertices = new Vector3[4];
 			slowmo.AddComponent<MeshRenderer>();
+			// The in-game HUD prefab; its mission star is a prefab, its cherry animation a part.
+			HUD hud = Prefab("HUD").AddComponent<HUD>();
+			gameMode.p_HUD = Replace(gameMode.p_HUD, hud.gameObject);
+			hud.levelMissionCompleteEffect = Replace(hud.levelMissionCompleteEffect, Prefab("LevelMissionCompleteEffect").AddComponent<LevelMissionCompleteEffect>());
+			hud.cherryUseAnim.gameObject.AddComponent<CherryUseAnim>();
+			// The friend rows of the start popup and the results, and the inbox rows, are list items.
+			PopupLayer popupLayer = cgame.GetComponent<CGame>().p_popupLayer;
+			popupLayer.p_startGamePopupGUI.p_levelCompletedFriendGUI.gameObject.AddComponent<UIListItemContainer>();
+			popupLayer.p_levelCompletedGUI.p_levelCompletedFriendGUI.gameObject.AddComponent<UIListItemContainer>();
+			popupLayer.p_inboxGUI.p_InboxItemGUI.gameObject.AddComponent<UIListItemContainer>();
+			// The chase scenes of the level results: a hero and a ghost that fly and touch.
+			Actor(popupLayer.p_levelCompletedTextGUI.dratanex, LevelCompletedTextGUI_ch.eType.dratanex);
+			Actor(popupLayer.p_levelCompletedTextGUI.ghost, LevelCompletedTextGUI_ch.eType.ghost);
+			Actor(popupLayer.p_levelFailedTextGUI.dratanex, LevelCompletedTextGUI_ch.eType.dratanex);
+			Actor(popupLayer.p_levelFailedTextGUI.ghost, LevelCompletedTextGUI_ch.eType.ghost);
+			// Each map level shows its three stars.
+			foreach (FieldInfo f in typeof(MapGUI).GetFields())
+				if (f.FieldType == typeof(MapLevelGUI))
+				{
+					MapLevelGUI level = (MapLevelGUI)f.GetValue(menuLayer.p_mapMenuManagerGUI.p_mapGUI);
+					for (int i = 1; i <= 3; i++)
+						level.ps_stars.Add(Child(level.gameObject, "ps_star_" + i).AddComponent<PackedSprite>());
+				}
+			// The save-me countdown is drawn by a material of its own.
+			popupLayer.p_saveMePopupGUI.timerMat = new Material(Shader.Find("Diffuse")) { name = "savemetimer" };
+			// The results' three stars, each with its flying star.
+			LevelCompletedGUI results = popupLayer.p_levelCompletedGUI;
+			for (int i = 1; i <= 3; i++)
+			{
+				results.ps_stars.Add(Child(results.gameObject, "ps_star_" + i).AddComponent<PackedSprite>());
+				results.starAnims.Add(Child(results.gameObject, "starAnim_" + i).AddComponent<LevelCompletedStarAnim>());
+			}
+			// Its dancing characters are each an animated sprite under a mover.
+			foreach (FieldInfo f in typeof(LevelCompletedGUI).GetFields())
+				if (f.Name.StartsWith("Character_Friend_"))
+					Child(((Transform)f.GetValue(results)).gameObject, "sprite").AddComponent<Animation>().clip = new AnimationClip { name = "ResultPACanim1" };
 
 			Activate(common);
 			Activate(localNotification, cgame);
@@ -91,6 +135,8 @@ namespace Start
 			GameObject[] common = BuildCommon();
 			GameObject cgame = BuildCGame();
 			GameObject editor = BuildEditor();
+			// Off until a dark level turns it on (GameMode.InitDarkness); the editor has none.
+			cgame.GetComponent<CGame>().DarknessCamera.enabled = false;
 
 			Activate(storage);
 			Activate(common);
@@ -251,6 +297,21 @@ namespace Start
 			LevelElement le = (LevelElement)go.AddComponent(cls);
 			le.type = type;
 			GameObject container = le.colliderContainer;
+			// Keys and key doors show one sprite per colour (KeyDoor.eDoorColor order).
+			List<PackedSprite> colours = le is Key ? ((Key)le).sprites : le is KeyDoor ? ((KeyDoor)le).sprites : null;
+			for (int i = 0; colours != null && i < (int)KeyDoor.eDoorColor.eMAX; i++)
+				colours.Add(Child(go, ((KeyDoor.eDoorColor)i).ToString()).AddComponent<PackedSprite>());
+			// A laser's beam has one texture per paint colour.
+			for (int i = 0; le is Laser && i < (int)Painter.ePaintColor.MAX; i++)
+				((Laser)le).textures.Add(new Texture2D(2, 2) { name = "laser_" + (Painter.ePaintColor)i });
+			// and one spark prefab per colour but None.
+			if (le is Laser)
+			{
+				List<GameObject> sparks = new List<GameObject>();
+				for (int i = 1; i < (int)Painter.ePaintColor.MAX; i++)
+					sparks.Add(Prefab("spark_" + (Painter.ePaintColor)i));
+				((Laser)le).sparks = sparks.ToArray();
+			}
 
 			bool body = false;
 			Shape shape = Shape.None;
@@ -345,12 +406,26 @@ namespace Start
 				gate._episodeId = ep;
 				map.mapGateGUIs.Add(gate);
 			}
+			// Each level button shows three stars.
+			foreach (ZenraTra.MapLevelGUI mlg in new[] { map.p_mapLevelGUI_yellow, map.p_mapLevelGUI_blue, map.p_mapLevelGUI_green, map.p_mapLevelGUI_orange, map.p_mapLevelGUI_red, map.p_mapLevelGUI_purple })
+				for (int i = 1; i <= 3; i++)
+					mlg.ps_stars.Add(Child(mlg.go_anim_comp, "ps_star_" + i).AddComponent<PackedSprite>());
 			map.backgroundsPrefab.AddComponent<Backgrounds>();
 			// Made by Init from backgroundsPrefab; the scene leaves it empty.
 			map.backgrounds = Replace(map.backgrounds, null);
 			// The cloud layers are textured planes.
 			map.cloud_1_1.cloud_1.gameObject.AddComponent<MeshRenderer>();
 			map.cloud_2_1.cloud_1.gameObject.AddComponent<MeshRenderer>();
+		}
+
+		static void Actor(Transform actor, LevelCompletedTextGUI_ch.eType type)
+		{
+			actor.gameObject.AddComponent<LevelCompletedTextGUI_ch>().type = type;
+			actor.gameObject.AddComponent<PackedSprite>();
+			actor.gameObject.AddComponent<Rigidbody>().useGravity = false;
+			SphereCollider col = actor.gameObject.AddComponent<SphereCollider>();
+			col.radius = 30f;
+			col.isTrigger = true;
 		}
 
 		// The 95 map slots of MapLevel's table.
@@ -367,10 +442,14 @@ namespace Start
 			levelCamera.orthographic = true;
 			levelCamera.orthographicSize = UnityEngine.Screen.height / 2f;
 
+			// The level camera sees the tiles; the GUI camera, in front, sees only the UI layer.
+			levelCamera.depth = 1f;
 			GameObject guiCameraGo = Inactive("EditorGUICamera");
 			Camera guiCamera = guiCameraGo.AddComponent<Camera>();
 			guiCamera.orthographic = true;
 			guiCamera.orthographicSize = UnityEngine.Screen.height / 2f;
+			guiCamera.depth = 2f;
+			guiCamera.cullingMask = 1 << UILayer;
 
 			// The editor's screens, each hidden until the code opens it.
 			GameObject gui = Inactive("EditorGUI");
@@ -390,6 +469,11 @@ namespace Start
 			logic.GUICamera = Replace(logic.GUICamera, guiCamera);
 			logic.levelEditorMenu = Replace(logic.levelEditorMenu, menu);
 			logic.inputEater = Replace(logic.inputEater, Child(gui, "inputEater").AddComponent<UIButton>());
+			// A full-screen control in front of the level: while shown, it takes every touch.
+			logic.inputEater.gameObject.layer = UILayer;
+			BoxCollider eater = logic.inputEater.gameObject.AddComponent<BoxCollider>();
+			eater.size = new Vector3(UnityEngine.Screen.width, UnityEngine.Screen.height, 1f);
+			eater.center = new Vector3(0f, 0f, 10f);
 			logic.levelSettingsGUI = Replace(logic.levelSettingsGUI, Child(gui, "LevelSettingsGUI", false).AddComponent<LevelSettingsGUI>());
 			logic.passwordPopup = Replace(logic.passwordPopup, Child(gui, "PasswordPopup", false).AddComponent<PasswordPopup>());
 			logic.cameraSetupGUI = Replace(logic.cameraSetupGUI, Child(gui, "CameraSetupGUI", false).AddComponent<CameraSetupGUI>());
@@ -403,11 +487,15 @@ namespace Start
 			// An empty level has no fruit.
 			basicLevel.orange = Replace(basicLevel.orange, null);
 			basicLevel.banana = Replace(basicLevel.banana, null);
+			// Not on the server yet: the first save makes a new level (as Duplicate does).
+			basicLevel.id = -1;
 			logic.basicLevel_prefab = Replace(logic.basicLevel_prefab, basicLevel);
 			logic.block_prefab = Replace(logic.block_prefab, Prefab("Block").AddComponent<Block>());
 			BlockEditor blockEditor = Prefab("BlockEditor").AddComponent<BlockEditor>();
 			// The selection highlight; the editor sets the block of each copy.
 			blockEditor.gameObject.AddComponent<MeshRenderer>();
+			// The tile takes the touches (BlockEditor.OnMouse*).
+			blockEditor.gameObject.AddComponent<BoxCollider>().size = new Vector3(Level.blockSize, Level.blockSize, 1f);
 			blockEditor.block = Replace(blockEditor.block, null);
 			logic.blockEditor_prefab = Replace(logic.blockEditor_prefab, blockEditor);
 			// Set by the editor at run time.
@@ -419,13 +507,68 @@ namespace Start
 			foreach (FieldInfo f in typeof(LevelEditorLogic).GetFields())
 			{
 				if (f.FieldType == typeof(LevelEditorMode))
-					f.SetValue(logic, Prefab(f.Name).AddComponent(EditorClass(f.Name)));
+				{
+					Component mode = Prefab(f.Name).AddComponent(EditorClass(f.Name));
+					ModeButtons(mode, f.Name);
+					f.SetValue(logic, mode);
+				}
 				else if (f.FieldType == typeof(ObjectPanel))
 					f.SetValue(logic, Child(gui, f.Name, false).AddComponent(EditorClass(f.Name)));
 			}
 
 			Activate(levelCameraGo, guiCameraGo, gui);
 			return go;
+		}
+
+		const int UILayer = 5;
+
+		/// <summary>
+		/// A mode's radio buttons, one per kind it places, in the order its SetMode reads them
+		/// (named after the element type each gives).
+		/// </summary>
+		static void ModeButtons(Component mode, string field)
+		{
+			string[] names;
+			switch (field)
+			{
+				case "LEM_editWalls": names = Types(LevelElement.eElementType.Wall_Turner_1, LevelElement.eElementType.Wall_II_End_2, "Wall_remove"); break;
+				case "LEM_putPellet": names = Types(LevelElement.eElementType.Yellow_Dot, LevelElement.eElementType.Power_Pellet); break;
+				case "LEM_putCharacter": names = Types(LevelElement.eElementType.Character_Friend_DrataNex, LevelElement.eElementType.Character_Friend_Painter); break;
+				case "LEM_putDoor": names = Types(LevelElement.eElementType.Escape_Door, LevelElement.eElementType.Escape_Door_Invert); break;
+				case "LEM_putGhost": names = Types(LevelElement.eElementType.Character_Enemy_Ghost_Blue, LevelElement.eElementType.Character_Enemy_Ghost_Red); break;
+				case "LEM_putEscalator": names = Types(LevelElement.eElementType.Escalator, LevelElement.eElementType.ImpacktDisk); break;
+				case "LEM_putDizzyPotion": names = Types(LevelElement.eElementType.DizzyPotion, LevelElement.eElementType.DizzyPotion); break;
+				case "LEM_editDarkness": names = Types(LevelElement.eElementType.LampInvisible, LevelElement.eElementType.Lamp); break;
+				case "LEM_putDrako": names = new[] { "Character_Enemy_Drako", "Neander" }; break;
+				case "LEM_putKeyDoor": names = Types(LevelElement.eElementType.Key_Door, LevelElement.eElementType.Key); break;
+				case "LEM_putTeleport": names = Types(LevelElement.eElementType.Teleport, LevelElement.eElementType.TeleportInside); break;
+				case "LEM_putLaser": names = Types(LevelElement.eElementType.Laser, LevelElement.eElementType.Laser2); break;
+				case "LEM_putBlockad": names = Types(LevelElement.eElementType.Wall_Blockad, LevelElement.eElementType.Wall_Blockad); break;
+				case "LEM_putFruit": names = Types(LevelElement.eElementType.Fruit_Orange, LevelElement.eElementType.Fruit_Banana); break;
+				case "LEM_putMissionTaskKey": names = Types(LevelElement.eElementType.MissionTaskKey, LevelElement.eElementType.MissionTaskKey); break;
+				case "LEM_putPaintDrop": names = Types(LevelElement.eElementType.PaintDrop, LevelElement.eElementType.PaintDrop); break;
+				case "LEM_putPhysObj":
+				case "LEM_putAnimObj": names = new[] { "btn_select" }; break;
+				default: return;
+			}
+			foreach (FieldInfo f in mode.GetType().GetFields())
+				if (f.FieldType == typeof(List<UIRadioBtn>))
+				{
+					List<UIRadioBtn> list = (List<UIRadioBtn>)f.GetValue(mode);
+					foreach (string n in names)
+						list.Add(Child(mode.gameObject, n).AddComponent<UIRadioBtn>());
+				}
+		}
+
+		static string[] Types(LevelElement.eElementType first, LevelElement.eElementType last, string before = null)
+		{
+			List<string> names = new List<string>();
+			if (before != null)
+				names.Add(before);
+			foreach (LevelElement.eElementType t in Enum.GetValues(typeof(LevelElement.eElementType)))
+				if (t >= first && t <= last)
+					names.Add(t.ToString());
+			return names.ToArray();
 		}
 
 		// LEM_putGhost -> LEM_PutGhost, OP_keyDoor -> OP_KeyDoor, LEM_editWalls -> LEM_EditWall.

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using Start;
 using UnityEngine;
@@ -35,6 +38,29 @@ static class Session
         foreach (string line in lines)
             sb.Append(Host.Command(line));
         return sb.ToString();
+    }
+
+    /// <summary>
+    /// Starts the server stand-in (stubs/Server) on a free loopback port with a fresh data folder,
+    /// on a background thread, and returns its base URL (for Boot's `server`).
+    /// </summary>
+    public static string StartServer()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        string data = Path.Combine(Path.GetTempPath(), "zt-server-" + Guid.NewGuid().ToString("N"));
+        MethodInfo main = Assembly.Load("Server").GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+        var thread = new System.Threading.Thread(() => main.Invoke(null, new object[] { new[] { port.ToString(), data } })) { IsBackground = true };
+        thread.Start();
+        string url = "http://127.0.0.1:" + port;
+        for (int i = 0; i < 100; i++)
+        {
+            try { using (var c = new TcpClient("127.0.0.1", port)) return url; }
+            catch (SocketException) { System.Threading.Thread.Sleep(20); }
+        }
+        return url;
     }
 
     /// <summary>Boots into the main menu and waits until the splash has gone.</summary>

@@ -277,5 +277,12 @@ public class BlockEditor : MonoBehaviour
         renderer.enabled = f;
     }
 
+    // The tile's collider takes the pointer; the current editor mode handles it.
+    void OnMouseDown() { LevelEditorLogic.instance.CurrentEditorMode.OnBlockMouseDown(this); }
+    void OnMouseUp() { LevelEditorLogic.instance.CurrentEditorMode.OnBlockMouseUp(this); }
+    void OnMouseUpAsButton() { LevelEditorLogic.instance.CurrentEditorMode.OnBlockMouseUpAsButton(this); }
+    void OnMouseDrag() { LevelEditorLogic.instance.CurrentEditorMode.OnBlockMouseDrag(this); }
+    void OnMouseOver() { LevelEditorLogic.instance.CurrentEditorMode.OnBlockMouseOver(this); }
+
 }
 }

@@ -323,7 +323,10 @@ namespace UnityEngine
 			// A blank part carries the blank art a prefab part has: a renderer and an animation.
 			if (type == null || !typeof(Renderer).IsAssignableFrom(type)) g.AddComponent(typeof(MeshRenderer));
 			if (type != typeof(Animation)) g.AddComponent(typeof(Animation));
-			return type == null ? (object)g : g.AddComponent(type);
+			object part = type == null ? (object)g : g.AddComponent(type);
+			// The animation has a default clip, as a prefab's has.
+			((Animation)g.GetComponent(typeof(Animation))).clip = new AnimationClip { name = fieldName };
+			return part;
 		}
 
 	}

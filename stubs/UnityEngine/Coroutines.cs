@@ -151,7 +151,8 @@ namespace UnityEngine
 				case Wait.Object:
 					if (phase != Wait.Frame) return false;
 					if (co.waitOn is Coroutine other) return other.done;
-					if (co.waitOn is WWW www) return www.isDone;
+					// Frames take no wall time here, so a request is done within the frame that waits on it.
+					if (co.waitOn is WWW www) { www.Wait(); return true; }
 					if (co.waitOn is AsyncOperation op) return op.isDone;
 					return true;
 			}

@@ -53,6 +53,7 @@ namespace UnityEngine
 				Coroutines.Run(Wait.FixedUpdate);
 				Time.inFixedStep = false;
 			}
+			MouseEvents.Send();
 
 			Component[] snapshot = Runtime.live.ToArray();
 			foreach (Component c in snapshot)

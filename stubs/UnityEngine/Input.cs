@@ -37,6 +37,7 @@ namespace UnityEngine
 			hostTouches = frameTouches = new Touch[0];
 			touchesReported = false;
 			acc = new Vector3(0f, 0f, -1f);
+			MouseEvents.Reset();
 		}
 
 		internal static void SetMouse(Vector3 pos, bool down)
@@ -98,6 +99,59 @@ namespace UnityEngine
 		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
 		public static Vector3 acceleration { get { return acc; } }
 		public static float GetAxis(string axisName) { return 0f; }
+	}
+
+	// OnMouseDown/Drag/Up/UpAsButton/Enter/Over/Exit for the collider under the mouse, through
+	// the enabled cameras from the highest depth down (the first camera whose ray hits wins); only
+	// while the button is down or just released (the host moves the mouse only then).
+	internal static class MouseEvents
+	{
+		static GameObject pressed, over;
+
+		internal static void Reset() { pressed = over = null; }
+
+		internal static void Send()
+		{
+			if (!Input.GetMouseButton(0) && !Input.GetMouseButtonUp(0) && pressed == null && over == null) return;
+			GameObject hit = null;
+			Camera[] cams = Camera.allCameras;
+			System.Array.Sort(cams, (a, b) => b.depth.CompareTo(a.depth));
+			foreach (Camera cam in cams)
+			{
+				RaycastHit h;
+				if (cam.gameObject.activeInHierarchy && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out h, Mathf.Infinity, cam.cullingMask & Physics.DefaultRaycastLayers))
+				{
+					hit = h.collider.gameObject;
+					break;
+				}
+			}
+			if (Input.GetMouseButtonDown(0))
+			{
+				pressed = hit;
+				if (hit != null) hit.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			}
+			else if (pressed != null && !Input.GetMouseButton(0))
+			{
+				GameObject p = pressed;
+				pressed = null;
+				p.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+				if (p == hit) p.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+			}
+			else if (pressed != null)
+				pressed.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+			if (over != hit)
+			{
+				if (over != null && !over.destroyed) over.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+				if (hit != null) hit.SendMessage("OnMouseEnter", SendMessageOptions.DontRequireReceiver);
+				over = hit;
+			}
+			if (hit != null) hit.SendMessage("OnMouseOver", SendMessageOptions.DontRequireReceiver);
+			if (!Input.GetMouseButton(0) && over != null)
+			{
+				if (!over.destroyed) over.SendMessage("OnMouseExit", SendMessageOptions.DontRequireReceiver);
+				over = null;
+			}
+		}
 	}
 
 	public enum KeyCode

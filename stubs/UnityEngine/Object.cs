@@ -58,7 +58,11 @@ namespace UnityEngine
 		}
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return new List<Object>(Runtime.FindObjects(type, false)).ToArray();
+			// An array of the type asked for, which callers may cast to that type's array.
+			List<Object> found = new List<Object>(Runtime.FindObjects(type, false));
+			Object[] list = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(list);
+			return list;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object

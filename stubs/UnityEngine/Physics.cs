@@ -449,7 +449,8 @@ namespace UnityEngine
 			contacts = now;
 			foreach (var e in events)
 			{
-				bool was = before.ContainsKey((e.a, e.b));
+				// a pair whose collider turned trigger (or back) while touching starts anew
+				bool was = before.TryGetValue((e.a, e.b), out bool wasTrigger) && wasTrigger == e.trigger;
 				if (e.trigger)
 				{
 					string m = was ? "OnTriggerStay" : "OnTriggerEnter";
@@ -465,7 +466,7 @@ namespace UnityEngine
 			}
 			foreach (var kv in before)
 			{
-				if (now.ContainsKey(kv.Key)) continue;
+				if (now.TryGetValue(kv.Key, out bool isTrigger) && isTrigger == kv.Value) continue;
 				Collider a = kv.Key.Item1, b = kv.Key.Item2;
 				if (kv.Value)
 				{

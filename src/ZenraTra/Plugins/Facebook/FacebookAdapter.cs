@@ -316,9 +316,8 @@ namespace ZenraTra.Plugins.Facebook
 			string[] toNot = to.Select(f => f.id).ToArray();
 			FacebookDelegate callback = onShareReturn;
 			
-			// pars must contain "message", or the indexer throws KeyNotFoundException. Recipients
-			// are the friends' ids.
-			FB.AppRequest(message: pars["message"], to: toNot, filters: null,
+			// A missing "message" becomes an empty string, as in Share. Recipients are the friends' ids.
+			FB.AppRequest(message: pars.ContainsKey("message") ? pars["message"] : string.Empty, to: toNot, filters: null,
 			              excludeIds: null, maxRecipients: default(int?),data: string.Empty, title: string.Empty,
 			              callback: callback);
 		}

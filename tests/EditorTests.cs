@@ -1,0 +1,350 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using ZenraTra;
+using T = ZenraTra.LevelElement.eElementType;
+
+/// <summary>
+/// The level editor (scene 2) as a designer uses it: toolbar modes, touches on the grid, object
+/// panels, settings, Try, save/load through the server stand-in, screenshot, exit.
+/// </summary>
+public class EditorTests
+{
+	static LevelEditorLogic Logic { get { return LevelEditorLogic.instance; } }
+
+	static string Editor(string server = "http://127.0.0.1:9")
+	{
+		LevelEditorLogic.levelSize = new Vector2(12, 8);
+		LevelEditorLogic.levelToLoad = null;
+		CGame.editorTryLevel = null;
+		return Session.Boot(2, null, server) + Session.Do("wait 0.5");
+	}
+
+	static BlockEditor Tile(int x, int y)
+	{
+		return Logic.blockEditors.First(b => b.block.grid.x == x && b.block.grid.y == y);
+	}
+
+	// A touch on the tile, at the screen point the level camera shows it.
+	static string Touch(int x, int y)
+	{
+		Vector3 p = Logic.levelCamera.WorldToScreenPoint(Tile(x, y).transform.position);
+		return Session.Do(string.Format(CultureInfo.InvariantCulture, "touch {0} {1}", p.x, p.y));
+	}
+
+	static string Put(string toolbarButton, string kind, int x, int y)
+	{
+		return Session.Do("tap " + toolbarButton, "wait 0.1", "tap " + kind) + Touch(x, y);
+	}
+
+	static LevelElement At(int x, int y, T type)
+	{
+		return Tile(x, y).block.levelElements.FirstOrDefault(e => e != null && e.type == type);
+	}
+
+	// Back to the default mode with nothing selected, then a touch selects the tile's element.
+	static string Select(int x, int y)
+	{
+		return Session.Do("tap btn_deselect", "wait 0.1") + Touch(x, y) + Session.Do("wait 0.1");
+	}
+
+	static void PlayableLevel()
+	{
+		Put("btn_putCharacter", "Character_Friend_DrataNex", 2, 2);
+		Put("btn_putPellet", "Yellow_Dot", 3, 2);
+		Put("btn_putDoor", "Escape_Door", 0, 2);
+	}
+
+	[Fact]
+	public void E1_OpenEditor()
+	{
+		Editor();
+		string screen = Session.Do("print");
+		Assert.Contains("btn_putCharacter", screen);
+		Assert.Equal(12, Logic.loadedLevel.width);
+		Assert.Equal(8, Logic.loadedLevel.height);
+		Assert.Equal(96, Logic.blockEditors.Count);
+		Assert.IsType<LEM_Default>(Logic.CurrentEditorMode);
+	}
+
+	[Fact]
+	public void E2_NewLevelInEachSize()
+	{
+		Editor();
+		int[][] sizes = { new[] { 18, 12 }, new[] { 24, 16 }, new[] { 30, 20 }, new[] { 12, 8 } };
+		string[] radios = { "size2Rad", "size3Rad", "size4Rad", "size1Rad" };
+		for (int i = 0; i < sizes.Length; i++)
+		{
+			Session.Do("tap btn_menu", "wait 0.1", "tap btn_New", "wait 0.1", "tap " + radios[i], "tap btn_create", "wait 0.5");
+			Assert.Equal(sizes[i][0], Logic.loadedLevel.width);
+			Assert.Equal(sizes[i][1], Logic.loadedLevel.height);
+			Assert.Equal(sizes[i][0] * sizes[i][1], Logic.blockEditors.Count);
+		}
+	}
+
+	[Fact]
+	public void E4E5_PlaceEditMoveDuplicate()
+	{
+		Editor();
+		var kinds = new (string button, T type)[]
+		{
+			("btn_editWall", T.Wall_Single), ("btn_editWall", T.Wall_T_1),
+			("btn_putPellet", T.Yellow_Dot), ("btn_putPellet", T.Power_Pellet),
+			("btn_putCharacter", T.Character_Friend_DrataNex), ("btn_putCharacter", T.Character_Friend_Painter),
+			("btn_putDoor", T.Escape_Door), ("btn_putDoor", T.Escape_Door_Invert),
+			("btn_putGhost", T.Character_Enemy_Ghost_Blue), ("btn_putGhost", T.Character_Enemy_Ghost_Orange),
+			("btn_putGhost", T.Character_Enemy_Ghost_Pink), ("btn_putGhost", T.Character_Enemy_Ghost_Red),
+			("btn_putEscalator", T.Escalator), ("btn_putEscalator", T.ImpacktDisk),
+			("btn_putDizzyPotion", T.DizzyPotion), ("btn_editDarkness", T.LampInvisible),
+			("btn_putDrako", T.Character_Enemy_Drako), ("btn_putDrako", T.Neander),
+			("btn_putKeyDoor", T.Key_Door), ("btn_putKeyDoor", T.Key),
+			("btn_putTeleport", T.Teleport), ("btn_putTeleport", T.TeleportInside),
+			("btn_putLaser", T.Laser), ("btn_putLaser", T.Laser2), ("btn_putBlockad", T.Wall_Blockad),
+			("btn_putFruit", T.Fruit_Orange), ("btn_putFruit", T.Fruit_Banana),
+			("btn_putMissionTaskKey", T.MissionTaskKey), ("btn_putPaintDrop", T.PaintDrop),
+		};
+		for (int i = 0; i < kinds.Length; i++)
+		{
+			int x = i % 12, y = i / 12;
+			Put(kinds[i].button, kinds[i].type == T.Neander ? "Neander" : kinds[i].type.ToString(), x, y);
+			Assert.True(At(x, y, kinds[i].type) != null, kinds[i].type + " not placed from " + kinds[i].button);
+		}
+		// The wall tool's first button removes.
+		Put("btn_editWall", "Wall_remove", 0, 0);
+		Assert.Null(Tile(0, 0).GetWall);
+
+		// Door (6,0): rotate.
+		Select(6, 0);
+		Session.Do("tap btn_rotate");
+		Assert.Equal(1, At(6, 0, T.Escape_Door).rotation);
+		// Teleport (8,1): id.
+		Select(8, 1);
+		Session.Do("type field_ID 7");
+		Assert.Equal(7, ((Teleport)At(8, 1, T.Teleport)).teleportId);
+		// Key door (6,1): colour.
+		Select(6, 1);
+		var door = (KeyDoor)At(6, 1, T.Key_Door);
+		var before = door.DoorColor;
+		Session.Do("tap btn_switchColor_door");
+		Assert.NotEqual(before, door.DoorColor);
+		// Orange ghost (9,0): path from its tile.
+		Select(9, 0);
+		Session.Do("tap toggle_DefinePath_orange");
+		Touch(9, 0); Touch(9, 3); Touch(11, 3);
+		var ghost = (Ghost)At(9, 0, T.Character_Enemy_Ghost_Orange);
+		Assert.Equal(new[] { "9,0", "9,3", "11,3" }, ghost.path.Select(g => g.x + "," + g.y).ToArray());
+
+		// Move DrataNex (4,0) up, then duplicate the yellow dot (2,0) onto (5,5).
+		Select(4, 0);
+		Session.Do("tap btn_moveUp");
+		Assert.NotNull(At(4, 1, T.Character_Friend_DrataNex));
+		Select(2, 0);
+		Session.Do("tap btn_duplicate");
+		Touch(5, 5);
+		Assert.NotNull(At(5, 5, T.Yellow_Dot));
+		Assert.NotNull(At(2, 0, T.Yellow_Dot));
+	}
+
+	[Fact]
+	public void E6_LevelSettings()
+	{
+		Editor();
+		Session.Do("tap btn_settings", "wait 0.1", "type fld_pacsToSave 3", "tap btn_FullDark", "tap btn_FullDark");
+		string shown = Session.Do("find lbl_FullDark");
+		Session.Do("tap btn_OK", "wait 0.1");
+		Assert.Equal(3, Logic.loadedLevel.pacRescue);
+		Assert.Equal(2, Logic.loadedLevel.isFullDark);
+		Assert.Contains("lbl_FullDark", shown);
+		LevelSaveData lsd = Logic.loadedLevel.Export();
+		Assert.Equal(3, lsd.pacEscape);
+		Assert.Equal(2, lsd.isFullDark);
+	}
+
+	[Fact]
+	public void E7_Screenshot()
+	{
+		string cwd = Directory.GetCurrentDirectory();
+		string dir = Path.Combine(Path.GetTempPath(), "zt-shot-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(dir, "LevelShots"));
+		Directory.SetCurrentDirectory(dir);
+		try
+		{
+			Editor();
+			// S starts the batch shot; the next map level loaded is framed and shot.
+			Session.Do("key S");
+			Assert.True(Logic.LoadLevelForEditing(22));
+			Session.Do("wait 0.5", "key S", "wait 3");
+			string png = Path.Combine(dir, "LevelShots", "ID_22.png");
+			Assert.True(File.Exists(png), png);
+			Assert.Equal(0x89, File.ReadAllBytes(png)[0]);
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(cwd);
+			LevelEditorLogic.shotAllLevels = false;
+		}
+	}
+
+	[Fact]
+	public void E8_TryPlaysAndReturns()
+	{
+		Editor();
+		PlayableLevel();
+		Put("btn_putGhost", "Character_Enemy_Ghost_Blue", 5, 2);
+		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Try", "wait 3");
+		Assert.True(LevelEditorLogic.instance == null);
+		Assert.True(CGame.gameMode != null);
+		// DrataNex rolls right into the ghost; the save-me popup's rescue goes back to the editor.
+		// On a first run the control choice comes first: tilt, hold still until close shows.
+		Session.Do("tap btn_start", "wait 2", "tap btn_tilt_natural", "wait 4", "tap btn_close", "wait 2");
+		Session.Do("tilt 1 0 -0.5", "wait 6", "tap btn_ok", "wait 1", "tap btn_rescue", "wait 3");
+		Assert.True(LevelEditorLogic.instance != null);
+		Assert.NotNull(At(2, 2, T.Character_Friend_DrataNex));
+		Assert.NotNull(At(5, 2, T.Character_Enemy_Ghost_Blue));
+	}
+
+	[Fact]
+	public void E9E3_SaveAndLoadFromServer()
+	{
+		string server = Session.StartServer();
+		Editor(server);
+		PlayableLevel();
+		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Save", "wait 0.1", "type field_pwd secret1", "tap btn_OK", "wait 2");
+		int id = Logic.loadedLevel.id;
+		Assert.True(id > 0, "saved as " + id);
+		Assert.Contains("Lvl ID: " + id, Session.Do("find lbl_ID"));
+
+		Editor(server);
+		Assert.Null(At(2, 2, T.Character_Friend_DrataNex));
+		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Load", "wait 0.1", "type field_pwd secret1", "tap btn_OK", "wait 2");
+		Assert.Contains("lbl_id \"" + id + "\"", Session.Do("print"));
+		Session.Do("tap listItem(Clone)", "tap btn_Load", "wait 2");
+		Assert.Equal(id, Logic.loadedLevel.id);
+		Assert.NotNull(At(2, 2, T.Character_Friend_DrataNex));
+		Assert.NotNull(At(3, 2, T.Yellow_Dot));
+		Assert.NotNull(At(0, 2, T.Escape_Door));
+	}
+
+	[Fact]
+	public void E10_ExitToMainMenu()
+	{
+		Editor();
+		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Exit", "wait 2");
+		Assert.True(LevelEditorLogic.instance == null);
+		Assert.True(CGame.menuLayer != null);
+	}
+
+	// Each rule of ValidateLevel refuses a level that breaks it, and names it.
+	[Fact]
+	public void ValidateLevel_RefusesEachRule()
+	{
+		Editor();
+		Assert.Contains("PAC-MAN", Logic.ValidateLevel());
+		Put("btn_putCharacter", "Character_Friend_DrataNex", 2, 2);
+		Assert.Contains("escape door", Logic.ValidateLevel());
+		Put("btn_putDoor", "Escape_Door", 0, 2);
+		Assert.Contains("pacdot", Logic.ValidateLevel());
+		Put("btn_putPellet", "Yellow_Dot", 3, 2);
+		Assert.Null(Logic.ValidateLevel());
+
+		Put("btn_putTeleport", "Teleport", 5, 5);
+		Assert.Contains("teleports", Logic.ValidateLevel());
+		Put("btn_putTeleport", "Teleport", 6, 5);
+		Assert.Null(Logic.ValidateLevel());
+
+		Put("btn_putKeyDoor", "Key_Door", 5, 6);
+		Assert.Contains("Every key door needs a key", Logic.ValidateLevel());
+		Put("btn_putKeyDoor", "Key", 6, 6);
+		Assert.Null(Logic.ValidateLevel());
+		Put("btn_putKeyDoor", "Key", 7, 6);
+		Assert.Contains("maximum of one key", Logic.ValidateLevel());
+		Select(7, 6);
+		Session.Do("tap btn_delete_key");
+		Assert.Null(Logic.ValidateLevel());
+
+		Put("btn_putGhost", "Character_Enemy_Ghost_Pink", 8, 2);
+		Assert.Contains("doesn't have path points", Logic.ValidateLevel());
+		Select(8, 2);
+		Session.Do("tap toggle_DefinePath_pink");
+		Touch(8, 2); Touch(8, 4);
+		Assert.Null(Logic.ValidateLevel());
+		Select(8, 2);
+		Session.Do("tap btn_moveRight");
+		Assert.Contains("moved a ghost away from its path", Logic.ValidateLevel());
+		Session.Do("tap btn_moveLeft");
+		Assert.Null(Logic.ValidateLevel());
+
+		Put("btn_putMissionTaskKey", "MissionTaskKey", 10, 6);
+		Assert.Null(Logic.ValidateLevel());
+		Put("btn_putMissionTaskKey", "MissionTaskKey", 11, 6);
+		Assert.Contains("more than one MissionTaskKeys", Logic.ValidateLevel());
+		Session.Do("tap btn_deselect");
+		Select(11, 6);
+		Session.Do("tap btn_delete");
+		Assert.Null(Logic.ValidateLevel());
+
+		// A wall grouped into a phys object and also listed in an animated element.
+		Put("btn_editWall", "Wall_Single", 10, 0);
+		var wall = Tile(10, 0).GetWall;
+		wall.Parent = 1;
+		var ae = new GameObject("animated").AddComponent<AnimatedElement>();
+		ae.blockIndexes.Add((Logic.loadedLevel.height - 1 - 0) * Logic.loadedLevel.width + 10);
+		Logic.loadedLevel.animatedElements.Add(ae);
+		Assert.Contains("PhysObj and Animated", Logic.ValidateLevel());
+
+		// Try names the broken rule in the error popup.
+		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Try", "wait 0.5");
+		Assert.True(LevelEditorLogic.instance != null);
+		Assert.True(Logic.levelEditorMenu.validationErrorPopup.gameObject.activeInHierarchy);
+	}
+
+	// A level exported and imported again holds the same elements with their settings.
+	[Fact]
+	public void Level_ExportThenImport_SameElements()
+	{
+		Editor();
+		PlayableLevel();
+		Put("btn_putTeleport", "Teleport", 5, 5);
+		Select(5, 5);
+		Session.Do("type field_ID 4");
+		Put("btn_putGhost", "Character_Enemy_Ghost_Orange", 7, 3);
+		Select(7, 3);
+		Session.Do("tap toggle_DefinePath_orange");
+		Touch(7, 3); Touch(7, 6);
+		Put("btn_editWall", "Wall_Corner_1", 9, 1);
+		Put("btn_putKeyDoor", "Key_Door", 10, 4);
+		Select(10, 4);
+		Session.Do("tap btn_switchColor_door", "tap btn_rotate_door");
+
+		LevelSaveData lsd = Logic.loadedLevel.Export();
+		var before = Describe(Logic.blockEditors.Select(b => b.block));
+		Logic.LoadLevelForEditing(lsd);
+		Session.Do("wait 0.1");
+		var after = Describe(Logic.blockEditors.Select(b => b.block));
+		Assert.Equal(before, after);
+		Assert.Contains("Teleport@5,5 r0 ti4", after);
+		Assert.Contains("Character_Enemy_Ghost_Orange@7,3 r0 p7,3;7,6", after);
+	}
+
+	static List<string> Describe(IEnumerable<Block> blocks)
+	{
+		var list = new List<string>();
+		foreach (Block b in blocks)
+			foreach (LevelElement le in b.levelElements)
+			{
+				string s = le.type + "@" + le.grid.x + "," + le.grid.y + " r" + le.rotation;
+				if (le is Teleport tp) s += " ti" + tp.teleportId;
+				if (le is Ghost g) s += " p" + string.Join(";", g.path.Select(p => p.x + "," + p.y));
+				if (le is KeyDoor kd) s += " c" + kd.DoorColor;
+				if (le is Wall w) s += " c" + w.WallColor;
+				list.Add(s);
+			}
+		list.Sort(StringComparer.Ordinal);
+		return list;
+	}
+}

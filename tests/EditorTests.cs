@@ -211,7 +211,8 @@ public class EditorTests
 	[Fact]
 	public void E9E3_SaveAndLoadFromServer()
 	{
-		string server = Session.StartServer();
+		using var srv = new StandInServer();
+		string server = srv.Url;
 		Editor(server);
 		PlayableLevel();
 		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Save", "wait 0.1", "type field_pwd secret1", "tap btn_OK", "wait 2");

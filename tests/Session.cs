@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using Xunit;
+using System.Threading;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using Start;
 using UnityEngine;
@@ -40,32 +42,55 @@ static class Session
         return sb.ToString();
     }
 
-    /// <summary>
-    /// Starts the server stand-in (stubs/Server) on a free loopback port with a fresh data folder,
-    /// on a background thread, and returns its base URL (for Boot's `server`).
-    /// </summary>
-    public static string StartServer()
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        string data = Path.Combine(Path.GetTempPath(), "zt-server-" + Guid.NewGuid().ToString("N"));
-        MethodInfo main = Assembly.Load("Server").GetType("Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
-        var thread = new System.Threading.Thread(() => main.Invoke(null, new object[] { new[] { port.ToString(), data } })) { IsBackground = true };
-        thread.Start();
-        string url = "http://127.0.0.1:" + port;
-        for (int i = 0; i < 100; i++)
-        {
-            try { using (var c = new TcpClient("127.0.0.1", port)) return url; }
-            catch (SocketException) { System.Threading.Thread.Sleep(20); }
-        }
-        return url;
-    }
-
     /// <summary>Boots into the main menu and waits until the splash has gone.</summary>
     public static string ToMainMenu(Action prefs = null, string server = "http://127.0.0.1:9")
     {
         return Boot(0, prefs, server) + Do("wait 8");
     }
+}
+
+/// <summary>The server stand-in (stubs/Server) as its own process, keeping its data in a temp folder.</summary>
+public sealed class StandInServer : IDisposable
+{
+	public readonly string Url;
+	public readonly string Folder = Path.Combine(Path.GetTempPath(), "zt-server-" + Guid.NewGuid().ToString("N"));
+	readonly Process process;
+
+	public StandInServer()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		Url = "http://127.0.0.1:" + port;
+
+		ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+		psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Server.dll"));
+		psi.ArgumentList.Add(port.ToString());
+		psi.ArgumentList.Add(Folder);
+		ManualResetEventSlim listening = new ManualResetEventSlim();
+		process = new Process { StartInfo = psi };
+		process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("listening")) listening.Set(); };
+		process.Start();
+		process.BeginOutputReadLine();
+		Assert.True(listening.Wait(TimeSpan.FromSeconds(20)), "server stand-in did not start");
+	}
+
+	public string Read(string relative)
+	{
+		string file = Path.Combine(Folder, relative);
+		return File.Exists(file) ? File.ReadAllText(file) : null;
+	}
+
+	public void Write(string relative, string text)
+	{
+		string file = Path.Combine(Folder, relative);
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, text);
+	}
+
+	public void Dispose()
+	{
+		try { process.Kill(); process.WaitForExit(); } catch (InvalidOperationException) { }
+	}
 }

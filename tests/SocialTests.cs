@@ -18,52 +18,6 @@ using ZenraTra.Plugins.Social;
 /// </summary>
 public class SocialTests : IDisposable
 {
-	/// <summary>The server stand-in (stubs/Server) as its own process, keeping its data in a temp folder.</summary>
-	sealed class StandInServer : IDisposable
-	{
-		public readonly string Url;
-		public readonly string Folder = Path.Combine(Path.GetTempPath(), "zt-server-" + Guid.NewGuid().ToString("N"));
-		readonly Process process;
-
-		public StandInServer()
-		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			Url = "http://127.0.0.1:" + port;
-
-			ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-			psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Server.dll"));
-			psi.ArgumentList.Add(port.ToString());
-			psi.ArgumentList.Add(Folder);
-			ManualResetEventSlim listening = new ManualResetEventSlim();
-			process = new Process { StartInfo = psi };
-			process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("listening")) listening.Set(); };
-			process.Start();
-			process.BeginOutputReadLine();
-			Assert.True(listening.Wait(TimeSpan.FromSeconds(20)), "server stand-in did not start");
-		}
-
-		public string Read(string relative)
-		{
-			string file = Path.Combine(Folder, relative);
-			return File.Exists(file) ? File.ReadAllText(file) : null;
-		}
-
-		public void Write(string relative, string text)
-		{
-			string file = Path.Combine(Folder, relative);
-			Directory.CreateDirectory(Path.GetDirectoryName(file));
-			File.WriteAllText(file, text);
-		}
-
-		public void Dispose()
-		{
-			try { process.Kill(); process.WaitForExit(); } catch (InvalidOperationException) { }
-		}
-	}
-
 	const string Anna = "555:Anna";
 	const string Friends = "777:Bob,888:Cleo";
 	const string BobData = "{\"IP\":\"0\",\"aEId\":\"1\",\"aMI\":\"3\",\"cLs\":[{\"mI\":\"1\",\"ss\":\"3\",\"ps\":\"12000\",\"bc\":\"1\",\"oc\":\"0\",\"kc\":\"0\"},{\"mI\":\"2\",\"ss\":\"2\",\"ps\":\"9000\",\"bc\":\"0\",\"oc\":\"0\",\"kc\":\"0\"}],\"mSDs\":[],\"uId\":\"777\"}";

@@ -103,13 +103,17 @@ namespace Start
 			Actor(popupLayer.p_levelCompletedTextGUI.ghost, LevelCompletedTextGUI_ch.eType.ghost);
 			Actor(popupLayer.p_levelFailedTextGUI.dratanex, LevelCompletedTextGUI_ch.eType.dratanex);
 			Actor(popupLayer.p_levelFailedTextGUI.ghost, LevelCompletedTextGUI_ch.eType.ghost);
-			// Each map level shows its three stars.
+			// Each map level shows its three stars, which pop in with an animation.
 			foreach (FieldInfo f in typeof(MapGUI).GetFields())
 				if (f.FieldType == typeof(MapLevelGUI))
 				{
 					MapLevelGUI level = (MapLevelGUI)f.GetValue(menuLayer.p_mapMenuManagerGUI.p_mapGUI);
 					for (int i = 1; i <= 3; i++)
-						level.ps_stars.Add(Child(level.gameObject, "ps_star_" + i).AddComponent<PackedSprite>());
+					{
+						GameObject star = Child(level.gameObject, "ps_star_" + i);
+						star.AddComponent<Animation>();
+						level.ps_stars.Add(star.AddComponent<PackedSprite>());
+					}
 				}
 			// The save-me countdown is drawn by a material of its own.
 			popupLayer.p_saveMePopupGUI.timerMat = new Material(Shader.Find("Diffuse")) { name = "savemetimer" };
@@ -399,17 +403,18 @@ namespace Start
 				}
 				map.mapLevelPositions.Add(pos);
 			}
+			// The levels, their path and the gates scroll with the map; a gate stands after its
+			// episode's last level.
+			map.levelGUIContainer.parent = map.mapScroller;
+			map.pelletContainer.parent = map.mapScroller;
 			for (Episode.eID ep = Episode.eID.episode_1; ep < Episode.eID.max; ep++)
 			{
-				GameObject gateGo = Child(map.gameObject, "MapGateGUI_" + (int)ep);
+				GameObject gateGo = Child(map.mapScroller.gameObject, "MapGateGUI_" + (int)ep);
+				gateGo.transform.localPosition = new Vector3(MapLevel.GetLastLevelIndexInEpisode(ep) * 100f + 50f, 0f, 0f);
 				MapGateGUI gate = gateGo.AddComponent<MapGateGUI>();
 				gate._episodeId = ep;
 				map.mapGateGUIs.Add(gate);
 			}
-			// Each level button shows three stars.
-			foreach (ZenraTra.MapLevelGUI mlg in new[] { map.p_mapLevelGUI_yellow, map.p_mapLevelGUI_blue, map.p_mapLevelGUI_green, map.p_mapLevelGUI_orange, map.p_mapLevelGUI_red, map.p_mapLevelGUI_purple })
-				for (int i = 1; i <= 3; i++)
-					mlg.ps_stars.Add(Child(mlg.go_anim_comp, "ps_star_" + i).AddComponent<PackedSprite>());
 			map.backgroundsPrefab.AddComponent<Backgrounds>();
 			// Made by Init from backgroundsPrefab; the scene leaves it empty.
 			map.backgrounds = Replace(map.backgrounds, null);

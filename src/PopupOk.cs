@@ -49,10 +49,15 @@ public class PopupOk : GUIPopup
 		yield return StartCoroutine(LayerGUI.ComponentAnimation_Hide(btn_ok.transform));
 		yield return StartCoroutine(LayerGUI.ComponentAnimation_Hide(lbl_text.transform));
 		
-		CGame.popupLayer.ClosePopupOkGUI();
+		Close();
 		
 		if (onClosed != null)
 			onClosed();
+	}
+	
+	protected virtual void Close()
+	{
+		CGame.popupLayer.ClosePopupOkGUI();
 	}
 	
 	void OnBtn_Ok_Input(ref POINTER_INFO ptr)

@@ -1,64 +1,15 @@
-using System.Collections;
-using UnityEngine;
-
 /// <summary>
 /// Tells the player that a gift is waiting; OK or back closes it, and the gift is shown next.
 /// </summary>
-public class QuavilorGiftPopup : GUIPopup
+public class QuavilorGiftPopup : PopupOk
 {
-	public SpriteText lbl_text;
-	public UIButton btn_ok;
-	public SpriteText lbl_ok;
-	
 	public void Init()
 	{
-		lbl_text.SetText(Localization.Localize("QUAVILORGIFT_text"));
-		lbl_ok.SetText(Localization.Localize("BUTTON_ok"));
-		
-		btn_ok.SetInputDelegate(OnBtn_Ok_Input);
-		
-		BlackGUIBehind();
-		
-		StartCoroutine(PlayShowAnim());
+		Init(Localization.Localize("QUAVILORGIFT_text"), null);
 	}
 	
-	IEnumerator PlayShowAnim()
+	protected override void Close()
 	{
-		LayerGUI.ComponentAnimation_Prepare(lbl_text.transform);
-		LayerGUI.ComponentAnimation_Prepare(btn_ok.transform);
-		
-		yield return StartCoroutine(LayerGUI.ComponentAnimation_Show(lbl_text.transform, 0.1f));
-		yield return StartCoroutine(LayerGUI.ComponentAnimation_Show(btn_ok.transform));
-		
-		InitBackButton(() => { StartCoroutine(OnClose()); });
-	}
-	
-	IEnumerator OnClose()
-	{
-		// A second tap while the popup hides does nothing.
-		if (!_inputEnabled)
-			yield break;
-		_inputEnabled = false;
-		
-		SoundManager.PlayHidePopupSound();
-		yield return StartCoroutine(LayerGUI.ComponentAnimation_Hide(btn_ok.transform));
-		yield return StartCoroutine(LayerGUI.ComponentAnimation_Hide(lbl_text.transform));
-		
 		CGame.popupLayer.CloseQuavilorGiftPopup();
-	}
-	
-	void OnBtn_Ok_Input(ref POINTER_INFO ptr)
-	{
-		switch (ptr.evt)
-		{
-		case POINTER_INFO.INPUT_EVENT.TAP:
-		case POINTER_INFO.INPUT_EVENT.RELEASE:
-			if (!((UIButton)ptr.targetObj).IsReleaseEnabled)
-				return;
-			
-			SoundManager.PlayButtonTapSound();
-			StartCoroutine(OnClose());
-			break;
-		}
 	}
 }

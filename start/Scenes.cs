@@ -98,6 +98,14 @@ namespace Start
 			popupLayer.p_startGamePopupGUI.p_levelCompletedFriendGUI.gameObject.AddComponent<UIListItemContainer>();
 			popupLayer.p_levelCompletedGUI.p_levelCompletedFriendGUI.gameObject.AddComponent<UIListItemContainer>();
 			popupLayer.p_inboxGUI.p_InboxItemGUI.gameObject.AddComponent<UIListItemContainer>();
+			// The start popup's goals each sit in their panel, with their icons; the login text on its button.
+			StartGamePopupGUI startPopup = popupLayer.p_startGamePopupGUI;
+			startPopup.lbl_task_1.transform.parent = startPopup.panel_1.transform;
+			startPopup.lbl_connect_with_friends.transform.parent = startPopup.btn_facebook.transform;
+			foreach (Component c in new Component[] { startPopup.lbl_task_2, startPopup.task2Icon })
+				c.transform.parent = startPopup.panel_2.transform;
+			foreach (Component c in new Component[] { startPopup.lbl_task_3, startPopup.task3Icon })
+				c.transform.parent = startPopup.panel_3.transform;
 			// The chase scenes of the level results: a hero and a ghost that fly and touch.
 			Actor(popupLayer.p_levelCompletedTextGUI.dratanex, LevelCompletedTextGUI_ch.eType.dratanex);
 			Actor(popupLayer.p_levelCompletedTextGUI.ghost, LevelCompletedTextGUI_ch.eType.ghost);

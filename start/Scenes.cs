@@ -386,6 +386,8 @@ namespace Start
 			{
 				Rigidbody rb = go.AddComponent<Rigidbody>();
 				rb.isKinematic = cls == typeof(PacDot) || cls == typeof(DrakoBullet);
+				// The maze is flat: bodies roll in its plane whatever the gravity's z.
+				rb.constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
 			}
 			return le;
 		}

@@ -101,6 +101,17 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void J4_TheJoystickRollsDrataNexInTheMazePlane()
+	{
+		Boot(0, more: () => PlayerPrefs.SetInt("pmf_user_control", (int)UserSaveData.eControl.touch_j));
+		Play(1);
+		Session.Do("drag 512 384 800 384 2");
+		Assert.Equal(4, CGame.gameMode.GetEatenPacDot());
+		Vector3 at = Hero().transform.position;
+		Assert.Equal((1010f, 100f, -1f), ((float)Math.Round(at.x), (float)Math.Round(at.y), (float)Math.Round(at.z)));
+	}
+
+	[Fact]
 	public void J7_StarsAndFruitAreSavedAndTheNextLevelOpens()
 	{
 		Boot(4);

@@ -188,7 +188,8 @@ namespace Facebook
 			return profile;
 		}
 
-		// The picture's address is on the loopback, where the server stand-in may answer it.
+		// The picture's address is on the loopback; WWW sends it to the server stand-in, which keeps no
+		// pictures and answers 404, so the photo stays unset.
 		static Dictionary<string, object> Picture(string id)
 		{
 			Dictionary<string, object> data = new Dictionary<string, object>

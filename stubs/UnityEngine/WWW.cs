@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient; ZENRATRA_SERVER
-// sends every request to that base address, keeping path, query and form.
+// Stand-in for the Unity engine's WWW and WWWForm: real HTTP through HttpClient; every request goes
+// to ZENRATRA_SERVER's base address (the server stand-in's http://127.0.0.1:5123 when unset),
+// keeping path, query and form.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -128,7 +129,7 @@ namespace UnityEngine
 		static string Redirect(string url)
 		{
 			string server = Environment.GetEnvironmentVariable("ZENRATRA_SERVER");
-			if (string.IsNullOrEmpty(server)) return url;
+			if (string.IsNullOrEmpty(server)) server = "http://127.0.0.1:5123";
 			Uri u;
 			if (!Uri.TryCreate(url, UriKind.Absolute, out u)) return server.TrimEnd('/') + "/" + url.TrimStart('/');
 			return server.TrimEnd('/') + u.PathAndQuery;

@@ -69,17 +69,6 @@ public class SpriteRoot : MonoBehaviour
 		reversed = true;
 	}
 
-	public void DoAnim(int index)
-	{
-		if (curAnim != index || !animating)
-			PlayAnim(index);
-	}
-
-	public void StopAnim()
-	{
-		animating = false;
-	}
-
 	public bool IsAnimating()
 	{
 		return animating;

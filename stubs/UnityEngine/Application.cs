@@ -11,11 +11,8 @@ namespace UnityEngine
 		internal bool done;
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
-		public int priority;
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
@@ -25,36 +22,15 @@ namespace UnityEngine
 		internal static LogCallback logCallback;
 
 		static int level;
-		static string levelName = "";
 		static int pendingLevel = -1;
 		static AsyncOperation pendingOp;
 
 		public static int loadedLevel { get { return level; } }
-		public static string loadedLevelName { get { return levelName; } }
-		public static bool isLoadingLevel { get { return pendingLevel >= 0; } }
-		public static int levelCount { get { return Engine.SceneNames.Length; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate = -1;
-		public static bool runInBackground;
-		public static string version { get { return "1.0"; } }
-		public static string bundleIdentifier { get { return "zenratra"; } }
-		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static string dataPath { get { return Path.Combine(Directory.GetCurrentDirectory(), "Data"); } }
-		public static string persistentDataPath
-		{
-			get
-			{
-				string p = PlayerPrefs.Folder();
-				Directory.CreateDirectory(p);
-				return p;
-			}
-		}
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
 		public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
 
@@ -87,8 +63,6 @@ namespace UnityEngine
 			pendingOp = null;
 			Runtime.ClearScene();
 			level = index;
-			levelName = index < Engine.SceneNames.Length ? Engine.SceneNames[index] : "";
-			Time.levelLoadTime = Time.time;
 			Placeholders.building = true;
 			try { if (Engine.SceneBuilder != null) Engine.SceneBuilder(index); }
 			finally { Placeholders.building = false; }
@@ -99,7 +73,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			level = 0; levelName = ""; pendingLevel = -1; pendingOp = null;
+			level = 0; pendingLevel = -1; pendingOp = null;
 			internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			targetFrameRate = -1;
 			logCallback = null;
@@ -112,11 +86,8 @@ namespace UnityEngine
 		}
 
 		public static void Quit() { Engine.Quit(); }
-		public static void CaptureScreenshot(string filename) { }
-		public static void ExternalCall(string functionName, params object[] args) { }
 	}
 
-	public enum SystemLanguage { English = 10, French = 14, German = 15, Spanish = 34, Italian = 21, Japanese = 22, Chinese = 6, Korean = 23, Russian = 30, Portuguese = 28, Unknown = 42 }
 
 	public static class PlayerPrefs
 	{
@@ -213,7 +184,6 @@ namespace UnityEngine
 		}
 		public static void SetString(string key, string value) { Set(key, "string", value ?? ""); }
 		public static bool HasKey(string key) { return key != null && Data.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (key != null && Data.Remove(key)) Write(); }
 		public static void DeleteAll() { Data.Clear(); Write(); }
 		public static void Save() { Write(); }
 	}
@@ -221,7 +191,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		static readonly object fileLock = new object();
-		public static bool isDebugBuild { get { return true; } }
 
 		internal static void Output(string line)
 		{
@@ -253,9 +222,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 
 		// An exception escaped game code: printed, and the loop goes on.
 		internal static void ReportException(Exception e)
@@ -296,11 +262,7 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel { get { return "Stand-in Device"; } }
-		public static string deviceName { get { return "stand-in"; } }
-		public static string operatingSystem { get { return "Android OS 4.4.2 / API-19"; } }
 		public static int systemMemorySize { get { return 2048; } }
-		public static int graphicsMemorySize { get { return 512; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public static class Resources
@@ -329,10 +291,7 @@ namespace UnityEngine
 			return o;
 		}
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-		public static Object[] LoadAll(string path) { return new Object[0]; }
-		public static Object[] LoadAll(string path, Type systemTypeInstance) { return (Object[])Array.CreateInstance(systemTypeInstance, 0); }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
 	public static class Handheld
@@ -345,7 +304,6 @@ namespace UnityEngine
 			Engine.MoviesPlayed.Add(path);
 			return true;
 		}
-		public static void Vibrate() { }
 	}
 
 	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
@@ -365,10 +323,6 @@ namespace UnityEngine
 	{
 		public static Color color = Color.white;
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawIcon(Vector3 center, string name) { }
 	}
 }

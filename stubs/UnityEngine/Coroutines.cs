@@ -184,17 +184,17 @@ namespace UnityEngine
 		}
 	}
 
-	// Invoke / InvokeRepeating timers, in game time.
+	// Invoke timers, in game time.
 	internal static class Invokes
 	{
-		class Entry { public MonoBehaviour owner; public string name; public float due; public float repeat; public bool cancelled; }
+		class Entry { public MonoBehaviour owner; public string name; public float due; public bool cancelled; }
 		static readonly List<Entry> entries = new List<Entry>();
 
 		internal static void Reset() { entries.Clear(); }
 
-		internal static void Add(MonoBehaviour owner, string name, float time, float repeat)
+		internal static void Add(MonoBehaviour owner, string name, float time)
 		{
-			entries.Add(new Entry { owner = owner, name = name, due = Time.time + time, repeat = repeat });
+			entries.Add(new Entry { owner = owner, name = name, due = Time.time + time });
 		}
 		internal static void Cancel(MonoBehaviour owner, string name)
 		{
@@ -218,8 +218,7 @@ namespace UnityEngine
 				if (e.cancelled) continue;
 				if (e.owner.destroyed) { e.cancelled = true; continue; }
 				if (e.due > now) continue;
-				if (e.repeat > 0f) e.due += e.repeat;
-				else e.cancelled = true;
+				e.cancelled = true;
 				Messages.Call(e.owner, e.name, null, false);
 			}
 			entries.RemoveAll(e => e.cancelled);

@@ -105,43 +105,29 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		static float t, dt, unscaledDt, realtime, scale = 1f;
+		static float t, dt, realtime;
 		internal static float fixedTimeAcc;
 		internal static bool inFixedStep;
 		static int frames;
 
 		public static float time { get { return inFixedStep ? fixedTimeAcc : t; } }
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : dt; } }
-		public static float unscaledDeltaTime { get { return unscaledDt; } }
-		public static float smoothDeltaTime { get { return dt; } }
 		public static float fixedDeltaTime = 0.02f;
-		public static float fixedTime { get { return fixedTimeAcc; } }
-		public static float maximumDeltaTime = 0.3333333f;
-		public static float timeScale
-		{
-			get { return scale; }
-			set { scale = Math.Max(0f, value); }
-		}
 		public static float realtimeSinceStartup { get { return realtime; } }
-		public static float timeSinceLevelLoad { get { return t - levelLoadTime; } }
-		internal static float levelLoadTime;
 		public static int frameCount { get { return frames; } }
 
 		internal static void BeginFrame(float frameTime)
 		{
 			frames++;
-			unscaledDt = frameTime;
 			realtime += frameTime;
-			dt = frameTime * scale;
+			dt = frameTime;
 			t += dt;
 		}
 
 		internal static void Reset()
 		{
-			t = dt = unscaledDt = realtime = 0f;
+			t = dt = realtime = 0f;
 			fixedTimeAcc = 0f;
-			levelLoadTime = 0f;
-			scale = 1f;
 			frames = 0;
 			inFixedStep = false;
 			fixedDeltaTime = 0.02f;
@@ -159,18 +145,9 @@ namespace UnityEngine
 		}
 		internal static void Reset() { rng = new System.Random(Seed()); }
 
-		public static int seed { set { rng = new System.Random(value); } }
 		public static float value { get { return (float)rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float a = value * Mathf.PI * 2f, r = Mathf.Sqrt(value);
-				return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-			}
-		}
 		public static Vector3 onUnitSphere
 		{
 			get
@@ -179,7 +156,6 @@ namespace UnityEngine
 				return new Vector3(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z);
 			}
 		}
-		public static Vector3 insideUnitSphere { get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); } }
 		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -20,8 +19,8 @@ namespace UnityEngine
 		static Vector3 mousePos;
 		static bool mouseHeld, pendingDown, pendingUp, downThisFrame, upThisFrame;
 		static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> keysPendingDown = new HashSet<KeyCode>(), keysPendingUp = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> keysPendingDown = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static Touch[] hostTouches = new Touch[0];
 		static Touch[] frameTouches = new Touch[0];
 		static bool touchesReported;
@@ -33,7 +32,7 @@ namespace UnityEngine
 		{
 			mousePos = Vector3.zero;
 			mouseHeld = pendingDown = pendingUp = downThisFrame = upThisFrame = false;
-			keysHeld.Clear(); keysPendingDown.Clear(); keysPendingUp.Clear(); keysDown.Clear(); keysUp.Clear();
+			keysHeld.Clear(); keysPendingDown.Clear(); keysDown.Clear();
 			hostTouches = frameTouches = new Touch[0];
 			touchesReported = false;
 			acc = new Vector3(0f, 0f, -1f);
@@ -51,7 +50,7 @@ namespace UnityEngine
 		internal static void SetKey(KeyCode key, bool down)
 		{
 			if (down && !keysHeld.Contains(key)) { keysPendingDown.Add(key); keysHeld.Add(key); }
-			if (!down && keysHeld.Contains(key)) { keysPendingUp.Add(key); keysHeld.Remove(key); }
+			if (!down) keysHeld.Remove(key);
 		}
 
 		internal static void SetTouches(Touch[] touches)
@@ -67,7 +66,6 @@ namespace UnityEngine
 			downThisFrame = pendingDown; upThisFrame = pendingUp;
 			pendingDown = pendingUp = false;
 			keysDown.Clear(); keysDown.UnionWith(keysPendingDown); keysPendingDown.Clear();
-			keysUp.Clear(); keysUp.UnionWith(keysPendingUp); keysPendingUp.Clear();
 			if (touchesReported)
 			{
 				List<Touch> next = new List<Touch>();
@@ -91,14 +89,10 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return button == 0 && upThisFrame; }
 		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-		public static bool anyKey { get { return keysHeld.Count > 0 || mouseHeld; } }
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || downThisFrame; } }
 		public static int touchCount { get { return frameTouches.Length; } }
 		public static Touch GetTouch(int index) { return frameTouches[index]; }
 		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
 		public static Vector3 acceleration { get { return acc; } }
-		public static float GetAxis(string axisName) { return 0f; }
 	}
 
 	// OnMouseDown/Drag/Up/UpAsButton/Enter/Over/Exit for the collider under the mouse, through
@@ -167,19 +161,14 @@ namespace UnityEngine
 	{
 		public static int width { get { return 1024; } }
 		public static int height { get { return 768; } }
-		public static float dpi { get { return 240f; } }
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 		public static bool autorotateToPortrait = true;
 		public static bool autorotateToPortraitUpsideDown = true;
 		public static bool autorotateToLandscapeLeft = true;
 		public static bool autorotateToLandscapeRight = true;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static bool fullScreen = true;
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static void SetResolution(int w, int h, bool full) { }
 	}
 
-	public struct Resolution { public int width, height, refreshRate; }
 
 	public static class SleepTimeout
 	{

@@ -11,10 +11,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length = 1f;
-		public int samples { get { return (int)(length * frequency); } }
-		public int frequency = 44100;
-		public int channels = 1;
-		public bool isReadyToPlay { get { return true; } }
 	}
 
 	public class AudioListener : Behaviour
@@ -31,10 +27,6 @@ namespace UnityEngine
 		public bool loop;
 		public bool mute;
 		public bool playOnAwake = true;
-		public float panLevel = 1f;
-		public float minDistance = 1f, maxDistance = 500f;
-		public int priority = 128;
-		public bool ignoreListenerVolume, ignoreListenerPause, bypassEffects;
 		internal bool playing, paused;
 		internal float startedAt, pausedAt;
 		internal int oneShots;
@@ -65,7 +57,6 @@ namespace UnityEngine
 		}
 		public void Play() { if (clip == null) return; playing = true; paused = false; startedAt = Time.time; }
 		public void Play(ulong delay) { Play(); }
-		public void PlayDelayed(float delay) { Play(); startedAt = Time.time + delay; }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
 		public void PlayOneShot(AudioClip c, float volumeScale)
 		{
@@ -75,8 +66,6 @@ namespace UnityEngine
 		}
 		public void Stop() { playing = false; paused = false; }
 		public void Pause() { if (playing && !paused) { paused = true; pausedAt = Time.time - startedAt; } }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
@@ -87,7 +76,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length = 0.5f;
-		public float frameRate = 30f;
 		public WrapMode wrapMode;
 	}
 
@@ -111,11 +99,6 @@ namespace UnityEngine
 			get { return playing ? (Time.time - startedAt) * speed : 0f; }
 			set { startedAt = Time.time - (speed != 0f ? value / speed : 0f); }
 		}
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
-		}
 		internal bool IsPlaying()
 		{
 			if (!playing) return false;
@@ -133,7 +116,6 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		public bool animatePhysics;
 		internal List<AnimationState> states = new List<AnimationState>();
 
 		void Awake()
@@ -188,17 +170,10 @@ namespace UnityEngine
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation); }
-		public AnimationState PlayQueued(string animation) { Play(animation); return State(animation, true); }
 		public void Blend(string animation) { Play(animation); }
 		public void Stop() { foreach (AnimationState s in states) { s.playing = false; s.enabled = false; } }
 		public void Stop(string name) { AnimationState s = State(name, false); if (s != null) { s.playing = false; s.enabled = false; } }
-		public void Rewind() { foreach (AnimationState s in states) s.startedAt = Time.time; }
-		public void Rewind(string name) { AnimationState s = State(name, false); if (s != null) s.startedAt = Time.time; }
-		public void Sample() { }
-		public void AddClip(AnimationClip c, string newName) { State(newName, true).clip = c; }
-		public void RemoveClip(string name) { states.RemoveAll(s => s.stateName == name); }
 		public AnimationClip GetClip(string name) { AnimationState s = State(name, false); return s != null ? s.clip : null; }
-		public int GetClipCount() { return states.Count; }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
 	}
 
@@ -207,22 +182,14 @@ namespace UnityEngine
 		public float emissionRate = 10f;
 		public Color startColor = Color.white;
 		public float startSize = 1f;
-		public float startSpeed = 5f;
 		public float startLifetime = 5f;
-		public float startDelay;
-		public float startRotation;
 		public float duration = 5f;
 		public float playbackSpeed = 1f;
-		public float gravityModifier;
 		public bool loop = true;
 		public bool playOnAwake = true;
-		public bool enableEmission = true;
-		public int maxParticles = 1000;
 		public float time;
-		public ParticleSystemSimulationSpace simulationSpace;
 		internal bool playing, paused;
 		internal float startedAt;
-		internal int emitted;
 
 		void Awake()
 		{
@@ -239,9 +206,7 @@ namespace UnityEngine
 				return false;
 			}
 		}
-		public bool isStopped { get { return !playing; } }
 		public bool isPaused { get { return paused; } }
-		public int particleCount { get { return isPlaying ? Mathf.Min(maxParticles, emitted + (int)(emissionRate * Mathf.Min(startLifetime, Time.time - startedAt))) : 0; } }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{
@@ -256,12 +221,6 @@ namespace UnityEngine
 		}
 		public void Pause() { paused = true; }
 		public void Pause(bool withChildren) { paused = true; }
-		public void Clear() { emitted = 0; }
-		public void Clear(bool withChildren) { emitted = 0; }
-		public void Emit(int count) { emitted += count; }
-		public void Simulate(float t) { }
-		public bool IsAlive() { return isPlaying; }
-		public bool IsAlive(bool withChildren) { return isPlaying; }
 		IEnumerable<ParticleSystem> Children()
 		{
 			foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true))
@@ -269,35 +228,26 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ParticleSystemSimulationSpace { Local, World }
 
 	public class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1f;
-		public float range = 10f;
-		public float spotAngle = 30f;
 		public LightType type = LightType.Point;
 		public int cullingMask = -1;
 	}
 	public enum LightType { Spot, Directional, Point, Area }
 
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{
 		public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float depth;
 		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
-		public bool useOcclusionCulling = true;
 
 		public static Camera main
 		{
@@ -312,7 +262,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera current { get { return main; } }
 		public static Camera[] allCameras
 		{
 			get
@@ -359,34 +308,17 @@ namespace UnityEngine
 			Rect r = pixelRect;
 			return ViewportToWorldPoint(new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z));
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 p)
-		{
-			Rect r = pixelRect;
-			return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z);
-		}
-		public Vector3 ViewportToScreenPoint(Vector3 v)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
-		}
 		public Ray ScreenPointToRay(Vector3 p)
 		{
 			Vector3 origin = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
 			return new Ray(origin, transform.forward);
 		}
-		public Ray ViewportPointToRay(Vector3 v) { return ScreenPointToRay(ViewportToScreenPoint(v)); }
-		public void Render() { }
-		public void ResetAspect() { }
 	}
 
 	public class Renderer : Component
 	{
 		internal bool enabledFlag = true;
 		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
-		public bool castShadows, receiveShadows;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
-		public int lightmapIndex = -1;
 		Material[] mats;
 		MaterialPropertyBlock block;
 
@@ -404,16 +336,7 @@ namespace UnityEngine
 			set { if (mats == null || mats.Length == 0) mats = new Material[1]; mats[0] = value; }
 		}
 		public Material sharedMaterial { get { return material; } set { material = value; } }
-		public Material[] materials { get { return (Material[])Mats.Clone(); } set { mats = value; } }
-		public Material[] sharedMaterials { get { return materials; } set { mats = value; } }
-		public bool isVisible { get { return enabledFlag && gameObject.activeInHierarchy; } }
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 		public void SetPropertyBlock(MaterialPropertyBlock properties) { block = properties; }
-		public void GetPropertyBlock(MaterialPropertyBlock dest)
-		{
-			dest.Clear();
-			if (block != null) foreach (var kv in block.values) dest.values[kv.Key] = kv.Value;
-		}
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -421,16 +344,11 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public bool useWorldSpace = true;
 		internal Vector3[] positions = new Vector3[2];
 		internal float startWidth = 1f, endWidth = 1f;
-		internal Color startColor = Color.white, endColor = Color.white;
 		public void SetVertexCount(int count) { Array.Resize(ref positions, Math.Max(0, count)); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-		public int positionCount { get { return positions.Length; } }
-		public Vector3 GetPosition(int index) { return positions[index]; }
 	}
 
 	public class MeshFilter : Component
@@ -449,28 +367,15 @@ namespace UnityEngine
 		public Vector3[] vertices = new Vector3[0];
 		public Vector3[] normals = new Vector3[0];
 		public Vector2[] uv = new Vector2[0];
-		public Vector2[] uv2 = new Vector2[0];
 		public Color[] colors = new Color[0];
 		public Color32[] colors32 = new Color32[0];
 		public int[] triangles = new int[0];
-		public Bounds bounds;
-		public int vertexCount { get { return vertices.Length; } }
 		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
-		public void RecalculateNormals() { }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = new Bounds(); return; }
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
-		public void MarkDynamic() { }
 	}
 
 	public class Shader : Object
 	{
 		public static int globalMaximumLOD = int.MaxValue;
-		public int maximumLOD = int.MaxValue;
 		static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
 		public static Shader Find(string name) { return new Shader { name = name }; }
 		public static int PropertyToID(string name)
@@ -483,9 +388,6 @@ namespace UnityEngine
 			foreach (var kv in ids) if (kv.Value == id) return kv.Key;
 			return "#" + id;
 		}
-		public bool isSupported { get { return true; } }
-		public static void SetGlobalColor(string name, Color color) { }
-		public static void SetGlobalFloat(string name, float value) { }
 	}
 
 	public class Material : Object
@@ -509,7 +411,6 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		public void SetColor(string name, Color c) { props[name] = c; }
 		public void SetColor(int id, Color c) { SetColor(Shader.NameOf(id), c); }
@@ -523,16 +424,11 @@ namespace UnityEngine
 		public int GetInt(string name) { return (int)GetFloat(name); }
 		public void SetVector(string name, Vector4 v) { props[name] = v; }
 		public void SetVector(int id, Vector4 v) { SetVector(Shader.NameOf(id), v); }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture t) { props[name] = t; }
 		public void SetTexture(int id, Texture t) { SetTexture(Shader.NameOf(id), t); }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetTextureOffset(string name, Vector2 o) { props[name + "_ST_offset"] = o; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_offset", Vector2.zero); }
-		public void SetTextureScale(string name, Vector2 s) { props[name + "_ST_scale"] = s; }
-		public Vector2 GetTextureScale(string name) { return Get(name + "_ST_scale", Vector2.one); }
-		public bool HasProperty(string name) { return props.ContainsKey(name); }
-		public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m.props) props[kv.Key] = kv.Value; }
 	}
 
 	public class MaterialPropertyBlock
@@ -549,7 +445,6 @@ namespace UnityEngine
 	}
 
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
@@ -557,9 +452,7 @@ namespace UnityEngine
 		internal int w, h;
 		public virtual int width { get { return w; } set { w = value; } }
 		public virtual int height { get { return h; } set { h = value; } }
-		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode;
-		public int anisoLevel = 1;
 	}
 
 	public class RenderTexture : Texture
@@ -568,8 +461,6 @@ namespace UnityEngine
 		public static RenderTexture active;
 		public RenderTexture(int width, int height, int depth) { w = width; h = height; this.depth = depth; }
 		public bool Create() { return true; }
-		public void Release() { }
-		public bool IsCreated() { return true; }
 	}
 
 	public class Texture2D : Texture
@@ -585,18 +476,10 @@ namespace UnityEngine
 			pixels = new Color[Math.Max(0, width * height)];
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			if (pixels.Length == 0) return Color.clear;
-			x = Mathf.Clamp(x, 0, w - 1); y = Mathf.Clamp(y, 0, h - 1);
-			return pixels[y * w + x];
-		}
 		public void SetPixel(int x, int y, Color c)
 		{
 			if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c;
 		}
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] colors) { if (colors.Length == pixels.Length) pixels = (Color[])colors.Clone(); }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public bool Resize(int width, int height) { w = width; h = height; pixels = new Color[width * height]; return true; }

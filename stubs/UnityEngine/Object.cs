@@ -19,8 +19,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return objName; }
 		internal virtual void SetName(string value) { objName = value ?? ""; }
 
-		public HideFlags hideFlags;
-
 		public int GetInstanceID() { return id; }
 		internal void NewId() { id = ++nextId; }
 
@@ -48,7 +46,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t) { Runtime.Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Runtime.DestroyNow(obj); }
-		public static void DestroyObject(Object obj) { Runtime.Destroy(obj, 0f); }
 		public static void DontDestroyOnLoad(Object target) { Runtime.DontDestroyOnLoad(target); }
 
 		public static Object FindObjectOfType(Type type)
@@ -73,5 +70,4 @@ namespace UnityEngine
 		}
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 }

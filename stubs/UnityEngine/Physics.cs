@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 	[Flags]
 	public enum RigidbodyConstraints
 	{
@@ -18,7 +17,6 @@ namespace UnityEngine
 
 	public class PhysicMaterial : Object
 	{
-		public float bounciness, dynamicFriction, staticFriction;
 		public PhysicMaterial() { }
 		public PhysicMaterial(string name) { this.name = name; }
 	}
@@ -28,30 +26,18 @@ namespace UnityEngine
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public float mass = 1f;
 		public bool useGravity = true;
 		public bool isKinematic;
-		public bool freezeRotation;
-		public bool detectCollisions = true;
 		public RigidbodyConstraints constraints;
 		public CollisionDetectionMode collisionDetectionMode;
-		public RigidbodyInterpolation interpolation;
 		public Vector3 centerOfMass;
 		public Quaternion inertiaTensorRotation = Quaternion.identity;
-		public Vector3 inertiaTensor = Vector3.one;
-		public float maxAngularVelocity = 7f;
-		public float sleepVelocity = 0.14f;
-		internal bool sleeping;
-		internal Vector3? movePosition;
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 p) { movePosition = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
+		public void WakeUp() { }
+		public bool IsSleeping() { return false; }
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
@@ -68,10 +54,7 @@ namespace UnityEngine
 				case ForceMode.Impulse: velocity += force / m; break;
 				case ForceMode.VelocityChange: velocity += force; break;
 			}
-			if (force != Vector3.zero) sleeping = false;
 		}
-		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force), ForceMode.Force); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
 		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force, ForceMode.Force); }
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force, mode); }
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius) { AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force); }
@@ -85,8 +68,6 @@ namespace UnityEngine
 			Vector3 dir = dist > 1E-05f ? d / dist : Vector3.up;
 			AddForce(dir * explosionForce * falloff, mode);
 		}
-		public void AddTorque(Vector3 torque) { }
-		public void AddTorque(Vector3 torque, ForceMode mode) { }
 	}
 
 	public class Collider : Component
@@ -112,14 +93,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public Bounds bounds
-		{
-			get
-			{
-				Physics.Shape s = Physics.ShapeOf(this);
-				return new Bounds(s.center, s.sphere ? Vector3.one * s.radius * 2f : s.half * 2f);
-			}
-		}
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = default(RaycastHit);
@@ -128,11 +101,6 @@ namespace UnityEngine
 			if (!Physics.RayShape(ray.origin, ray.direction, Physics.ShapeOf(this), out d, out n) || d > maxDistance) return false;
 			hitInfo = new RaycastHit { point = ray.origin + ray.direction * d, normal = n, distance = d, collider = this };
 			return true;
-		}
-		public Vector3 ClosestPointOnBounds(Vector3 p)
-		{
-			Bounds b = bounds;
-			return Vector3.Max(b.min, Vector3.Min(b.max, p));
 		}
 		internal virtual bool IsSphere { get { return false; } }
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
@@ -177,7 +145,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 	}
 
 	public struct ContactPoint
@@ -214,31 +181,6 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
 		public Vector3 origin { get { return o; } set { o = value; } }
 		public Vector3 direction { get { return d; } set { d = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return o + d * distance; }
-	}
-
-	public struct Bounds
-	{
-		public Vector3 center;
-		public Vector3 extents;
-		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-		public Vector3 min { get { return center - extents; } }
-		public Vector3 max { get { return center + extents; } }
-		public bool Contains(Vector3 p)
-		{
-			return p.x >= center.x - extents.x && p.x <= center.x + extents.x && p.y >= center.y - extents.y && p.y <= center.y + extents.y
-				&& p.z >= center.z - extents.z && p.z <= center.z + extents.z;
-		}
-		public bool Intersects(Bounds b)
-		{
-			return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
-		}
-		public void Encapsulate(Vector3 p)
-		{
-			Vector3 mn = Vector3.Min(min, p), mx = Vector3.Max(max, p);
-			center = (mn + mx) * 0.5f; extents = (mx - mn) * 0.5f;
-		}
 	}
 
 	public struct LayerMask
@@ -257,23 +199,13 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
 		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
-		}
 	}
 
 	public static class Physics
 	{
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		public static int solverIterationCount = 6;
-		public static float bounceThreshold = 2f;
-		public static float sleepVelocity = 0.15f;
 		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int AllLayers = -1;
 
 		static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
@@ -393,8 +325,7 @@ namespace UnityEngine
 
 			foreach (Rigidbody rb in bodies)
 			{
-				if (rb.movePosition.HasValue) { rb.transform.position = rb.movePosition.Value; rb.movePosition = null; }
-				if (rb.isKinematic || rb.sleeping) continue;
+				if (rb.isKinematic) continue;
 				Vector3 v = rb.velocity;
 				if (rb.useGravity) v += gravity * dt;
 				v *= Mathf.Max(0f, 1f - rb.drag * dt);

@@ -89,7 +89,6 @@ namespace UnityEngine
 		volatile bool done;
 		byte[] body = new byte[0];
 		string err;
-		Dictionary<string, string> respHeaders = new Dictionary<string, string>();
 		Texture2D tex;
 
 		public WWW(string url) : this(url, null, (IDictionary)null) { }
@@ -142,11 +141,6 @@ namespace UnityEngine
 				using (HttpResponseMessage resp = await client.SendAsync(req).ConfigureAwait(false))
 				{
 					body = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-					Dictionary<string, string> hs = new Dictionary<string, string>();
-					hs["STATUS"] = "HTTP/" + resp.Version + " " + (int)resp.StatusCode + " " + resp.ReasonPhrase;
-					foreach (var h in resp.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					foreach (var h in resp.Content.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-					respHeaders = hs;
 					if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 				}
 			}
@@ -163,12 +157,10 @@ namespace UnityEngine
 		public string url { get { return requestUrl; } }
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
-		public float uploadProgress { get { return done ? 1f : 0f; } }
 		public string error { get { return done ? err : null; } }
 		public byte[] bytes { get { return done ? body : new byte[0]; } }
 		public int size { get { return bytes.Length; } }
 		public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
-		public Dictionary<string, string> responseHeaders { get { return done ? respHeaders : new Dictionary<string, string>(); } }
 		public Texture2D texture
 		{
 			get
@@ -181,13 +173,8 @@ namespace UnityEngine
 				return tex;
 			}
 		}
-		public Texture2D textureNonReadable { get { return texture; } }
-		public void LoadImageIntoTexture(Texture2D t) { if (done) t.LoadImage(body); }
 		public AudioClip audioClip { get { return new AudioClip(); } }
 		public void Dispose() { }
-
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace("+", " ")); }
 
 		// Blocks until the request is done (for hosts and tests).
 		internal void Wait() { try { task.Wait(); } catch { } }

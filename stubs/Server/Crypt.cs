@@ -1,15 +1,10 @@
-// Stands in for the game's servers: the coding of Util.Encrypt / Util.Decrypt (src/Util.cs: UTF-8 XOR "ZenraTra-protocol", then Base64), read and written by the revenue and gift endpoints.
+// Stands in for the game's servers: the coding of Util.Encrypt (src/Util.cs: UTF-8 XOR "ZenraTra-protocol", then Base64), read by the revenue endpoints.
 using System;
 using System.Text;
 
 static partial class Program
 {
 	const string protocolKey = "ZenraTra-protocol";
-
-	static string Encrypt(string text)
-	{
-		return Convert.ToBase64String(Xor(Encoding.UTF8.GetBytes(text)));
-	}
 
 	static string Decrypt(string text)
 	{

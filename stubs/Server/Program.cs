@@ -1,4 +1,4 @@
-// Stands in for the game's servers: user sync, friends, requests, pictures, levels, revenue and gift endpoints, keeping what it is sent in a folder.
+// Stands in for the game's servers: user sync, friends, requests, levels and revenue endpoints, keeping what it is sent in a folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 
 static partial class Program
 {
@@ -69,10 +68,7 @@ static partial class Program
 		{
 			case "revrec3.php":
 			case "gamecurrency_validator.php":
-			case "google_validation.php":
 				return Revenue(page, form, out log);
-			case "gift.php":
-				return Gift(form, out log);
 		}
 		log = path;
 		return null;
@@ -126,26 +122,6 @@ static partial class Program
 				log += " to=" + fIds.ToJsonString() + " iId=" + Field(form, "iId") + " iT=" + Field(form, "iT");
 				return "ok";
 			}
-			case "1005":
-				return Requests(uId).ToJsonString();
-			case "1006":
-			{
-				JsonArray requests = Requests(uId);
-				JsonNode match = requests.FirstOrDefault(r => (string)r["sId"] == Field(form, "fId") && (string)r["iId"] == Field(form, "iId") && (string)r["iT"] == Field(form, "iT"));
-				if (match != null)
-					requests.Remove(match);
-				File.WriteAllText(Data("requests", uId + ".json"), requests.ToJsonString());
-				log += " fId=" + Field(form, "fId") + " iId=" + Field(form, "iId") + " iT=" + Field(form, "iT") + (match != null ? " deleted" : " none");
-				return "ok";
-			}
-			case "2001":
-			{
-				if (!form.ContainsKey("picture"))
-					return "Error: no picture";
-				File.WriteAllBytes(Data("pictures", Field(form, "picname")), form["picture"]);
-				log = cmd + " picname=" + Field(form, "picname") + " bytes=" + form["picture"].Length;
-				return "ok";
-			}
 			case "3001":
 			{
 				int id = int.Parse(Field(form, "levelId"));
@@ -191,32 +167,10 @@ static partial class Program
 	// RevRec: purchase and item telemetry; kept one line each in revenue.txt
 	static string Revenue(string page, Dictionary<string, byte[]> form, out string log)
 	{
-		string data = Field(form, "data");
-		if (page != "google_validation.php")
-			data = Decrypt(data);
-		string line = page + " " + data;
-		if (page == "google_validation.php")
-			line += " purchaseid=" + Field(form, "purchaseid") + " signature=" + Field(form, "signature") + " purchasedata=" + Field(form, "purchasedata");
-		File.AppendAllText(Data(null, "revenue.txt"), line + "\n");
+		string data = Decrypt(Field(form, "data"));
+		File.AppendAllText(Data(null, "revenue.txt"), page + " " + data + "\n");
 		log = page + " " + Short(data);
 		return "ok";
-	}
-
-	// QuavilorGift: install, check and redeem per device; the answer is encrypted JSON
-	static string Gift(Dictionary<string, byte[]> form, out string log)
-	{
-		JsonNode request = JsonNode.Parse(Decrypt(Field(form, "data")));
-		string op = (string)request["operation"];
-		string deviceId = (string)request["deviceId"];
-		string file = Data("gifts", deviceId + ".json");
-		JsonObject state = File.Exists(file) ? JsonNode.Parse(File.ReadAllText(file)).AsObject() : new JsonObject { ["isAvailable"] = true, ["isInstalled"] = false, ["isRedeemed"] = false };
-		if (op == "install")
-			state["isInstalled"] = true;
-		else if (op == "redeem")
-			state["isRedeemed"] = true;
-		File.WriteAllText(file, state.ToJsonString());
-		log = "gift " + op + " deviceId=" + deviceId + " " + state.ToJsonString();
-		return Encrypt(state.ToJsonString());
 	}
 
 	static string Data(string folder, string name)
@@ -237,50 +191,15 @@ static partial class Program
 		return s.Length <= 80 ? s : s.Substring(0, 77) + "...";
 	}
 
-	// The form as WWWForm posts it: multipart/form-data (boundary from the header, or from the body's
-	// first line when the caller sent form.data with headers of its own) or url-encoded.
+	// The form as WWWForm posts it (url-encoded).
 	static Dictionary<string, byte[]> ReadForm(HttpListenerRequest request)
 	{
-		MemoryStream ms = new MemoryStream();
-		request.InputStream.CopyTo(ms);
-		byte[] body = ms.ToArray();
+		string body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
 		Dictionary<string, byte[]> form = new Dictionary<string, byte[]>();
-
-		string boundary = null;
-		string type = request.ContentType ?? "";
-		int b = type.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-		if (b >= 0)
-			boundary = type.Substring(b + 9).Split(';')[0].Trim(' ', '"');
-		else if (body.Length > 2 && body[0] == '-' && body[1] == '-')
-			boundary = Encoding.ASCII.GetString(body, 2, Find(body, "\r\n", 0) - 2);
-
-		if (boundary == null)
+		foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
 		{
-			foreach (string pair in Encoding.UTF8.GetString(body).Split('&', StringSplitOptions.RemoveEmptyEntries))
-			{
-				string[] kv = pair.Split('=', 2);
-				form[Unescape(kv[0])] = Encoding.UTF8.GetBytes(kv.Length > 1 ? Unescape(kv[1]) : "");
-			}
-			return form;
-		}
-
-		string delimiter = "--" + boundary;
-		int pos = Find(body, delimiter, 0);
-		while (pos >= 0)
-		{
-			int start = pos + delimiter.Length;
-			if (start + 1 >= body.Length || (body[start] == '-' && body[start + 1] == '-'))
-				break;
-			start += 2;
-			int next = Find(body, "\r\n" + delimiter, start);
-			int headEnd = Find(body, "\r\n\r\n", start);
-			if (next < 0 || headEnd < 0)
-				break;
-			string head = Encoding.UTF8.GetString(body, start, headEnd - start);
-			Match name = Regex.Match(head, "[;\\s]name=\"([^\"]*)\"");
-			if (name.Success)
-				form[name.Groups[1].Value] = body[(headEnd + 4)..next];
-			pos = next + 2;
+			string[] kv = pair.Split('=', 2);
+			form[Unescape(kv[0])] = Encoding.UTF8.GetBytes(kv.Length > 1 ? Unescape(kv[1]) : "");
 		}
 		return form;
 	}
@@ -288,11 +207,5 @@ static partial class Program
 	static string Unescape(string s)
 	{
 		return Uri.UnescapeDataString(s.Replace('+', ' '));
-	}
-
-	static int Find(byte[] data, string pattern, int from)
-	{
-		int i = data.AsSpan(from).IndexOf(Encoding.ASCII.GetBytes(pattern));
-		return i < 0 ? -1 : from + i;
 	}
 }

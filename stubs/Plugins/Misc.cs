@@ -1,4 +1,4 @@
-// Stand-ins for small outside pieces: NMALibPlugin (ads, "more games"), Manifesto call states, the Interpolate wiki script, the MotionBlur image effect and ReceiptValidator.
+// Stand-ins for small outside pieces: NMALibPlugin (ads, "more games"), Manifesto call states, the Interpolate wiki script and the MotionBlur image effect.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -104,12 +104,4 @@ public static class Interpolate
 // The camera's motion blur effect: only switched on and off.
 public class MotionBlur : MonoBehaviour
 {
-}
-
-public static class ReceiptValidator
-{
-	public static string GetBundleIdentifier()
-	{
-		return "com.example.game";
-	}
 }

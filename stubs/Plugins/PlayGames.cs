@@ -70,12 +70,6 @@ namespace GooglePlayGames
 			get { return progress; }
 		}
 
-		// Reported scores by leaderboard id, in the order reported.
-		public IDictionary<string, List<long>> Scores
-		{
-			get { return scores; }
-		}
-
 		public void SignOut()
 		{
 			localUser.authenticated = false;

@@ -1,4 +1,4 @@
-// Stand-in for the Prime31 Android plugins FlurryAndroid (analytics) and EtceteraAndroid (immersive mode, local notifications): they keep and log what they are given.
+// Stand-in for the Prime31 Android plugins FlurryAndroid (analytics) and EtceteraAndroid (immersive mode, local notifications): they log the events and keep the scheduled notifications.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,18 +7,13 @@ public static class FlurryAndroid
 	// Every logged event as its log line, for tests.
 	public static readonly List<string> Events = new List<string>();
 
-	public static string ApiKey { get; private set; }
-	public static string UserId { get; private set; }
-
 	public static void onStartSession(string apiKey, bool initializeInAppPurchaseOnStart, bool enableTestAds)
 	{
-		ApiKey = apiKey;
 		PluginLog.Line("[flurry] session started");
 	}
 
 	public static void setUserID(string userId)
 	{
-		UserId = userId;
 	}
 
 	public static void logEvent(string eventName, bool isTimed)
@@ -50,13 +45,10 @@ public static class EtceteraAndroid
 	// Scheduled and not cancelled, for tests.
 	public static readonly List<Notification> Scheduled = new List<Notification>();
 
-	public static bool ImmersiveMode { get; private set; }
-
 	static int lastId;
 
 	public static void enableImmersiveMode(bool shouldEnable)
 	{
-		ImmersiveMode = shouldEnable;
 	}
 
 	public static int scheduleNotification(int secondsFromNow, string title, string subtitle, string tickerText, string extraData, int requestCode)

@@ -14,17 +14,15 @@ namespace StoreBilling
 	public sealed class StoreProduct
 	{
 		public readonly string id;
-		public readonly string title;
 		public readonly decimal price;
 		public readonly string currency;
 		public readonly string formattedPrice;
 		/// <summary>A consumable can be bought again; the others are owned once bought.</summary>
 		public readonly bool consumable;
 
-		public StoreProduct(string id, string title, decimal price, bool consumable)
+		public StoreProduct(string id, decimal price, bool consumable)
 		{
 			this.id = id;
-			this.title = title;
 			this.price = price;
 			this.currency = "USD";
 			this.formattedPrice = "$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
@@ -36,16 +34,16 @@ namespace StoreBilling
 	{
 		private static readonly List<StoreProduct> products = new List<StoreProduct>
 		{
-			new StoreProduct("Cherry_3", "3 Cherries", 0.99m, true),
-			new StoreProduct("Cherry_10", "10 Cherries", 2.99m, true),
-			new StoreProduct("TimeSlow_3", "3 Slow Times", 0.99m, true),
-			new StoreProduct("TimeSlow_10", "10 Slow Times", 2.99m, true),
-			new StoreProduct("Bundle_Pack", "Bundle Pack", 4.99m, true),
-			new StoreProduct("Premium_Pack", "Premium Pack", 4.99m, false),
-			new StoreProduct("No_Ads", "No Ads", 1.99m, false),
-			new StoreProduct("Full_Life_Pack", "Full Lives", 0.99m, true),
-			new StoreProduct("Episode_Unlock", "Episode Unlock", 0.99m, true),
-			new StoreProduct("Lives_15_Pack", "15 Lives", 2.99m, false),
+			new StoreProduct("Cherry_3", 0.99m, true),
+			new StoreProduct("Cherry_10", 2.99m, true),
+			new StoreProduct("TimeSlow_3", 0.99m, true),
+			new StoreProduct("TimeSlow_10", 2.99m, true),
+			new StoreProduct("Bundle_Pack", 4.99m, true),
+			new StoreProduct("Premium_Pack", 4.99m, false),
+			new StoreProduct("No_Ads", 1.99m, false),
+			new StoreProduct("Full_Life_Pack", 0.99m, true),
+			new StoreProduct("Episode_Unlock", 0.99m, true),
+			new StoreProduct("Lives_15_Pack", 2.99m, false),
 		};
 
 		private static readonly List<string> owned = new List<string>();

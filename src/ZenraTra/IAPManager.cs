@@ -19,11 +19,11 @@ namespace ZenraTra
 		private static Dictionary<eIAP, IAPProduct> products = new Dictionary<eIAP, IAPProduct>();
 
 		/// <summary>
-		/// The store's product list is read on first use of the manager.
+		/// The store's product list is asked for on first use of the manager; it arrives later.
 		/// </summary>
 		static IAPManager()
 		{
-			LoadProducts();
+			Store.RequestProducts(OnStoreProducts);
 		}
 
 		/// <summary>
@@ -65,9 +65,9 @@ namespace ZenraTra
 			Store.Restore(OnStoreRestore);
 		}
 
-		private static void LoadProducts()
+		private static void OnStoreProducts(IList<StoreProduct> storeProducts)
 		{
-			foreach (StoreProduct storeProduct in Store.Products)
+			foreach (StoreProduct storeProduct in storeProducts)
 			{
 				eIAP kind;
 				if (Enum.TryParse(storeProduct.id, out kind))

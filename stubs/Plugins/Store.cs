@@ -1,6 +1,7 @@
-// Stands in for the platform's store billing: the product list, and purchases nobody pays for (only a test's own call pays the next one).
+// Stands in for the platform's store billing: the product list (answered on a later frame), and purchases nobody pays for (only a test's own call pays the next one).
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace StoreBilling
 {
@@ -50,9 +51,12 @@ namespace StoreBilling
 
 		private static bool payNext = false;
 
-		public static IList<StoreProduct> Products
+		/// <summary>
+		/// Answers through arrived on a later frame, as the store's answer comes.
+		/// </summary>
+		public static void RequestProducts(Action<IList<StoreProduct>> arrived)
 		{
-			get { return products.AsReadOnly(); }
+			Engine.Post(() => arrived(products.AsReadOnly()));
 		}
 
 		/// <summary>

@@ -12,6 +12,10 @@ namespace UnityEngine
 		public static bool Placeholders = true;
 		public static List<string> OpenedURLs = new List<string>();
 		public static List<string> MoviesPlayed = new List<string>();    // Handheld.PlayFullScreenMovie keeps the paths
+		static readonly List<Action> answers = new List<Action>();
+
+		// An answer from outside the game (a platform plugin's message) arrives at the next frame, before Update.
+		internal static void Post(Action answer) { answers.Add(answer); }
 
 		public static void Reset()
 		{
@@ -54,6 +58,14 @@ namespace UnityEngine
 				Time.inFixedStep = false;
 			}
 			MouseEvents.Send();
+
+			Action[] arrived = answers.ToArray();
+			answers.Clear();
+			foreach (Action a in arrived)
+			{
+				try { a(); }
+				catch (Exception e) { Debug.ReportException(e); }
+			}
 
 			Component[] snapshot = Runtime.live.ToArray();
 			foreach (Component c in snapshot)

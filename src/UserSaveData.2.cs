@@ -165,8 +165,7 @@ public class UserSaveData : MonoBehaviour
 
 
 	/// <summary>
-	/// This matches only when the stored value is exactly today's midnight. Store
-	/// DateTime.Now.Date, or it returns true every time.
+	/// This matches only when the stored value is exactly today's midnight.
 	/// </summary>
 	public static bool NeedLogoShow()
 	{

@@ -58,7 +58,7 @@ namespace ZenraTra
 				}
 
 				// Stamped only when the logos were actually shown.
-				UserSaveData.LastLogoShowedDate = System.DateTime.Now;
+				UserSaveData.LastLogoShowedDate = System.DateTime.Now.Date;
 			}
 
 			// intro movie part ...

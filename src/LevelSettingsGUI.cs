@@ -29,7 +29,7 @@ public class LevelSettingsGUI : MonoBehaviour {
 
 	public SpriteText lbl_levelID;
 
-	static string[] colorNames = {"Blue", "Yellow", "Spike", "Green", "Purple", "Red"};
+	static string[] colorNames = {"Blue", "Yellow", "Spike", "Green", "Purple", "Red", "Ep1", "Ep2", "Ep3", "Ep4", "Ep5", "Ep6", "Ep7"};
 	static string[] fullDarkNames = {"Full light", "Full dark", "Semi dark"};
 
 	Wall.eWallColor currentWallColor;

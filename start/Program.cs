@@ -101,20 +101,26 @@ namespace Start
 					return;
 				case "tap":
 					if (a.Length < 2) break;
-					Tap(a[1], a.Length > 2 ? int.Parse(a[2]) : 1);
+					Engine.Step(() => Tap(a[1], a.Length > 2 ? int.Parse(a[2]) : 1));
 					return;
 				case "type":
 					if (a.Length < 2) break;
 					string[] typed = line.Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
-					UITextField field = Control<UITextField>(a[1], 1);
-					if (field != null)
-						field.Type(typed.Length > 2 ? typed[2] : "");
+					Engine.Step(() =>
+					{
+						UITextField field = Control<UITextField>(a[1], 1);
+						if (field != null)
+							field.Type(typed.Length > 2 ? typed[2] : "");
+					});
 					return;
 				case "slide":
 					if (a.Length < 3) break;
-					UISlider slider = Control<UISlider>(a[1], 1);
-					if (slider != null)
-						slider.Slide(F(a[2]));
+					Engine.Step(() =>
+					{
+						UISlider slider = Control<UISlider>(a[1], 1);
+						if (slider != null)
+							slider.Slide(F(a[2]));
+					});
 					return;
 				case "key":
 					if (a.Length < 2) break;

@@ -38,7 +38,9 @@ namespace UnityEngine
 			MoviesPlayed.Clear();
 		}
 
-		public static void Step()
+		// `input` is what the host's player does in this frame (a tap on a control): it runs
+		// before the Updates, as touches arrive, so what it destroys is gone by the next frame.
+		public static void Step(Action input = null)
 		{
 			Time.BeginFrame(FrameTime);
 			Input.BeginFrame();
@@ -54,6 +56,10 @@ namespace UnityEngine
 				Time.inFixedStep = false;
 			}
 			MouseEvents.Send();
+			if (input != null)
+			{
+				try { input(); } catch (Exception e) { Debug.ReportException(e); }
+			}
 
 			Component[] snapshot = Runtime.live.ToArray();
 			foreach (Component c in snapshot)

@@ -106,6 +106,13 @@ namespace Start
 				c.transform.parent = startPopup.panel_2.transform;
 			foreach (Component c in new Component[] { startPopup.lbl_task_3, startPopup.task3Icon })
 				c.transform.parent = startPopup.panel_3.transform;
+			// The pause popup's goals too.
+			PauseGUI pause = popupLayer.p_pauseGUI;
+			pause.lbl_task_1.transform.parent = pause.panel_1.transform;
+			foreach (Component c in new Component[] { pause.lbl_task_2, pause.task2Icon })
+				c.transform.parent = pause.panel_2.transform;
+			foreach (Component c in new Component[] { pause.lbl_task_3, pause.task3Icon })
+				c.transform.parent = pause.panel_3.transform;
 			// The chase scenes of the level results: a hero and a ghost that fly and touch.
 			Actor(popupLayer.p_levelCompletedTextGUI.dratanex, LevelCompletedTextGUI_ch.eType.dratanex);
 			Actor(popupLayer.p_levelCompletedTextGUI.ghost, LevelCompletedTextGUI_ch.eType.ghost);

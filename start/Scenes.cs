@@ -537,6 +537,14 @@ namespace Start
 				else if (f.FieldType == typeof(ObjectPanel))
 					f.SetValue(logic, Child(gui, f.Name, false).AddComponent(EditorClass(f.Name)));
 			}
+			// The default mode's move arrows sit in their group; its menu, settings and tool buttons in
+			// the tool bar, beside which deselect and duplicate stay.
+			LEM_Default lem = (LEM_Default)logic.LEM_default;
+			foreach (FieldInfo f in typeof(LEM_Default).GetFields())
+				if (f.Name.StartsWith("btn_move"))
+					((Component)f.GetValue(lem)).transform.parent = lem.moverButtons.transform;
+				else if (f.FieldType == typeof(UIButton) && f.Name != "btn_deselect")
+					((Component)f.GetValue(lem)).transform.parent = lem.toolBar.transform;
 
 			Activate(levelCameraGo, guiCameraGo, gui);
 			return go;

@@ -134,6 +134,8 @@ namespace Start
 			popupLayer.p_saveMePopupGUI.timerMat = new Material(Shader.Find("Diffuse")) { name = "savemetimer" };
 			// The results' three stars, each with its flying star.
 			LevelCompletedGUI results = popupLayer.p_levelCompletedGUI;
+			// Its login text is on its login button, as the start popup's is.
+			results.lbl_fb_challenge.transform.parent = results.btn_facebook.transform;
 			for (int i = 1; i <= 3; i++)
 			{
 				results.ps_stars.Add(Child(results.gameObject, "ps_star_" + i).AddComponent<PackedSprite>());

@@ -412,6 +412,7 @@ namespace Start
 		/// </summary>
 		static void SetupMapGUI(MapGUI map, Storage storage)
 		{
+			int levels = 0;
 			for (int i = 1; i <= MapSlots; i++)
 			{
 				GameObject pos = null;
@@ -419,9 +420,13 @@ namespace Start
 				{
 					pos = Child(map.gameObject, "mapLevelPosition_" + i);
 					pos.transform.localPosition = new Vector3(i * 100f, 0f, 0f);
+					levels = i;
 				}
 				map.mapLevelPositions.Add(pos);
 			}
+			// The pellet path's waypoints: the 2k-th on level k, the others halfway between levels.
+			for (int n = 1; n <= 2 * levels + 1; n++)
+				Child(map.pelletWayPoints.gameObject, "pellet_waypoint_" + n).transform.localPosition = new Vector3(n * 50f, 0f, 0f);
 			// The levels, their path and the gates scroll with the map; a gate stands after its
 			// episode's last level.
 			map.levelGUIContainer.parent = map.mapScroller;

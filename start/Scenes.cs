@@ -106,6 +106,13 @@ namespace Start
 				c.transform.parent = startPopup.panel_2.transform;
 			foreach (Component c in new Component[] { startPopup.lbl_task_3, startPopup.task3Icon })
 				c.transform.parent = startPopup.panel_3.transform;
+			// The pause popup's goals too.
+			PauseGUI pause = popupLayer.p_pauseGUI;
+			pause.lbl_task_1.transform.parent = pause.panel_1.transform;
+			foreach (Component c in new Component[] { pause.lbl_task_2, pause.task2Icon })
+				c.transform.parent = pause.panel_2.transform;
+			foreach (Component c in new Component[] { pause.lbl_task_3, pause.task3Icon })
+				c.transform.parent = pause.panel_3.transform;
 			// The chase scenes of the level results: a hero and a ghost that fly and touch.
 			Actor(popupLayer.p_levelCompletedTextGUI.dratanex, LevelCompletedTextGUI_ch.eType.dratanex);
 			Actor(popupLayer.p_levelCompletedTextGUI.ghost, LevelCompletedTextGUI_ch.eType.ghost);
@@ -127,6 +134,8 @@ namespace Start
 			popupLayer.p_saveMePopupGUI.timerMat = new Material(Shader.Find("Diffuse")) { name = "savemetimer" };
 			// The results' three stars, each with its flying star.
 			LevelCompletedGUI results = popupLayer.p_levelCompletedGUI;
+			// Its login text is on its login button, as the start popup's is.
+			results.lbl_fb_challenge.transform.parent = results.btn_facebook.transform;
 			for (int i = 1; i <= 3; i++)
 			{
 				results.ps_stars.Add(Child(results.gameObject, "ps_star_" + i).AddComponent<PackedSprite>());
@@ -403,6 +412,7 @@ namespace Start
 		/// </summary>
 		static void SetupMapGUI(MapGUI map, Storage storage)
 		{
+			int levels = 0;
 			for (int i = 1; i <= MapSlots; i++)
 			{
 				GameObject pos = null;
@@ -410,9 +420,13 @@ namespace Start
 				{
 					pos = Child(map.gameObject, "mapLevelPosition_" + i);
 					pos.transform.localPosition = new Vector3(i * 100f, 0f, 0f);
+					levels = i;
 				}
 				map.mapLevelPositions.Add(pos);
 			}
+			// The pellet path's waypoints: the 2k-th on level k, the others halfway between levels.
+			for (int n = 1; n <= 2 * levels + 1; n++)
+				Child(map.pelletWayPoints.gameObject, "pellet_waypoint_" + n).transform.localPosition = new Vector3(n * 50f, 0f, 0f);
 			// The levels, their path and the gates scroll with the map; a gate stands after its
 			// episode's last level.
 			map.levelGUIContainer.parent = map.mapScroller;
@@ -530,6 +544,14 @@ namespace Start
 				else if (f.FieldType == typeof(ObjectPanel))
 					f.SetValue(logic, Child(gui, f.Name, false).AddComponent(EditorClass(f.Name)));
 			}
+			// The default mode's move arrows sit in their group; its menu, settings and tool buttons in
+			// the tool bar, beside which deselect and duplicate stay.
+			LEM_Default lem = (LEM_Default)logic.LEM_default;
+			foreach (FieldInfo f in typeof(LEM_Default).GetFields())
+				if (f.Name.StartsWith("btn_move"))
+					((Component)f.GetValue(lem)).transform.parent = lem.moverButtons.transform;
+				else if (f.FieldType == typeof(UIButton) && f.Name != "btn_deselect")
+					((Component)f.GetValue(lem)).transform.parent = lem.toolBar.transform;
 
 			Activate(levelCameraGo, guiCameraGo, gui);
 			return go;

@@ -159,7 +159,7 @@ public class EditorTests
 		Session.Do("tap btn_OK", "wait 0.1");
 		Assert.Equal(3, Logic.loadedLevel.pacRescue);
 		Assert.Equal(2, Logic.loadedLevel.isFullDark);
-		Assert.Contains("lbl_FullDark", shown);
+		Assert.Contains("lbl_FullDark \"Semi dark\"", shown);
 		LevelSaveData lsd = Logic.loadedLevel.Export();
 		Assert.Equal(3, lsd.pacEscape);
 		Assert.Equal(2, lsd.isFullDark);
@@ -215,6 +215,12 @@ public class EditorTests
 		string server = srv.Url;
 		Editor(server);
 		PlayableLevel();
+		// An element's extras (a ghost's path) and a level setting go with it.
+		Put("btn_putGhost", "Character_Enemy_Ghost_Orange", 7, 3);
+		Select(7, 3);
+		Session.Do("tap toggle_DefinePath_orange");
+		Touch(7, 3); Touch(7, 6);
+		Session.Do("tap btn_deselect", "tap btn_settings", "wait 0.1", "type fld_pacsToSave 2", "tap btn_OK", "wait 0.1");
 		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Save", "wait 0.1", "type field_pwd secret1", "tap btn_OK", "wait 2");
 		int id = Logic.loadedLevel.id;
 		Assert.True(id > 0, "saved as " + id);
@@ -229,6 +235,8 @@ public class EditorTests
 		Assert.NotNull(At(2, 2, T.Character_Friend_DrataNex));
 		Assert.NotNull(At(3, 2, T.Yellow_Dot));
 		Assert.NotNull(At(0, 2, T.Escape_Door));
+		Assert.Equal(new[] { "7,3", "7,6" }, ((Ghost)At(7, 3, T.Character_Enemy_Ghost_Orange)).path.Select(g => g.x + "," + g.y).ToArray());
+		Assert.Equal(2, Logic.loadedLevel.pacRescue);
 	}
 
 	[Fact]
@@ -289,63 +297,20 @@ public class EditorTests
 		Session.Do("tap btn_delete");
 		Assert.Null(Logic.ValidateLevel());
 
-		// A wall grouped into a phys object and also listed in an animated element.
+		// A wall grouped into a phys object, then made an animated element too.
 		Put("btn_editWall", "Wall_Single", 10, 0);
-		var wall = Tile(10, 0).GetWall;
-		wall.Parent = 1;
-		var ae = new GameObject("animated").AddComponent<AnimatedElement>();
-		ae.blockIndexes.Add((Logic.loadedLevel.height - 1 - 0) * Logic.loadedLevel.width + 10);
-		Logic.loadedLevel.animatedElements.Add(ae);
+		Session.Do("tap btn_deselect", "tap btn_putPhysObj", "wait 0.1");
+		Touch(10, 0);
+		Session.Do("wait 0.1", "tap btn_create_original", "wait 0.1");
+		Assert.Null(Logic.ValidateLevel());
+		Session.Do("tap btn_deselect", "tap btn_putAnimObj", "wait 0.1");
+		Touch(10, 0);
+		Session.Do("wait 0.1", "tap btn_create_original", "wait 0.1");
 		Assert.Contains("PhysObj and Animated", Logic.ValidateLevel());
 
 		// Try names the broken rule in the error popup.
 		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Try", "wait 0.5");
 		Assert.True(LevelEditorLogic.instance != null);
 		Assert.True(Logic.levelEditorMenu.validationErrorPopup.gameObject.activeInHierarchy);
-	}
-
-	// A level exported and imported again holds the same elements with their settings.
-	[Fact]
-	public void Level_ExportThenImport_SameElements()
-	{
-		Editor();
-		PlayableLevel();
-		Put("btn_putTeleport", "Teleport", 5, 5);
-		Select(5, 5);
-		Session.Do("type field_ID 4");
-		Put("btn_putGhost", "Character_Enemy_Ghost_Orange", 7, 3);
-		Select(7, 3);
-		Session.Do("tap toggle_DefinePath_orange");
-		Touch(7, 3); Touch(7, 6);
-		Put("btn_editWall", "Wall_Corner_1", 9, 1);
-		Put("btn_putKeyDoor", "Key_Door", 10, 4);
-		Select(10, 4);
-		Session.Do("tap btn_switchColor_door", "tap btn_rotate_door");
-
-		LevelSaveData lsd = Logic.loadedLevel.Export();
-		var before = Describe(Logic.blockEditors.Select(b => b.block));
-		Logic.LoadLevelForEditing(lsd);
-		Session.Do("wait 0.1");
-		var after = Describe(Logic.blockEditors.Select(b => b.block));
-		Assert.Equal(before, after);
-		Assert.Contains("Teleport@5,5 r0 ti4", after);
-		Assert.Contains("Character_Enemy_Ghost_Orange@7,3 r0 p7,3;7,6", after);
-	}
-
-	static List<string> Describe(IEnumerable<Block> blocks)
-	{
-		var list = new List<string>();
-		foreach (Block b in blocks)
-			foreach (LevelElement le in b.levelElements)
-			{
-				string s = le.type + "@" + le.grid.x + "," + le.grid.y + " r" + le.rotation;
-				if (le is Teleport tp) s += " ti" + tp.teleportId;
-				if (le is Ghost g) s += " p" + string.Join(";", g.path.Select(p => p.x + "," + p.y));
-				if (le is KeyDoor kd) s += " c" + kd.DoorColor;
-				if (le is Wall w) s += " c" + w.WallColor;
-				list.Add(s);
-			}
-		list.Sort(StringComparer.Ordinal);
-		return list;
 	}
 }

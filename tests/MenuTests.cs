@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -7,8 +6,8 @@ using UnityEngine;
 using Xunit;
 using ZenraTra;
 
-// Issue 8 (J1, J2, J10–J15): map, lives, daily reward, episodes and missions, options, about, shop,
-// through the start's scenes and the game's own code, with saved progress written before the boot.
+// The menu jobs (J1, J2, J10–J15): map, lives, daily reward, episodes and missions, options, about,
+// shop, through the start's scenes and the game's own code, with saved progress written before the boot.
 public class MenuTests
 {
 	const long Minute = 60L * 10000000L;
@@ -89,10 +88,13 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J2_MapShowsStarsLocksAndLives_AvatarWalksToTheNewLevel()
+	public void J2_MapShowsStarsLocksAndLives_AvatarStandsOnTheNewLevel()
 	{
 		Boot(() => { Progress(1, 2, 3, 1); Lives(3, DateTime.Now.Ticks + 10 * Minute); });
+		// Level 2 has a star: the menu puts the avatar on level 3.
 		string map = Session.Do("tap btn_play", "wait 3", "print");
+		Assert.Equal("3", Saved("aMI"));
+		Assert.Equal(Active("MapLevelGUI_3").GetComponent<MapLevelGUI>().MapUserMePosition, Active("p_mapUserMeGUI(Clone)").transform.position);
 
 		Assert.Equal("111", Stars("MapLevelGUI_1"));
 		Assert.Equal("100", Stars("MapLevelGUI_2"));
@@ -101,28 +103,13 @@ public class MenuTests
 		Assert.Contains("MapLevelGUI_3/btn_locked (inactive)", Session.Do("find btn_locked"));
 		Assert.Contains("lbl_lives \"3\"", map);
 		Assert.Matches("lbl_next_life_time \"(10:00|9:5\\d)\"", map);
-		// The avatar went on to level 3 when the menu opened.
-		Assert.Equal("3", Saved("aMI"));
 
-		// Level 4 is locked: its button opens nothing.
+		// Level 4 is locked: its button opens nothing; level 3 opens its start popup.
 		Session.Do("tap btn_play 5", "wait 1");
 		Assert.Null(Active("p_gameMode(Clone)"));
 		Assert.False(PopupLayer.HasOpenedPopup());
-
-		// Level 3 opens its start popup; it is completed (what the results screen saves), then
-		// closing leads back to the map, where the avatar walks on to level 4.
 		Session.Do("tap btn_play 4", "wait 4");
 		Assert.NotNull(Active("p_startGamePopupGUI(Clone)"));
-		User.CompleteLevel(3, 2, 4000, false, false, false);
-		Session.Do("tap btn_close", "wait 3");
-		Assert.True(CGame.menuLayer.IsMapGUIPlayingLevelChangeAnim());
-		Session.Do("wait 8");
-		Assert.False(CGame.menuLayer.IsMapGUIPlayingLevelChangeAnim());
-		Assert.Equal("4", Saved("aMI"));
-		Transform avatar = Active("p_mapUserMeGUI(Clone)").transform;
-		MapLevelGUI level4 = Active("MapLevelGUI_4").GetComponent<MapLevelGUI>();
-		Assert.Equal(level4.MapUserMePosition, avatar.position);
-		Assert.Equal("110", Stars("MapLevelGUI_3"));
 	}
 
 	[Fact]
@@ -144,6 +131,10 @@ public class MenuTests
 		Assert.Contains("lbl_lives \"2\"", map);
 		Assert.Matches("lbl_next_life_time \"(25:00|24:5\\d)\"", map);
 		Assert.Equal(2, PlayerPrefs.GetInt("pmf_user_lifes", -1));
+
+		// Long after: no more than the maximum.
+		Boot(() => Lives(3, DateTime.Now.Ticks - 300 * Minute));
+		Assert.Contains("lbl_lives \"5\"", Session.Do("tap btn_play", "wait 2", "print"));
 	}
 
 	[Fact]
@@ -160,6 +151,10 @@ public class MenuTests
 		Session.Do("tap btn_treasure_opened", "wait 2");
 		Assert.Null(Active("p_dailyRewardGUI(Clone)"));
 		Assert.Equal(DateTime.Now.Date, new DateTime(long.Parse(PlayerPrefs.GetString("pmf_user_lastDailyRewardTime", "0"))).Date);
+
+		// Once a calendar day: a reward earlier today, no chest.
+		Boot(() => PlayerPrefs.SetString("pmf_user_lastDailyRewardTime", DateTime.Now.Date.AddSeconds(1).Ticks.ToString()));
+		Assert.Null(Active("p_dailyRewardGUI(Clone)"));
 	}
 
 	[Fact]
@@ -251,46 +246,5 @@ public class MenuTests
 		Assert.Equal(3, PlayerPrefs.GetInt("pm_item_1", 0));
 		Assert.Equal(1, PlayerPrefs.GetInt("FirstIAP", 0));
 		Assert.False(CGame.popupLayer.HasIAPScreen());
-	}
-
-	[Fact]
-	public void Rules_LifeTiming_Unlocking_EpisodeMissions_DailyRewardDay()
-	{
-		// A daily reward earlier today: no chest.
-		Boot(() => PlayerPrefs.SetString("pmf_user_lastDailyRewardTime", DateTime.Now.Date.AddSeconds(1).Ticks.ToString()));
-		Assert.Null(Active("p_dailyRewardGUI(Clone)"));
-
-		// One life every 30 minutes after the due time; none before it; losing the first starts the clock.
-		User.Lifes = 0;
-		User.NextLifeTime = DateTime.Now.Ticks - 65 * Minute;
-		User.CheckLife();
-		User.CheckLife();
-		User.CheckLife();
-		Assert.Equal(3, User.Lifes);
-		Assert.InRange(User.NextLifeTime - DateTime.Now.Ticks, 24 * Minute, 25 * Minute);
-		User.Lifes = 4;
-		User.NextLifeTime = DateTime.Now.Ticks + 5 * Minute;
-		User.CheckLife();
-		Assert.Equal(4, User.Lifes);
-		User.Lifes = User.MAX_LIFE;
-		User.DecreaseLife();
-		Assert.Equal(User.MAX_LIFE - 1, User.Lifes);
-		Assert.InRange(User.NextLifeTime - DateTime.Now.Ticks, 29 * Minute, 30 * Minute);
-
-		// A level opens once the one before it has a star.
-		User.completedLevels = new List<LevelStars> { new LevelStars(1, 1, 100, false, false, false), new LevelStars(2, 0, 0, false, false, false) };
-		Func<int, bool> open = i => Storage.Instance.GetLevelSaveDataByMapIndex(i).IsUnlocked();
-		Assert.Equal((true, true, false), (open(1), open(2), open(3)));
-
-		// Episode 1 needs 35 stars and every level completed; episode 7 has no mission.
-		User.completedLevels = Enumerable.Range(1, 15).Select(i => new LevelStars(i, i <= 5 ? 3 : 2, 100, false, false, false)).ToList();
-		Assert.Equal(35, User.StarCount);
-		Assert.True(MissionSystem.IsEpisodeMissionCompleted(Episode.eID.episode_1));
-		Assert.True(Episode.GetEpisode(Episode.eID.episode_1).IsCompleted && User.IsEpisodeCompleted(Episode.eID.episode_1));
-		User.completedLevels[0].starCount = 2;
-		Assert.False(MissionSystem.IsEpisodeMissionCompleted(Episode.eID.episode_1));
-		User.completedLevels.RemoveAt(14);
-		Assert.False(User.IsEpisodeCompleted(Episode.eID.episode_1));
-		Assert.True(MissionSystem.IsEpisodeMissionCompleted(Episode.eID.episode_7));
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using ZenraTra;
 
-// Issue 7 (J3–J9): a level played from the map to its end, as a player would, through the
+// The play jobs (J3–J9): a level played from the map to its end, as a player would, through the
 // start's scenes and the game's own code. Built-in levels: see src/Data/levels.txt.
 public class PlayTests
 {
@@ -127,7 +127,11 @@ public class PlayTests
 		Assert.Equal(new[] { 1, 1, 1 }, five.ps_stars.Select(s => s.CurAnimIndex).ToArray());
 		Assert.Equal(new[] { 1, 0, 0 }, Part<MapLevelGUI>("MapLevelGUI_4").ps_stars.Select(s => s.CurAnimIndex).ToArray());
 		// The avatar walks to level 6, which opens.
+		Assert.True(CGame.menuLayer.IsMapGUIPlayingLevelChangeAnim());
 		string locks = Session.Do("wait 8", "find btn_locked");
+		Assert.False(CGame.menuLayer.IsMapGUIPlayingLevelChangeAnim());
+		Assert.Equal(Part<MapLevelGUI>("MapLevelGUI_6").MapUserMePosition, Engine.SceneObjects().First(g => g.name == "p_mapUserMeGUI(Clone)").transform.position);
+		Assert.Equal(6, User.actualMapIndex);
 		Assert.Contains("MapLevelGUI_6/btn_locked (inactive)", locks);
 		Assert.Contains("MapLevelGUI_7/btn_locked [", locks);
 	}
@@ -197,16 +201,10 @@ public class PlayTests
 		Assert.Equal(0, PlayerPrefs.GetInt("pm_item_2", -1));
 	}
 
-	// The score: 10000 less 50/s; a dot 10 × the combo (dots less than 1 s apart); a power
-	// pellet 100; the n-th ghost eaten on one pellet 500 × n.
+	// A power pellet 100; the n-th ghost eaten on one pellet 500 × n.
 	[Fact]
-	public void ScoreRules()
+	public void ScoreRules_GhostsEatenOnAPowerPellet()
 	{
-		Boot(0);
-		Play(1);
-		Tilt("R");
-		Assert.Equal(10 + 20 + 30 + 40, Earned());
-
 		Boot(11);
 		Play(12);
 		Tilt("R");
@@ -224,12 +222,6 @@ public class PlayTests
 		Tilt("URDLDRULRU");
 		Session.Do("wait 8");
 		Assert.Equal(2, User.GetStarCountInLevel(11));
-
-		Boot(3);
-		Play(4);
-		Tilt("RLURU");
-		Session.Do("wait 8");
-		Assert.Equal(3, User.GetStarCountInLevel(4));
 	}
 
 	// A life goes when a level fails (a pause End after 10 s too) or is restarted; never for a

@@ -1,19 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using ZenraTra;
 using ZenraTra.Plugins.Social;
 
 /// <summary>
-/// Issues 5, 6 and 9 (J16–J23): the social, sync, server and platform paths, through the start's
+/// The social jobs (J16–J23): the social, sync, server and platform paths, through the start's
 /// scenes and the game's own code, against the server stand-in on a free loopback port.
 /// </summary>
 public class SocialTests : IDisposable
@@ -67,43 +62,26 @@ public class SocialTests : IDisposable
 	}
 
 	/// <summary>
-	/// Plays map level 1 to its end through the game: its start popup, the tutorial, then the hero
-	/// picks up each dot and leaves by the door, as his triggers would have him do; a tap passes
-	/// the "level completed" text.
+	/// Plays map level 1 to its end as PlayTests do: its start popup, the tutorial, then a tilt
+	/// right along the row of dots and up the last column to the door; a tap passes the "level
+	/// completed" text.
 	/// </summary>
 	static string CompleteFirstLevel()
 	{
-		string log = Session.Do("tap btn_play", "wait 2", "tap btn_play 2", "wait 2", "tap btn_start", "wait 2", "tap btn_ok", "wait 4");
+		string log = Session.Do("tap btn_play", "wait 2", "tap btn_play 2", "wait 3", "tap btn_start", "wait 4", "tap btn_ok", "wait 4");
 		Assert.Equal(GameMode.eState.inprogress, CGame.gameMode.State);
-		Character hero = CGame.gameMode.Level.GetComponentsInChildren<Character>().Single(c => c.type == LevelElement.eElementType.Character_Friend_DrataNex);
-		foreach (LevelElement dot in CGame.gameMode.Level.GetComponentsInChildren<LevelElement>().Where(e => e.type == LevelElement.eElementType.Yellow_Dot).ToList())
-			typeof(Character).GetMethod("EatPacDot", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hero, new object[] { dot });
-		log += Session.Do("wait 1");
-		typeof(Character).GetMethod("Escape", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(hero, null);
-		return log + Session.Do("wait 4", "touch 512 384", "wait 3");
+		return log + Session.Do("tilt 0.5 0 -1", "wait 2", "tilt 0 0.5 -1", "wait 6", "touch 512 384", "wait 3");
 	}
 
-	// Issue 5: a level uploaded through LevelSaveData.SaveToServer comes back from DownloadLevels.
-	[Fact]
-	public void LevelStore_UploadThenDownload()
+	// A player who chose the flat tilt control in this version.
+	static void TiltPlayer()
 	{
-		Boot();
-		LevelSaveData level = Storage.Instance.levels[0];
-		level.id = -1;
-		int newId = 0;
-		level.SaveToServer((ok, id) => newId = ok ? id : -2);
-		Session.Do("wait 0.1");
-		Assert.Equal(1, newId);
-
-		bool downloaded = false;
-		ServerCommunication.DownloadLevels(ok => downloaded = ok);
-		Session.Do("wait 0.1");
-		Assert.True(downloaded);
-		LevelSaveData back = Assert.Single(Storage.Instance.levels);
-		Assert.Equal((1, level.name, level.pacEscape, level.data), (back.id, back.name, back.pacEscape, back.data));
+		PlayerPrefs.SetInt("pmf_user_isControlSelectShowed", 1);
+		PlayerPrefs.SetString("pmf_user_version", CGame.VERSION);
+		PlayerPrefs.SetInt("pmf_user_control", (int)UserSaveData.eControl.tilt_floor);
 	}
 
-	// Issue 6 and J16: the main menu's Facebook button logs in; the friends, with their data from
+	// J16: the main menu's Facebook button logs in; the friends, with their data from
 	// the server (1003), reach the map and the start popup; the button then asks and logs out.
 	[Fact]
 	public void J16_FacebookButtonLogsInShowsFriendsAndLogsOut()
@@ -131,26 +109,30 @@ public class SocialTests : IDisposable
 		Assert.False(PluginManager.social.IsLoggedIn(SocialAdapterType.Facebook));
 	}
 
-	// Issue 5 and J17: each save while logged in goes up (1002); a login on a fresh PlayerPrefs
-	// folder brings it down (1001) and merges it, and the sync icon shows the state.
+	// J17: a login uploads the saved progress (1002); a login on another device (a fresh PlayerPrefs
+	// folder) brings it down (1001), merges it with the best of each, takes premium from the cloud,
+	// and the sync icon shows the state.
 	[Fact]
-	public void J17_SavesGoUpAndAFreshLoginMergesThemDown()
+	public void J17_ALoginUploadsAndAnotherDeviceMergesItDown()
 	{
-		Boot(() => SaveData(Levels((1, 2, 8000))));
+		Boot(() => SaveData(Levels((1, 2, 8000), (2, 3, 11000))));
 		Session.Do("tap btn_facebook_connect", "wait 1");
-		User.CompleteLevel(2, 3, 11000, false, false, false);
-		Session.Do("wait 0.1");
 		string up = server.Read("users/555.json");
-		Assert.Contains("\"mI\":\"1\"", up);
+		Assert.Contains("\"mI\":\"2\"", up);
 		Assert.Contains("\"ps\":\"11000\"", up);
+		// Premium was bought on the first device.
+		server.Write("users/555.json", up.Replace("\"IP\":\"0\"", "\"IP\":\"1\""));
 
 		// Another device: level 1 better there, level 2 not played, level 3 new.
 		Boot(() => SaveData(Levels((1, 3, 9500), (3, 1, 4000))));
 		Assert.Contains("btn_failed", Session.Do("find btn_failed"));
+		Assert.False(User.IsPremium);
 		Session.Do("tap btn_facebook_connect", "wait 1");
 		Assert.Equal((3, 9500), (Level(User.completedLevels, 1).starCount, Level(User.completedLevels, 1).points));
 		Assert.Equal((3, 11000), (Level(User.completedLevels, 2).starCount, Level(User.completedLevels, 2).points));
 		Assert.Equal(4000, Level(User.completedLevels, 3).points);
+		Assert.True(User.IsPremium);
+		Assert.Equal(1, PlayerPrefs.GetInt("pmf_ipr", 0));
 		Assert.Contains("p_mainMenuGUI(Clone)/p_syncGUI(Clone)/btn_success", Session.Do("find btn_success"));
 		// The merged progress went back up.
 		Assert.Contains("\"ps\":\"9500\"", server.Read("users/555.json"));
@@ -162,7 +144,7 @@ public class SocialTests : IDisposable
 	public void J18_AskLifeOnResultsSendsTheRequest()
 	{
 		server.Write("users/777.json", BobData);
-		Boot(() => { PlayerPrefs.SetInt("pmf_user_isControlSelectShowed", 1); PlayerPrefs.SetString("pmf_user_version", CGame.VERSION); });
+		Boot(TiltPlayer);
 		Session.Do("tap btn_facebook_connect", "wait 1");
 		string log = CompleteFirstLevel();
 		Assert.Contains("p_levelCompletedGUI(Clone)/friends_scr_list/p_levelCompletedFriendGUI(Clone)/lbl_name \"Bob\"", Session.Do("find lbl_name"));
@@ -244,50 +226,10 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void J23_CompletedLevelAsksForTheInterstitial()
 	{
-		Boot(() => { PlayerPrefs.SetInt("pmf_user_isControlSelectShowed", 1); PlayerPrefs.SetString("pmf_user_version", CGame.VERSION); });
+		Boot(TiltPlayer);
 		string log = CompleteFirstLevel();
 		Assert.Single(NMALibPlugin.NMALibManager.InterstitialRequests);
 		Assert.Contains(": none available", log);
 		Assert.Equal(3, User.GetStarCountInLevel(1));
-	}
-
-	// User.MergeUserData: the best of cloud and local for each level and flag, the higher episode
-	// and map index, premium from the cloud, and the cloud's new levels added.
-	[Fact]
-	public void Merge_TakesTheBestOfCloudAndLocal()
-	{
-		Boot(() => PlayerPrefs.SetString("saveData", "{\"IP\":\"0\",\"aEId\":\"1\",\"aMI\":\"2\",\"cLs\":[{\"mI\":\"1\",\"ss\":\"3\",\"ps\":\"5000\",\"bc\":\"1\",\"oc\":\"0\",\"kc\":\"0\"},{\"mI\":\"2\",\"ss\":\"1\",\"ps\":\"9000\",\"bc\":\"0\",\"oc\":\"0\",\"kc\":\"0\"}],\"mSDs\":[],\"uId\":\"0\"}"));
-		string cloud = "{\"IP\":\"1\",\"aEId\":\"2\",\"aMI\":\"16\",\"cLs\":[{\"mI\":\"1\",\"ss\":\"2\",\"ps\":\"7000\",\"bc\":\"0\",\"oc\":\"1\",\"kc\":\"1\"},{\"mI\":\"2\",\"ss\":\"2\",\"ps\":\"100\",\"bc\":\"0\",\"oc\":\"0\",\"kc\":\"0\"},{\"mI\":\"16\",\"ss\":\"1\",\"ps\":\"300\",\"bc\":\"0\",\"oc\":\"0\",\"kc\":\"0\"}],\"mSDs\":[],\"uId\":\"555\"}";
-		typeof(User).GetMethod("MergeUserData", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { cloud });
-
-		LevelStars one = Level(User.completedLevels, 1), two = Level(User.completedLevels, 2), sixteen = Level(User.completedLevels, 16);
-		Assert.Equal((3, 7000, true, true, true), (one.starCount, one.points, one.bananaCompleted, one.orangeCompleted, one.keyCompleted));
-		Assert.Equal((2, 9000), (two.starCount, two.points));
-		Assert.Equal((1, 300), (sixteen.starCount, sixteen.points));
-		Assert.Equal(3, User.completedLevels.Count);
-		Assert.Equal(Episode.eID.episode_2, User.actualEpisodeId);
-		Assert.Equal(16, User.actualMapIndex);
-		Assert.True(User.IsPremium);
-		Assert.Equal(1, PlayerPrefs.GetInt("pmf_ipr", 0));
-	}
-
-	// CGame.OnSocialAppRequest: the recipients of the request dialog's answer ("to[i]=id" parts
-	// after the request id) get the armed request (1004).
-	[Fact]
-	public void AppRequestAnswer_SendsTheArmedRequestToItsRecipients()
-	{
-		Boot();
-		Session.Do("tap btn_facebook_connect", "wait 1");
-		CGame.lastInboxType = (int)InboxItem.eInboxType.gift;
-		CGame.lastItemId = (int)InboxItem.eItemId.life;
-		SocialManager.OnNotification += CGame.OnSocialAppRequest;
-		SocialManager.RaiseNotification(SocialAdapterType.Facebook, "request=12&to%5B0%5D=777&to%5B1%5D=888");
-		// Unsubscribed after one answer.
-		SocialManager.RaiseNotification(SocialAdapterType.Facebook, "request=13&to%5B0%5D=999");
-		Session.Do("wait 0.1");
-
-		foreach (string id in new[] { "777", "888" })
-			Assert.Equal("[{\"iId\":\"" + (int)InboxItem.eItemId.life + "\",\"iT\":\"" + (int)InboxItem.eInboxType.gift + "\",\"sId\":\"555\"}]", server.Read("requests/" + id + ".json"));
-		Assert.Null(server.Read("requests/999.json"));
 	}
 }

@@ -212,16 +212,24 @@ public class PlayTests
 		Assert.Equal(100 + 500 + 1000 + 10, Earned());
 	}
 
-	// The stars: escaping (256) is needed; the quota of friends or the second mission (16) and
-	// the first mission (1) add one each; maps 1–2 give three for the escape alone.
+	// The stars: escaping (256) is needed; the quota of friends (16, where a level has no second
+	// mission) and the first mission (1) add one each. Map 3 asks for one friend and 11500 points.
 	[Fact]
-	public void StarRules()
+	public void StarRules_TheFriendsQuota()
 	{
-		Boot(10);
-		Play(11);
-		Tilt("URDLDRULRU");
+		Boot(2);
+		Play(3);
+		Tilt("URDLURU");
 		Session.Do("wait 8");
-		Assert.Equal(2, User.GetStarCountInLevel(11));
+		Assert.Equal(2, User.GetStarCountInLevel(3));
+
+		// DrataNex out alone: the level stays open until the player ends it.
+		Boot(2);
+		Play(3);
+		Tilt("URDLRU");
+		Assert.Equal(GameMode.eState.inprogress, CGame.gameMode.State);
+		Session.Do("tap btn_pause", "wait 2", "tap btn_end", "wait 8");
+		Assert.Equal(1, User.GetStarCountInLevel(3));
 	}
 
 	// A life goes when a level fails (a pause End after 10 s too) or is restarted; never for a

@@ -98,21 +98,17 @@ namespace Start
 			popupLayer.p_startGamePopupGUI.p_levelCompletedFriendGUI.gameObject.AddComponent<UIListItemContainer>();
 			popupLayer.p_levelCompletedGUI.p_levelCompletedFriendGUI.gameObject.AddComponent<UIListItemContainer>();
 			popupLayer.p_inboxGUI.p_InboxItemGUI.gameObject.AddComponent<UIListItemContainer>();
-			// The start popup's goals each sit in their panel, with their icons; the login text on its button.
+			// The start and pause popups' goals each sit in their panel, with their icons; the start
+			// popup's login text on its button.
 			StartGamePopupGUI startPopup = popupLayer.p_startGamePopupGUI;
-			startPopup.lbl_task_1.transform.parent = startPopup.panel_1.transform;
 			startPopup.lbl_connect_with_friends.transform.parent = startPopup.btn_facebook.transform;
-			foreach (Component c in new Component[] { startPopup.lbl_task_2, startPopup.task2Icon })
-				c.transform.parent = startPopup.panel_2.transform;
-			foreach (Component c in new Component[] { startPopup.lbl_task_3, startPopup.task3Icon })
-				c.transform.parent = startPopup.panel_3.transform;
-			// The pause popup's goals too.
+			InPanel(startPopup.panel_1, startPopup.lbl_task_1);
+			InPanel(startPopup.panel_2, startPopup.lbl_task_2, startPopup.task2Icon);
+			InPanel(startPopup.panel_3, startPopup.lbl_task_3, startPopup.task3Icon);
 			PauseGUI pause = popupLayer.p_pauseGUI;
-			pause.lbl_task_1.transform.parent = pause.panel_1.transform;
-			foreach (Component c in new Component[] { pause.lbl_task_2, pause.task2Icon })
-				c.transform.parent = pause.panel_2.transform;
-			foreach (Component c in new Component[] { pause.lbl_task_3, pause.task3Icon })
-				c.transform.parent = pause.panel_3.transform;
+			InPanel(pause.panel_1, pause.lbl_task_1);
+			InPanel(pause.panel_2, pause.lbl_task_2, pause.task2Icon);
+			InPanel(pause.panel_3, pause.lbl_task_3, pause.task3Icon);
 			// The chase scenes of the level results: a hero and a ghost that fly and touch.
 			Actor(popupLayer.p_levelCompletedTextGUI.dratanex, LevelCompletedTextGUI_ch.eType.dratanex);
 			Actor(popupLayer.p_levelCompletedTextGUI.ghost, LevelCompletedTextGUI_ch.eType.ghost);
@@ -638,6 +634,12 @@ namespace Start
 		{
 			foreach (GameObject go in objects)
 				go.SetActive(true);
+		}
+
+		static void InPanel(Component panel, params Component[] parts)
+		{
+			foreach (Component c in parts)
+				c.transform.parent = panel.transform;
 		}
 
 		static GameObject Child(GameObject parent, string name, bool active = true)

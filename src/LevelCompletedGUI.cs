@@ -751,7 +751,7 @@ public class LevelCompletedGUI : GUIPopup
             {
                 this._isButtonPushed = true;
                 SoundManager.PlayButtonTapSound();
-                // This is cleared only here, so reaching OnMenu from continue leaves it as it was.
+                // Continue sets this when it goes through the map, so the map opens the next level.
                 CGame.IsResultsGUIContinueClick = false;
                 base.StartCoroutine(this.OnMenu());
             }
@@ -860,6 +860,7 @@ public class LevelCompletedGUI : GUIPopup
             {
                 // This is float.MaxValue.
                 UserSaveData.LastPosOnMap = 3.40282347E+38f;
+                CGame.IsResultsGUIContinueClick = true;
                 yield return base.StartCoroutine(this.OnMenu());
             }
             else

@@ -128,12 +128,14 @@ public class PlayTests
 		Assert.Equal(new[] { 1, 0, 0 }, Part<MapLevelGUI>("MapLevelGUI_4").ps_stars.Select(s => s.CurAnimIndex).ToArray());
 		// The avatar walks to level 6, which opens.
 		Assert.True(CGame.menuLayer.IsMapGUIPlayingLevelChangeAnim());
-		string locks = Session.Do("wait 8", "find btn_locked");
+		string popup = Session.Do("wait 8", "find lbl_level");
 		Assert.False(CGame.menuLayer.IsMapGUIPlayingLevelChangeAnim());
 		Assert.Equal(Part<MapLevelGUI>("MapLevelGUI_6").MapUserMePosition, Engine.SceneObjects().First(g => g.name == "p_mapUserMeGUI(Clone)").transform.position);
 		Assert.Equal(6, User.actualMapIndex);
-		Assert.Contains("MapLevelGUI_6/btn_locked (inactive)", locks);
-		Assert.Contains("MapLevelGUI_7/btn_locked [", locks);
+		Assert.False(Part<MapLevelGUI>("MapLevelGUI_6").btn_locked.gameObject.activeSelf);
+		Assert.True(Part<MapLevelGUI>("MapLevelGUI_7").btn_locked.gameObject.activeSelf);
+		// Having come from Continue, level 6's start popup opens after the walk.
+		Assert.Contains("p_startGamePopupGUI(Clone)/lbl_level \"Level 6\"", popup);
 	}
 
 	[Fact]
@@ -213,9 +215,10 @@ public class PlayTests
 	}
 
 	// The stars: escaping (256) is needed; the quota of friends (16, where a level has no second
-	// mission) and the first mission (1) add one each. Map 3 asks for one friend and 11500 points.
+	// mission) and the first mission (1) add one each. Map 3 asks for one friend and 11500 points;
+	// map 10 for one friend, who must eat no dots.
 	[Fact]
-	public void StarRules_TheFriendsQuota()
+	public void StarRules_TheFriendsQuotaAndTheirDots()
 	{
 		Boot(2);
 		Play(3);
@@ -230,6 +233,20 @@ public class PlayTests
 		Assert.Equal(GameMode.eState.inprogress, CGame.gameMode.State);
 		Session.Do("tap btn_pause", "wait 2", "tap btn_end", "wait 8");
 		Assert.Equal(1, User.GetStarCountInLevel(3));
+
+		// Both saved, the friend having eaten dots on the way: no star for the first mission.
+		Boot(9);
+		Play(10);
+		Tilt("URLDRULRU");
+		Session.Do("wait 8");
+		Assert.Equal(2, User.GetStarCountInLevel(10));
+
+		// Both saved, DrataNex alone eating, while the friend waits beneath it and then behind it.
+		Boot(9);
+		Play(10);
+		Tilt("URDLDLDRULRU");
+		Session.Do("wait 8");
+		Assert.Equal(3, User.GetStarCountInLevel(10));
 	}
 
 	// A life goes when a level fails (a pause End after 10 s too) or is restarted; never for a

@@ -37,6 +37,7 @@ public class SocialTests : IDisposable
 		Facebook.FB.Logout();
 		SocialPlayer.players = null;
 		CGame.lastInboxType = CGame.lastItemId = 0;
+		SyncGUI._type = SyncGUI.eType.failed;
 		foreach (FieldInfo f in typeof(SocialManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Concat(typeof(CGame).GetFields(BindingFlags.Static | BindingFlags.Public)))
 			if (typeof(Delegate).IsAssignableFrom(f.FieldType))
 				f.SetValue(null, null);
@@ -125,7 +126,7 @@ public class SocialTests : IDisposable
 
 		// Another device: level 1 better there, level 2 not played, level 3 new.
 		Boot(() => SaveData(Levels((1, 3, 9500), (3, 1, 4000))));
-		Assert.Contains("btn_failed", Session.Do("find btn_failed"));
+		Assert.Contains("p_mainMenuGUI(Clone)/p_syncGUI(Clone)/btn_failed [", Session.Do("find btn_failed"));
 		Assert.False(User.IsPremium);
 		Session.Do("tap btn_facebook_connect", "wait 1");
 		Assert.Equal((3, 9500), (Level(User.completedLevels, 1).starCount, Level(User.completedLevels, 1).points));
@@ -133,7 +134,7 @@ public class SocialTests : IDisposable
 		Assert.Equal(4000, Level(User.completedLevels, 3).points);
 		Assert.True(User.IsPremium);
 		Assert.Equal(1, PlayerPrefs.GetInt("pmf_ipr", 0));
-		Assert.Contains("p_mainMenuGUI(Clone)/p_syncGUI(Clone)/btn_success", Session.Do("find btn_success"));
+		Assert.Contains("p_mainMenuGUI(Clone)/p_syncGUI(Clone)/btn_success [", Session.Do("find btn_success"));
 		// The merged progress went back up.
 		Assert.Contains("\"ps\":\"9500\"", server.Read("users/555.json"));
 		Assert.Contains("\"mI\":\"3\"", server.Read("users/555.json"));

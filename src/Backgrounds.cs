@@ -79,7 +79,8 @@ public class Backgrounds : MonoBehaviour
         {
             // Everything is hidden first; index 0 is always shown, and index n is shown only when
             // episode_n is completed.
-            go.SetActive(false);
+            if (go != null)
+                go.SetActive(false);
         }
 
         // Index and null checks let the list be shorter than the episode count or contain gaps.

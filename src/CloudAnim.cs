@@ -25,8 +25,8 @@ public class CloudAnim : MonoBehaviour
             }
 
             // The factor of 100 makes the speed reach its target almost within one frame; when
-            // deltaTime exceeds 0.01 it overshoots.
-            this.speed += (speed_need - this.speed) * Time.deltaTime * 100.0f;
+            // deltaTime exceeds 0.01 the step is capped so it lands on the target.
+            this.speed += (speed_need - this.speed) * Mathf.Min(Time.deltaTime * 100.0f, 1.0f);
 
             transform.localPosition += Vector3.right * speed * Time.deltaTime;
         }

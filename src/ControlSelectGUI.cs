@@ -109,13 +109,14 @@ public class ControlSelectGUI : GUIPopup
 				break;
 		}
 		
-		grav.x *= CGame.gameMode.sensitivity;
-		grav.y *= CGame.gameMode.sensitivity;
-		grav.z *= CGame.gameMode.sensitivity;
+		Vector3 scaled = grav;
+		scaled.x *= CGame.gameMode.sensitivity;
+		scaled.y *= CGame.gameMode.sensitivity;
+		scaled.z *= CGame.gameMode.sensitivity;
 		
 		// This overwrites the global physics gravity every frame, so the hero rolls under the live
 		// tilt while the popup is open.
-		Physics.gravity = new Vector3 (grav.x,  grav.y, grav.z) * CGame.gameMode.GravityForce;
+		Physics.gravity = new Vector3 (scaled.x,  scaled.y, scaled.z) * CGame.gameMode.GravityForce;
 		
 		// Within 50 units of the local origin counts as inside the target.
 		if (pac.localPosition.magnitude < 50f) {

@@ -1413,6 +1413,10 @@ public class GameMode: MonoBehaviour
 	
 	private void OnPacDotPickup_Replay(LevelElement pacdot) {
 		pacdot.gameObject.SetActive(true);
+		if (pacdot.type == LevelElement.eElementType.Power_Pellet) {
+			_score-=SCORE_REWARD_POWERPELLET;
+			return;
+		}
 		// Undo subtracts the base 10 points even if the dot scored with a combo multiplier.
 		_score-=SCORE_REWARD_PACDOT;
 		_eatenPacDot--;

@@ -397,7 +397,7 @@ public class Ghost : LevelElement {
             // rescaled to match, so the ghost does not jump when the speed changes.
             timeSincePreviusTarget = currentSegmentTime * pathProgress;
         }
-        if (type == eElementType.Character_Enemy_Ghost_Orange || type == eElementType.Character_Enemy_Ghost_Pink)
+        if ((type == eElementType.Character_Enemy_Ghost_Orange || type == eElementType.Character_Enemy_Ghost_Pink) && path != null && path.Count >= 2)
         {
             currentSegmentTime = Vector2.Distance(new Vector3((float)(path[previusTarget].x * Level.blockSize), (float)(path[previusTarget].y * Level.blockSize), 0f),
                                                   new Vector3((float)(path[currentTarget].x * Level.blockSize), (float)(path[currentTarget].y * Level.blockSize), 0f)) / (_actSpeed * (1 + ratio));
@@ -473,8 +473,8 @@ public class Ghost : LevelElement {
             }
         }
         
-        actualGrid.x = (int)((transform.position.x+Level.blockSize/2)/Level.blockSize);
-        actualGrid.y = (int)((transform.position.y+Level.blockSize/2)/Level.blockSize);
+        actualGrid = new Grid((int)((transform.position.x+Level.blockSize/2)/Level.blockSize),
+                              (int)((transform.position.y+Level.blockSize/2)/Level.blockSize));
         // The start cell is given distance 1, and each cell reached from it gets its parent's
         // value plus one, so values grow outward from the ghost.
         navMap[actualGrid.y][actualGrid.x] = 1;
@@ -484,7 +484,7 @@ public class Ghost : LevelElement {
         // No character could be reached, so the ghost paths back to its own home grid. Once it is
         // standing there, it falls asleep again and lowers the count of awake red ghosts.
         if(targetGrid == null) {
-            targetGrid = grid;
+            targetGrid = new Grid(grid.x, grid.y);
             targetGrid = DetermineTargetGrid(original, targetGrid);
             if(actualGrid.x == targetGrid.x && actualGrid.y == targetGrid.y) {
                 isWakeUpState = false;

@@ -177,8 +177,8 @@ public class MainMenuGUI : GUIMenu
         {
             case POINTER_INFO.INPUT_EVENT.TAP:
             case POINTER_INFO.INPUT_EVENT.RELEASE:
-                // PluginManager.social is dereferenced here before the null check further down.
-                Debug.Log("[FACEBOOK] IS_LOGGED_IN: " + PluginManager.social.IsLoggedIn(ZenraTra.Plugins.Social.SocialAdapterType.Facebook));
+                // Reports not logged in while PluginManager.social is unavailable.
+                Debug.Log("[FACEBOOK] IS_LOGGED_IN: " + (PluginManager.social != null && PluginManager.social.IsLoggedIn(ZenraTra.Plugins.Social.SocialAdapterType.Facebook)));
                 if (!ptr.targetObj.IsReleaseEnabled)
                 {
                     return;

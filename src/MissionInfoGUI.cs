@@ -162,6 +162,7 @@ public class MissionInfoGUI : GUIPopup
                 mtg.transform.localPosition = new Vector3(minPosX + cnt * HORIZONTAL_STEP, 
 					_episode.IsCompleted ? -105 : -85, -1.0f);
                 mtg.Init(mission);
+                missionTaskGUIs.Add(mtg);
 
                 cnt++;
             }

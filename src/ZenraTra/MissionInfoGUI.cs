@@ -127,8 +127,7 @@ namespace ZenraTra
 		
 		private void InitMissionTasks()
 		{
-			// Drops any task widgets from an earlier call; nothing in this class adds to the list,
-			// so it is normally already empty.
+			// Drops any task widgets from an earlier call.
 			foreach(MissionTaskGUI go in missionTaskGUIs)
 			{
 				Destroy(go.gameObject);
@@ -166,6 +165,7 @@ namespace ZenraTra
 					missionTaskGUI.transform.localPosition = new Vector3(margin + idx * margin_diff, _episode.IsCompleted ? -105 : -85, -1f);
 					
 					missionTaskGUI.Init(m);
+					missionTaskGUIs.Add(missionTaskGUI);
 					
 					idx++;
 				}

@@ -32,7 +32,7 @@ public class SandStorm : MonoBehaviour {
 				if( go.activeSelf ){
 					// Speed is drawn again each frame, so the motion varies within the given
 					// range.
-					go.transform.Translate( -Random.Range( minSpeed, maxSpeed ) * Time.deltaTime, 0, 0 );
+					go.transform.localPosition += Vector3.left * Random.Range( minSpeed, maxSpeed ) * Time.deltaTime;
 					go.transform.Rotate( 0, 0, rotSpeed * Time.deltaTime, Space.World );
 					if( go.transform.localPosition.x < -startX )
 						go.SetActive( false );

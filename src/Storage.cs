@@ -207,7 +207,7 @@ public class Storage : MonoBehaviour
 
         if (Application.isPlaying)
         {
-            CGame.Instance.StartCoroutine(ServerCommunication.Instance.DownloadLevels(OnLevelsLoaded));
+            CGame.Instance.StartCoroutine(ServerCommunication.Instance.DownloadLevels(success => { OnLevelsLoaded(success); if (Finished != null) Finished(success); }));
         }
         else
         {

@@ -910,6 +910,7 @@ public static class User
 				}
 			}
 		}
+		missionSaveDatas.AddRange(newMissionSaveDatas);
 
 		if(ZenraTra.SocialPlayer.players != null && PluginManager.social.GetMe() != null)
 		{

@@ -144,12 +144,11 @@ public class Wall : LevelElement
                 wallMats.Add(value, mat);
             }
 
-            // Picking Electric destroys the normal sprite and the reverse destroys the electric
-            // one, so after the first set the other look cannot come back; a later assignment
-            // touches a destroyed object.
+            // Picking Electric hides the normal sprite and the reverse hides the electric
+            // one, so either look can come back on a later assignment.
             if(value == eWallColor.Electric)
             {
-                Destroy(sprite.gameObject);
+                sprite.gameObject.SetActive(false);
 
                 if(electric != null)
                 {
@@ -163,7 +162,7 @@ public class Wall : LevelElement
 
                 if(electric != null)
                 {
-                    Destroy(electric.gameObject);
+                    electric.gameObject.SetActive(false);
                 }
 
                 sprite.renderer.sharedMaterial = mat;

@@ -118,6 +118,14 @@ public class EditorTests
 		Put("btn_editWall", "Wall_remove", 0, 0);
 		Assert.Null(Tile(0, 0).GetWall);
 
+		// Wall (1,0): its colour steps on to Electric and past it; the plain look comes back.
+		Select(1, 0);
+		var wall = (Wall)At(1, 0, T.Wall_T_1);
+		Session.Do("tap btn_color", "tap btn_color");
+		Assert.True(wall.electric != null && wall.electric.gameObject.activeSelf);
+		Session.Do("tap btn_color");
+		Assert.Equal(Wall.eWallColor.Green, wall.WallColor);
+		Assert.True(wall.sprite != null && wall.sprite.gameObject.activeSelf);
 		// Door (6,0): rotate.
 		Select(6, 0);
 		Session.Do("tap btn_rotate");

@@ -1233,7 +1233,8 @@ public class Character : LevelElement
 
             dizzyDuration -= Time.deltaTime;
             sprite.transform.Rotate(0, 0, 360 * Time.deltaTime);
-            ps_dizzy_stars.transform.rotation = Quaternion.identity;
+            if (ps_dizzy_stars != null)
+                ps_dizzy_stars.transform.rotation = Quaternion.identity;
             yield return 0;
         }
 
@@ -1493,7 +1494,8 @@ public class Character : LevelElement
 
         sprite.transform.rotation = lastSpriteRotation;
 
-        ps_shield.transform.localRotation = sprite.transform.localRotation;
+        if (ps_shield != null)
+            ps_shield.transform.localRotation = sprite.transform.localRotation;
 
         if (rigidbody.IsSleeping())
         {

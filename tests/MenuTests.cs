@@ -146,7 +146,7 @@ public class MenuTests
 
 		Boot(() => PlayerPrefs.SetString("pmf_user_lastDailyRewardTime", DateTime.Now.AddDays(-1).Ticks.ToString()));
 		Assert.NotNull(Active("p_dailyRewardGUI(Clone)"));
-		Session.Do("tap btn_treasure_closed", "wait 2");
+		Session.Do("tap btn_treasure_closed", "tap btn_treasure_closed", "wait 2");
 		Assert.Equal(1, PlayerPrefs.GetInt("pm_item_1", 0) + PlayerPrefs.GetInt("pm_item_2", 0));
 		Session.Do("tap btn_treasure_opened", "wait 2");
 		Assert.Null(Active("p_dailyRewardGUI(Clone)"));

@@ -33,6 +33,7 @@ public class DailyRewardGUI : GUIPopup
 	/// False shows the animation without adding the item, for callers that grant it elsewhere.
 	/// </summary>
 	private bool registerReward = true;
+	private bool isOpening = false;
 	
     public void Init(Item.eID rewardItemId, int itemCount, Func<Async<bool>> onRewardOpened, bool registerReward)
     {
@@ -40,6 +41,7 @@ public class DailyRewardGUI : GUIPopup
 		this.itemCount = itemCount;
 		this.onRewardOpened = onRewardOpened;
 		this.registerReward = registerReward;
+		isOpening = false;
         
         InitLabels();
         
@@ -147,6 +149,8 @@ public class DailyRewardGUI : GUIPopup
                 {
                     if ( !((UIButton)ptr.targetObj).IsReleaseEnabled ) return;
                     
+                    if (isOpening) return;
+                    isOpening = true;
                     StartCoroutine(TreasureClosedProc());
                 }
                 break;
@@ -180,7 +184,7 @@ public class DailyRewardGUI : GUIPopup
 			yield return Async.Wait(passed, this);
 			// A refused gate stops here, leaving the closed chest active so it can be tapped
 			// again.
-			if (!passed.Value) yield break;
+			if (!passed.Value) { isOpening = false; yield break; }
 		}
 
 		if (registerReward)

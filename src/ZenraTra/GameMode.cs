@@ -1252,10 +1252,17 @@ namespace ZenraTra
 		private void OnPacDotPickup_Replay(LevelElement pacdot)
 		{
 			pacdot.gameObject.SetActive(true);
-			// This takes off only the base dot reward, not the combo-multiplied amount that was
-			// added, so a replay can leave the score higher than before the pickups.
-			_score -= SCORE_REWARD_PACDOT;
-			_eatenPacDot -= 1;
+			if (pacdot.type == LevelElement.eElementType.Power_Pellet)
+			{
+				_score -= SCORE_REWARD_POWERPELLET;
+			}
+			else
+			{
+				// This takes off only the base dot reward, not the combo-multiplied amount that was
+				// added, so a replay can leave the score higher than before the pickups.
+				_score -= SCORE_REWARD_PACDOT;
+				_eatenPacDot -= 1;
+			}
 
 			if (!IsDoorOpen())
 			{

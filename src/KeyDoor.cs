@@ -83,16 +83,16 @@ public class KeyDoor : LevelElement
 		switch (rotation)
 		{
 			case 0:
-				level.ghostPathMap[grid.y][grid.x + 1] = 10001;
+				if (grid.x + 1 < level.width) level.ghostPathMap[grid.y][grid.x + 1] = 10001;
 				break;
 			case 1:
-				level.ghostPathMap[grid.y + 1][grid.x] = 10001;
+				if (grid.y + 1 < level.height) level.ghostPathMap[grid.y + 1][grid.x] = 10001;
 				break;
 			case 2:
-				level.ghostPathMap[grid.y][grid.x - 1] = 10001;		
+				if (grid.x - 1 >= 0) level.ghostPathMap[grid.y][grid.x - 1] = 10001;		
 				break;
 			case 3:
-				level.ghostPathMap[grid.y - 1][grid.x] = 10001;		
+				if (grid.y - 1 >= 0) level.ghostPathMap[grid.y - 1][grid.x] = 10001;		
 				break;
 		}
 		

@@ -204,6 +204,10 @@ public class EditorTests
 		Editor();
 		PlayableLevel();
 		Put("btn_putGhost", "Character_Enemy_Ghost_Blue", 5, 2);
+		// The escape door on the grid's edge, turned to face out of it.
+		Select(0, 2);
+		Session.Do("tap btn_rotate", "wait 0.1", "tap btn_rotate", "wait 0.1");
+		Assert.Equal(2, At(0, 2, T.Escape_Door).rotation);
 		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Try", "wait 3");
 		Assert.True(LevelEditorLogic.instance == null);
 		Assert.True(CGame.gameMode != null);

@@ -616,19 +616,19 @@ namespace ZenraTra
                             switch (le.rotation)
                             {
                                 case 0:
-                                    // The neighbour index is not bounds-checked. A door or key
-                                    // door on the grid edge that faces outward indexes outside the
-                                    // array.
-                                    this.ghostPathMap[block.grid.y][block.grid.x + 1] = 10000;
+                                    // The neighbour index is bounds-checked. A door or key
+                                    // door on the grid edge that faces outward marks only its own
+                                    // cell.
+                                    if (block.grid.x + 1 < width) this.ghostPathMap[block.grid.y][block.grid.x + 1] = 10000;
                                     break;
                                 case 1:
-                                    this.ghostPathMap[block.grid.y + 1][block.grid.x] = 10000;
+                                    if (block.grid.y + 1 < height) this.ghostPathMap[block.grid.y + 1][block.grid.x] = 10000;
                                     break;
                                 case 2:
-                                    this.ghostPathMap[block.grid.y][block.grid.x - 1] = 10000;
+                                    if (block.grid.x - 1 >= 0) this.ghostPathMap[block.grid.y][block.grid.x - 1] = 10000;
                                     break;
                                 case 3:
-                                    this.ghostPathMap[block.grid.y - 1][block.grid.x] = 10000;
+                                    if (block.grid.y - 1 >= 0) this.ghostPathMap[block.grid.y - 1][block.grid.x] = 10000;
                                     break;
                             }
 
@@ -641,16 +641,16 @@ namespace ZenraTra
                             switch (le.rotation)
                             {
                                 case 0:
-                                    this.ghostPathMap[block.grid.y][block.grid.x + 1] = 10000;
+                                    if (block.grid.x + 1 < width) this.ghostPathMap[block.grid.y][block.grid.x + 1] = 10000;
                                     break;
                                 case 1:
-                                    this.ghostPathMap[block.grid.y + 1][block.grid.x] = 10000;
+                                    if (block.grid.y + 1 < height) this.ghostPathMap[block.grid.y + 1][block.grid.x] = 10000;
                                     break;
                                 case 2:
-                                    this.ghostPathMap[block.grid.y][block.grid.x - 1] = 10000;
+                                    if (block.grid.x - 1 >= 0) this.ghostPathMap[block.grid.y][block.grid.x - 1] = 10000;
                                     break;
                                 case 3:
-                                    this.ghostPathMap[block.grid.y - 1][block.grid.x] = 10000;
+                                    if (block.grid.y - 1 >= 0) this.ghostPathMap[block.grid.y - 1][block.grid.x] = 10000;
                                     break;
                             }
                             break;
@@ -966,16 +966,16 @@ namespace ZenraTra
     				{
     					foreach (LevelElement element in rows[(height - (blockIndex / xCount)) - 1][blockIndex % xCount].levelElements)
     					{
-    						// The condition is true for every element, since no element is all of
-    						// these types. Everything on the listed blocks, including dots and
-    						// characters, is parented to the animated element.
-    						if (!(element is PacDot) ||
-    							  !(element is Character) ||
-    							  !(element is DizzyPotion) ||
-    							  !(element is Fruit) ||
-    							  !(element is Ghost) ||
-    							  !(element is Key) ||
-    							  !(element is MissionTaskKey) ||
+    						// Elements of the listed types stay unparented. Everything else on the
+    						// listed blocks, such as walls, is parented to the animated
+    						// element.
+    						if (!(element is PacDot) &&
+    							  !(element is Character) &&
+    							  !(element is DizzyPotion) &&
+    							  !(element is Fruit) &&
+    							  !(element is Ghost) &&
+    							  !(element is Key) &&
+    							  !(element is MissionTaskKey) &&
     							  !(element is Neander))
     						{
                                 element.transform.parent = a.transform;

@@ -736,7 +736,7 @@ namespace ZenraTra
                 }
                 SoundManager.Instance.PlayScore(ea);
 
-                score += ea;
+                score += Mathf.Abs(ea);
 
                 var swaped = false;
 

@@ -535,8 +535,8 @@ namespace ZenraTra
 		
 		public static bool IsLevelInPublicBuild(int mapIndex)
 		{
-            // Tests the argument as a position in the list, 0 through Count-1.
-            return ((mapIndex >= 0) && (mapIndex < mapLevelList.Count));
+            // Tests the argument as a 1-based map index, 1 through Count.
+            return ((mapIndex >= 1) && (mapIndex <= mapLevelList.Count));
 		}
 		
 		public static LevelMission GetMissionForLevel(int index)

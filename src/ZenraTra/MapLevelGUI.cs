@@ -224,12 +224,12 @@ namespace ZenraTra
 			btn_key.gameObject.SetActive (hasKey);
 			btn_key.SetControlState (isKeyCollected ? UIButton.CONTROL_STATE.NORMAL : UIButton.CONTROL_STATE.DISABLED);
 	
-			// _levelSaveData.mapIndex is read here without the null check used for the key above.
+			// _levelSaveData.mapIndex is read here with the same null check used for the key above.
 			btn_orange.gameObject.SetActive (MissionSystem.HasMissionEventOnLevel (_levelSaveData, MissionSystem.eMissionEvent.collect_orange));
-			btn_orange.SetControlState (User.IsOrangeCompletedInLevel (_levelSaveData.mapIndex) ? UIButton.CONTROL_STATE.NORMAL : UIButton.CONTROL_STATE.DISABLED);
+			btn_orange.SetControlState (_levelSaveData != null && User.IsOrangeCompletedInLevel (_levelSaveData.mapIndex) ? UIButton.CONTROL_STATE.NORMAL : UIButton.CONTROL_STATE.DISABLED);
 			
 			btn_banana.gameObject.SetActive (MissionSystem.HasMissionEventOnLevel (_levelSaveData, MissionSystem.eMissionEvent.collect_banana));
-			btn_banana.SetControlState (User.IsBananaCompletedInLevel (_levelSaveData.mapIndex) ? UIButton.CONTROL_STATE.NORMAL : UIButton.CONTROL_STATE.DISABLED);
+			btn_banana.SetControlState (_levelSaveData != null && User.IsBananaCompletedInLevel (_levelSaveData.mapIndex) ? UIButton.CONTROL_STATE.NORMAL : UIButton.CONTROL_STATE.DISABLED);
 			
 			// Fruit markers are resized and placed on every call, overriding their prefab layout.
 			btn_orange.SetSize (45f, 45f);
@@ -287,8 +287,8 @@ namespace ZenraTra
 				GameObject.DestroyImmediate (particle_fog.gameObject);
 			}
 
-			// _levelSaveData is read without a null check here.
-			if (_levelSaveData.episodeId <= User.actualEpisodeId) {
+			// Particles are added only when _levelSaveData exists.
+			if (_levelSaveData != null && _levelSaveData.episodeId <= User.actualEpisodeId) {
 				if (User.actualMapIndex == _index) {
 					particle_levelChanged = GameObject.Instantiate (Resources.Load<ParticleSystem> ("MapLevelGUI_stars")) as ParticleSystem;
 					particle_levelChanged.transform.parent = transform;
@@ -298,7 +298,7 @@ namespace ZenraTra
 				}
 			}
 			
-			if (_levelSaveData.episodeId <= User.actualEpisodeId) {
+			if (_levelSaveData != null && _levelSaveData.episodeId <= User.actualEpisodeId) {
 				if (User.actualMapIndex == _index) {
 					particle_fog = GameObject.Instantiate (Resources.Load<ParticleSystem> ("MapLevelGUI_fog")) as ParticleSystem;
 					particle_fog.transform.parent = transform;

@@ -653,7 +653,7 @@ namespace ZenraTra
                             SoundManager.PlayButtonTapSound();
                             UserSaveData.IsVoiceEnabled = true;
 
-                            if (CGame.gameMode != null)
+                            if (UserSaveData.IsSoundEnabled && CGame.gameMode != null)
                             {
 								CGame.gameMode.MuteAmbient(false);
                             }

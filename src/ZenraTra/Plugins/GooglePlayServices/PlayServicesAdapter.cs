@@ -78,6 +78,7 @@ namespace ZenraTra.Plugins.GooglePlayServices
 		public override void Logout()
 		{
 			PlayGamesPlatform.Instance.SignOut();
+			me = null;
 		}
 
 		public void ShowAchievements()
@@ -205,7 +206,7 @@ namespace ZenraTra.Plugins.GooglePlayServices
 				// array.
 				PlayGamesPlatform.Instance.ReportProgress(
 					PluginManager.ANDROID_Achievements[(int)achievement],
-					100f,
+					progress,
 					null);
 			}
 		}

@@ -26,6 +26,7 @@ namespace ZenraTra
         private Vector3 _posOnGUI;
         private bool _isEnded;
         private bool _isPopupClosed;
+        private bool _isRescuing;
 
         public void SetEnded()
         {
@@ -272,7 +273,7 @@ namespace ZenraTra
         {
             // Rescue is ignored until input is enabled, and the callback is invoked even when no
             // revive is owned, so the caller decides what happens then.
-            if(isInputEnabled && _onRescue != null)
+            if(isInputEnabled && _onRescue != null && !_isRescuing)
             {
                 SoundManager.PlayButtonTapSound();
                 DestroyEndCounter();
@@ -283,6 +284,7 @@ namespace ZenraTra
                     if (noIap)
                         Item.GetItem(Item.eID.revive).Add(1);
                     _isEnded = true;
+                    _isRescuing = true;
                     btn_rescue.animation.Stop();
                     Vector3 cherryScale = btn_rescue.transform.localScale;
 

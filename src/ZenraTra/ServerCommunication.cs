@@ -371,20 +371,19 @@ namespace ZenraTra
             WWW www = new WWW(srv_url_User, form);
             yield return www;
 
-            if (complete != null)
+            if (string.IsNullOrEmpty(www.error) && www.text != null && !www.text.Contains("Error"))
             {
-                if (string.IsNullOrEmpty(www.error) && www.text != null && !www.text.Contains("Error"))
-                {
+                if (complete != null)
                     complete(true);
-                    if (CGame.OnSyncFinished != null)
-                        CGame.OnSyncFinished(true);
-                }
-                else
-                {
+                if (CGame.OnSyncFinished != null)
+                    CGame.OnSyncFinished(true);
+            }
+            else
+            {
+                if (complete != null)
                     complete(false);
-                    if (CGame.OnSyncFinished != null)
-                        CGame.OnSyncFinished(false);
-                }
+                if (CGame.OnSyncFinished != null)
+                    CGame.OnSyncFinished(false);
             }
         }
 
@@ -412,20 +411,19 @@ namespace ZenraTra
                 WWW www = new WWW(srv_url_User, form);
                 yield return www;
 
-                if (complete != null)
+                if (string.IsNullOrEmpty(www.error) && www.text != null && !www.text.Contains("Error"))
                 {
-                    if (string.IsNullOrEmpty(www.error) && www.text != null && !www.text.Contains("Error"))
-                    {
+                    if (complete != null)
                         complete(www.text);
-                        if (CGame.OnSyncFinished != null)
-                            CGame.OnSyncFinished(true);
-                    }
-                    else
-                    {
+                    if (CGame.OnSyncFinished != null)
+                        CGame.OnSyncFinished(true);
+                }
+                else
+                {
+                    if (complete != null)
                         complete(string.Empty);
-                        if (CGame.OnSyncFinished != null)
-                            CGame.OnSyncFinished(false);
-                    }
+                    if (CGame.OnSyncFinished != null)
+                        CGame.OnSyncFinished(false);
                 }
             }
         }
@@ -494,8 +492,16 @@ namespace ZenraTra
                     complete(false, -1);
                 yield break;
             }
+            int uploadedId;
+            if (!int.TryParse(www.text, out uploadedId))
+            {
+                Debug.Log("Error while uploading level. " + www.text);
+                if (complete != null)
+                    complete(false, -1);
+                yield break;
+            }
             if (complete != null)
-                complete(true, int.Parse(www.text));
+                complete(true, uploadedId);
         }
 
         public static new Coroutine DownloadLevels(System.Action<bool> complete = null)

@@ -349,6 +349,7 @@ namespace ZenraTra {
 		private IEnumerator OnStart() {
 	        // A locked level does nothing here unless it is an editor test level.
 	        if (_levelSaveData.IsUnlocked() || CGame.editorTryLevel != null) {
+	            _inited = false;
 	            yield return new WaitForSeconds(0.1f);
 	            
 	            SoundManager.PlayHidePopupSound();
@@ -382,6 +383,10 @@ namespace ZenraTra {
 		/// popup closes.
 		/// </summary>
 		private IEnumerator OnClose() {
+			if(!_inited) {
+				yield break;
+			}
+			_inited = false;
 			if(CGame.gameMode != null) {
 				CGame.gameMode.DestroyAmbient();
 			}

@@ -61,7 +61,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E1_OpenEditor()
+	public void OpenEditor()
 	{
 		Editor();
 		string screen = Session.Do("print");
@@ -73,7 +73,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E2_NewLevelInEachSize()
+	public void NewLevelInEachSize()
 	{
 		Editor();
 		int[][] sizes = { new[] { 18, 12 }, new[] { 24, 16 }, new[] { 30, 20 }, new[] { 12, 8 } };
@@ -88,7 +88,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E4E5_PlaceEditMoveDuplicate()
+	public void PlaceEditMoveDuplicate()
 	{
 		Editor();
 		var kinds = new (string button, T type)[]
@@ -159,7 +159,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E6_LevelSettings()
+	public void LevelSettings()
 	{
 		Editor();
 		Session.Do("tap btn_settings", "wait 0.1", "type fld_pacsToSave 3", "tap btn_FullDark", "tap btn_FullDark");
@@ -174,7 +174,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E7_Screenshot()
+	public void Screenshot()
 	{
 		string cwd = Directory.GetCurrentDirectory();
 		string dir = Path.Combine(Path.GetTempPath(), "zt-shot-" + Guid.NewGuid().ToString("N"));
@@ -199,7 +199,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E8_TryPlaysAndReturns()
+	public void TryPlaysAndReturns()
 	{
 		Editor();
 		PlayableLevel();
@@ -221,7 +221,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E9E3_SaveAndLoadFromServer()
+	public void SaveAndLoadFromServer()
 	{
 		using var srv = new StandInServer();
 		string server = srv.Url;
@@ -252,7 +252,7 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void E10_ExitToMainMenu()
+	public void ExitToMainMenu()
 	{
 		Editor();
 		Session.Do("tap btn_menu", "wait 0.1", "tap btn_Exit", "wait 2");

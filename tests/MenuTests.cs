@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using ZenraTra;
 
-// The menu jobs (J1, J2, J10–J15): map, lives, daily reward, episodes and missions, options, about,
+// The menu jobs: map, lives, daily reward, episodes and missions, options, about,
 // shop, through the start's scenes and the game's own code, with saved progress written before the boot.
 public class MenuTests
 {
@@ -69,7 +69,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J1_PlaySlidesToTheMap_BackAsksToQuit_SyncIconExplains()
+	public void PlaySlidesToTheMap_BackAsksToQuit_SyncIconExplains()
 	{
 		Boot();
 		Transform slider = Active("go_anim_comp").transform;
@@ -88,7 +88,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J2_MapShowsStarsLocksAndLives_AvatarStandsOnTheNewLevel()
+	public void MapShowsStarsLocksAndLives_AvatarStandsOnTheNewLevel()
 	{
 		Boot(() => { Progress(1, 2, 3, 1); Lives(3, DateTime.Now.Ticks + 10 * Minute); });
 		// Level 2 has a star: the menu puts the avatar on level 3.
@@ -113,7 +113,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J10_NoLivesOpensTheLivesPopup_LivesComeBackWithTime_RestoreIsNotPaid()
+	public void NoLivesOpensTheLivesPopup_LivesComeBackWithTime_RestoreIsNotPaid()
 	{
 		Boot(() => Lives(0, DateTime.Now.Ticks + 10 * Minute));
 		string popup = Session.Do("tap btn_play", "wait 2", "tap btn_play 2", "wait 2", "print");
@@ -138,7 +138,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J11_ChestOnALaterDay_GrantsAnItemAndStampsTheTime()
+	public void ChestOnALaterDay_GrantsAnItemAndStampsTheTime()
 	{
 		Boot();
 		Assert.Null(Active("p_dailyRewardGUI(Clone)"));
@@ -158,7 +158,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J12_GateShowsMissions_ContinueOpensTheNextEpisode_UnlockNowIsNotPaid()
+	public void GateShowsMissions_ContinueOpensTheNextEpisode_UnlockNowIsNotPaid()
 	{
 		Action episodeDone = () => { Progress(1, 15, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 1, 1, 1); PlayerPrefs.SetInt("pmf_user_lastShowedEpisodeId", 1); };
 		Boot(episodeDone);
@@ -185,7 +185,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J13_OptionsChangeSaveAndApply()
+	public void OptionsChangeSaveAndApply()
 	{
 		Boot();
 		string options = Session.Do("tap btn_play", "wait 2", "tap btn_options", "wait 4", "print");
@@ -207,7 +207,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J14_AboutShowsTheLinksAndOpensOne()
+	public void AboutShowsTheLinksAndOpensOne()
 	{
 		Boot();
 		string about = Session.Do("tap btn_play", "wait 2", "tap btn_options", "wait 4", "tap btn_about", "wait 2", "print");
@@ -217,7 +217,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J15_ShopShowsPrices_AnUnpaidPurchaseGrantsNothing()
+	public void ShopShowsPrices_AnUnpaidPurchaseGrantsNothing()
 	{
 		bool loading = false;
 		Boot(() => IAPManager.OnPurchaseCancelled += k => loading = CGame.popupLayer.HasIAPScreenLoading());
@@ -235,7 +235,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J15_APurchaseTheTestPaysGrantsThePack()
+	public void APurchaseTheTestPaysGrantsThePack()
 	{
 		Boot();
 		Session.Do("tap btn_play", "wait 2", "tap btn_iap", "wait 3");

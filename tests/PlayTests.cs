@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using ZenraTra;
 
-// The play jobs (J3–J9): a level played from the map to its end, as a player would, through the
+// The play jobs: a level played from the map to its end, as a player would, through the
 // start's scenes and the game's own code. Built-in levels: see src/Data/levels.txt.
 public class PlayTests
 {
@@ -68,7 +68,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J3_LevelOneStartsAfterTheFirstControlChoice()
+	public void LevelOneStartsAfterTheFirstControlChoice()
 	{
 		Boot(-1);
 		string popup = Session.Do("tap btn_play", "wait 2", "tap btn_play 2", "wait 3", "print");
@@ -83,7 +83,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J4_EatingAllDotsOpensTheDoorAndDrataNexEscapes()
+	public void EatingAllDotsOpensTheDoorAndDrataNexEscapes()
 	{
 		Boot(0);
 		Play(1);
@@ -101,7 +101,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J4_TheJoystickRollsDrataNexInTheMazePlane()
+	public void TheJoystickRollsDrataNexInTheMazePlane()
 	{
 		Boot(0, more: () => PlayerPrefs.SetInt("pmf_user_control", (int)UserSaveData.eControl.touch_j));
 		Play(1);
@@ -112,7 +112,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J7_StarsAndFruitAreSavedAndTheNextLevelOpens()
+	public void StarsAndFruitAreSavedAndTheNextLevelOpens()
 	{
 		Boot(4);
 		Play(5);
@@ -139,7 +139,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J8_DecliningTheRescueFailsTheLevelAndCostsALife()
+	public void DecliningTheRescueFailsTheLevelAndCostsALife()
 	{
 		Boot(3);
 		Play(4);
@@ -155,7 +155,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J9_ACherryRevivesDrataNexWithAShield()
+	public void ACherryRevivesDrataNexWithAShield()
 	{
 		Boot(3, cherries: 1);
 		Play(4);
@@ -173,7 +173,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J6_PauseResumesRestartsAndEnds()
+	public void PauseResumesRestartsAndEnds()
 	{
 		Boot(0);
 		Play(1);
@@ -190,7 +190,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void J5_SlowTimeOpensTheShopWithNoneAndSlowsTheLevelWithOne()
+	public void SlowTimeOpensTheShopWithNoneAndSlowsTheLevelWithOne()
 	{
 		Boot(0);
 		Play(1);

@@ -8,7 +8,7 @@ using ZenraTra;
 using ZenraTra.Plugins.Social;
 
 /// <summary>
-/// The social jobs (J16–J23): the social, sync, server and platform paths, through the start's
+/// The social jobs: the social, sync, server and platform paths, through the start's
 /// scenes and the game's own code, against the server stand-in on a free loopback port.
 /// </summary>
 public class SocialTests : IDisposable
@@ -82,10 +82,10 @@ public class SocialTests : IDisposable
 		PlayerPrefs.SetInt("pmf_user_control", (int)UserSaveData.eControl.tilt_floor);
 	}
 
-	// J16: the main menu's Facebook button logs in; the friends, with their data from
+	// The main menu's Facebook button logs in; the friends, with their data from
 	// the server (1003), reach the map and the start popup; the button then asks and logs out.
 	[Fact]
-	public void J16_FacebookButtonLogsInShowsFriendsAndLogsOut()
+	public void FacebookButtonLogsInShowsFriendsAndLogsOut()
 	{
 		server.Write("users/777.json", BobData);
 		Boot();
@@ -110,11 +110,11 @@ public class SocialTests : IDisposable
 		Assert.False(PluginManager.social.IsLoggedIn(SocialAdapterType.Facebook));
 	}
 
-	// J17: a login uploads the saved progress (1002); a login on another device (a fresh PlayerPrefs
+	// A login uploads the saved progress (1002); a login on another device (a fresh PlayerPrefs
 	// folder) brings it down (1001), merges it with the best of each, takes premium from the cloud,
 	// and the sync icon shows the state.
 	[Fact]
-	public void J17_ALoginUploadsAndAnotherDeviceMergesItDown()
+	public void ALoginUploadsAndAnotherDeviceMergesItDown()
 	{
 		Boot(() => SaveData(Levels((1, 2, 8000), (2, 3, 11000))));
 		Session.Do("tap btn_facebook_connect", "wait 1");
@@ -140,9 +140,9 @@ public class SocialTests : IDisposable
 		Assert.Contains("\"mI\":\"3\"", server.Read("users/555.json"));
 	}
 
-	// J18: the results screen's ask-for-life button sends the app request and the request (1004).
+	// The results screen's ask-for-life button sends the app request and the request (1004).
 	[Fact]
-	public void J18_AskLifeOnResultsSendsTheRequest()
+	public void AskLifeOnResultsSendsTheRequest()
 	{
 		server.Write("users/777.json", BobData);
 		Boot(TiltPlayer);
@@ -158,9 +158,9 @@ public class SocialTests : IDisposable
 		Assert.Contains("[flurry] Send_Gift {type=request,gift=life}", FlurryAndroid.Events);
 	}
 
-	// J19: an episode unlock reports its achievements to the Play Games stand-in.
+	// An episode unlock reports its achievements to the Play Games stand-in.
 	[Fact]
-	public void J19_EpisodeUnlockReportsAchievements()
+	public void EpisodeUnlockReportsAchievements()
 	{
 		Boot(() => SaveData(Levels(Enumerable.Range(1, 15).Select(i => (i, 3, 15000)).ToArray())));
 		Session.Do("tap btn_play", "wait 3", "tap btn_gate_notcompleted", "wait 3", "tap btn_continue", "wait 3");
@@ -170,10 +170,10 @@ public class SocialTests : IDisposable
 		Assert.Equal(100, progress["ACHIEVEMENT_ID_episode_unlock_02"]);
 	}
 
-	// J20: going to the background schedules the reminders and, with lives missing, the lives
+	// Going to the background schedules the reminders and, with lives missing, the lives
 	// notification; coming back cancels them; with notifications off nothing is scheduled.
 	[Fact]
-	public void J20_PauseSchedulesNotificationsAndResumeCancelsThem()
+	public void PauseSchedulesNotificationsAndResumeCancelsThem()
 	{
 		long nextLife = DateTime.Now.AddMinutes(20).Ticks;
 		Boot(() => { PlayerPrefs.SetInt("pmf_user_lifes", 3); PlayerPrefs.SetString("pmf_user_nextlifetime", nextLife.ToString()); });
@@ -192,19 +192,19 @@ public class SocialTests : IDisposable
 		Session.Do("resume");
 	}
 
-	// J21: the events of the jobs reach Flurry with their parameters.
+	// The events of the jobs reach Flurry with their parameters.
 	[Fact]
-	public void J21_AnalyticsEventsReachFlurry()
+	public void AnalyticsEventsReachFlurry()
 	{
 		Boot();
 		Session.Do("tap btn_facebook_connect", "wait 1", "quit");
 		Assert.Equal(new[] { "[flurry] first_launch {}", "[flurry] DrataNexSelectGame {network=Facebook}", "[flurry] app_exit {}" }, FlurryAndroid.Events);
 	}
 
-	// J22: RevRec's table at start and on resume (after 5 minutes away), and the free and used
+	// RevRec's table at start and on resume (after 5 minutes away), and the free and used
 	// items, reach the server stand-in.
 	[Fact]
-	public void J22_RevRecReachesTheServer()
+	public void RevRecReachesTheServer()
 	{
 		Boot(() => PlayerPrefs.SetString("pmf_user_lastDailyRewardTime", DateTime.Now.AddDays(-1).Ticks.ToString()));
 		Assert.Single(server.Read("revenue.txt").Split('\n', StringSplitOptions.RemoveEmptyEntries));
@@ -223,9 +223,9 @@ public class SocialTests : IDisposable
 		Assert.Contains(lines, l => l.StartsWith("gamecurrency_validator.php") && l.Contains("\"VG_ID\":\"2001\""));
 	}
 
-	// J23: after a completed level the interstitial is asked for; the ad stand-in has none.
+	// After a completed level the interstitial is asked for; the ad stand-in has none.
 	[Fact]
-	public void J23_CompletedLevelAsksForTheInterstitial()
+	public void CompletedLevelAsksForTheInterstitial()
 	{
 		Boot(TiltPlayer);
 		string log = CompleteFirstLevel();

@@ -833,10 +833,10 @@ public static class User
 				bool key = level["kc"] != null ? int.Parse(level["kc"].ToString()) == 1 : false;
 
 				if(mapIndex > 0){
-					bool needAddToList = false;
+					bool alreadyInList = false;
 					foreach(LevelStars mylevel in completedLevels){
 						if(mylevel.mapIndex == mapIndex){
-							needAddToList = true;
+							alreadyInList = true;
 							if(mylevel.starCount < starCount){
 								mylevel.starCount = starCount;
 								needSave = true;
@@ -864,7 +864,7 @@ public static class User
 						}
 					}
 					
-					if(!needAddToList){
+					if(!alreadyInList){
 						newCompletedLevels.Add(new LevelStars(mapIndex, starCount, points, banana, orange, key));
 						needSave = true;
 					}
@@ -880,12 +880,12 @@ public static class User
 		{
 			foreach(var m in peer.missionSaveDatas)
 			{
-				bool needAddToList = false;
+				bool alreadyInList = false;
 				foreach(MissionSaveData mySData in missionSaveDatas){
 					if(mySData.id == int.Parse((m as Hashtable)["id"].ToString())&& 
 					   mySData.episodeId == int.Parse((m as Hashtable)["eId"].ToString()))
 					{
-						needAddToList = true;
+						alreadyInList = true;
 						if(mySData.actualCount < int.Parse((m as Hashtable)["aC"].ToString()))
 						{
 							mySData.actualCount = int.Parse((m as Hashtable)["aC"].ToString());
@@ -894,7 +894,7 @@ public static class User
 					}
 				}
 				
-				if(!needAddToList){
+				if(!alreadyInList){
 					newMissionSaveDatas.Add(
 						new MissionSaveData(
 						int.Parse((m as Hashtable)["id"].ToString()), 

@@ -229,11 +229,11 @@ public class LevelEditorMenu : MonoBehaviour {
 
 		yield return 0;
 
-		string valid = LevelEditorLogic.instance.ValidateLevel();
+		string validationError = LevelEditorLogic.instance.ValidateLevel();
 
 		// ValidateLevel returns null for a valid level; any other value is the message shown to
 		// the designer.
-		if(valid == null) {
+		if(validationError == null) {
 			gameObject.SetActive(false);
 
 			yield return 0;
@@ -250,7 +250,7 @@ public class LevelEditorMenu : MonoBehaviour {
 			LevelEditorLogic.instance.waitingPopup.SetActive(false);
 
 			validationErrorPopup.gameObject.SetActive(true);
-			validationErrorPopup.SetErrorMessage(valid);
+			validationErrorPopup.SetErrorMessage(validationError);
 		}
 	}
 

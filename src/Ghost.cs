@@ -635,13 +635,13 @@ public class Ghost : LevelElement {
             // Within 20 units of the target, the sprite is turned toward the segment after it,
             // once per segment.
             if(Vector2.Distance(transform.position, new Vector2((float)(path[currentTarget].x*Level.blockSize), (float)(path[currentTarget].y*Level.blockSize))) < 20f) {
-                int next = currentTarget;
-                int prev = 0;
+                int from = currentTarget;
+                int to = 0;
                 if(currentTarget != path.Count-1) {//mod doesnt give result -1 with negative biggest number
-                    prev = currentTarget+1;
+                    to = currentTarget+1;
                 }
                 if(!spriteUpdated) {
-                    UpdateSpriteAnim(next, prev);
+                    UpdateSpriteAnim(from, to);
                 }
             }
             if(pathProgress >= 1) {

@@ -188,8 +188,8 @@ namespace ZenraTra
 
 			if (CGame.gameMode.Level.mission2 != null)
 			{
-				var icon = CGame.gameMode.Level.mission2.icon;
-				if (icon)
+				var task2Texture = CGame.gameMode.Level.mission2.icon;
+				if (task2Texture)
 				{
 					task2Icon.gameObject.SetActive(true);
 					task2Icon.material.mainTexture = CGame.gameMode.Level.mission2.icon;
@@ -208,8 +208,8 @@ namespace ZenraTra
 					task2Icon.gameObject.SetActive(false);
 			}
 
-			var icon2 = CGame.gameMode.Level.mission.icon;
-			if (icon2)
+			var task3Texture = CGame.gameMode.Level.mission.icon;
+			if (task3Texture)
 			{
 				task3Icon.gameObject.SetActive(true);
 				task3Icon.material.mainTexture = CGame.gameMode.Level.mission.icon;

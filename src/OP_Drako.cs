@@ -12,8 +12,8 @@ public class OP_Drako : ObjectPanel {
 	
 	public override void Init()
 	{
-		field_Firerate.SetValidationDelegate(OnField_Duration_Validate);
-		field_Firerate.SetCommitDelegate(OnField_Duration_Commit);
+		field_Firerate.SetValidationDelegate(OnField_Firerate_Validate);
+		field_Firerate.SetCommitDelegate(OnField_Firerate_Commit);
 		
 		btn_delete.SetInputDelegate(OnBtn_Delete_Input);
 		btn_rotate.SetInputDelegate(OnBtn_Rotate_Input);
@@ -25,7 +25,7 @@ public class OP_Drako : ObjectPanel {
 		field_Firerate.Text = (((Drako)LevelEditorLogic.instance.SelectedLevelElement).fireRate * 10f).ToString("0");
 	}
 
-	private string OnField_Duration_Validate(UITextField field, string text, ref int num)
+	private string OnField_Firerate_Validate(UITextField field, string text, ref int num)
 	{
 		// Keeps digits only and turns empty input into "0", so int.Parse on commit gets digits
 		// only.
@@ -37,7 +37,7 @@ public class OP_Drako : ObjectPanel {
 		return text;
 	}
 
-	private void OnField_Duration_Commit(IKeyFocusable field)
+	private void OnField_Firerate_Commit(IKeyFocusable field)
 	{
 		((Drako)LevelEditorLogic.instance.SelectedLevelElement).fireRate = int.Parse(field.Content) / 10f;
 	}

@@ -97,15 +97,15 @@ public class OP_Door : ObjectPanel {
 		
 
 		// Any type other than the two door kinds falls back to a plain Escape_Door.
-		int level = (int)ZenraTra.LevelElement.eElementType.Escape_Door;
+		int newType = (int)ZenraTra.LevelElement.eElementType.Escape_Door;
 		
 		switch(type)
 		{
-			case ZenraTra.LevelElement.eElementType.Escape_Door: level = (int)ZenraTra.LevelElement.eElementType.Escape_Door_Invert; break;
-			case ZenraTra.LevelElement.eElementType.Escape_Door_Invert :level = (int)ZenraTra.LevelElement.eElementType.Escape_Door; break;
+			case ZenraTra.LevelElement.eElementType.Escape_Door: newType = (int)ZenraTra.LevelElement.eElementType.Escape_Door_Invert; break;
+			case ZenraTra.LevelElement.eElementType.Escape_Door_Invert :newType = (int)ZenraTra.LevelElement.eElementType.Escape_Door; break;
 		}
 
-		LevelElement le = UnityEngine.Object.Instantiate(Storage.Instance.GetLevelElementByType((LevelElement.eElementType)level)) as LevelElement;
+		LevelElement le = UnityEngine.Object.Instantiate(Storage.Instance.GetLevelElementByType((LevelElement.eElementType)newType)) as LevelElement;
 		LevelEditorLogic.instance.PutLevelElement(le, BE);
 		// Selection is set again after placing, since the old selected door was destroyed.
 		LevelEditorLogic.instance.SetSelectedBlockEditor(BE,BE.GetDoor);

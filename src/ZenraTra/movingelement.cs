@@ -46,13 +46,13 @@ namespace ZenraTra
 			}
 
 			velo = rigidbody.velocity;
-			float a = velo.magnitude;
+			float speed = velo.magnitude;
 
 			// Speed is capped at 750. For example, a velocity of 1500 is halved, and its direction
 			// is kept.
-			if (a > 750f)
+			if (speed > 750f)
 			{
-				velo *= 750f / a;
+				velo *= 750f / speed;
 			}
 
 			if (!rigidbody.isKinematic)
@@ -158,7 +158,7 @@ namespace ZenraTra
 			}
 			else if (le.type == LevelElement.eElementType.ImpacktDisk)
 			{
-				var velo = rigidbody.velocity.normalized;
+				var incomingDirection = rigidbody.velocity.normalized;
 				rigidbody.velocity = Vector3.zero;
 				rigidbody.angularVelocity = Vector3.zero;
 				rigidbody.inertiaTensorRotation = Quaternion.identity;
@@ -166,7 +166,7 @@ namespace ZenraTra
 				rigidbody.isKinematic = true;
 				rigidbody.isKinematic = false;
 				// Pushes the body back against its incoming direction at half the escalator force.
-				rigidbody.AddForceAtPosition((-velo * Escalator.forceS / 2f), le.transform.position);
+				rigidbody.AddForceAtPosition((-incomingDirection * Escalator.forceS / 2f), le.transform.position);
 			}
 		}
 
@@ -196,7 +196,7 @@ namespace ZenraTra
 			var oneLe = GetComponentInChildren<LevelElement>();
 			yield return StartCoroutine(oneLe.FadeOut());
 
-			var rot = new Vector3(0, 1, 0);
+			var exitDirection = new Vector3(0, 1, 0);
 			if (le.type == LevelElement.eElementType.Teleport)
 			{
 				// The destination's quarter-turn rotation picks the exit direction. An inner
@@ -206,27 +206,27 @@ namespace ZenraTra
 				switch (r)
 				{
 					case 0:
-						rot = Vector3.down;
+						exitDirection = Vector3.down;
 						break;
 					case 1:
-						rot = Vector3.right;
+						exitDirection = Vector3.right;
 						break;
 					case 2:
-						rot = Vector3.up;
+						exitDirection = Vector3.up;
 						break;
 					case 3:
-						rot = Vector3.left;
+						exitDirection = Vector3.left;
 						break;
 				}
 			}
 			else
 			{
-				rot = Vector3.zero;
+				exitDirection = Vector3.zero;
 			}
 
 			// The body comes out half a block from the destination centre in the exit direction. Z
 			// is kept so the body stays on its layer.
-			var newpos = other.transform.position + rot * Level.blockSize / 2f;
+			var newpos = other.transform.position + exitDirection * Level.blockSize / 2f;
 
 			if (enteredElements.Contains(le))
 			{
@@ -242,7 +242,7 @@ namespace ZenraTra
 			rigidbody.isKinematic = true;
 			rigidbody.isKinematic = false;
 
-			rigidbody.AddForce(rot * Escalator.forceS / 5f);
+			rigidbody.AddForce(exitDirection * Escalator.forceS / 5f);
 
 			foreach (var c in colliders)
 			{

@@ -109,13 +109,13 @@ namespace ZenraTra
 			}
 
 				physObjProperties = new MyDictionaryIntInt();
-				ArrayList arrpop = data["pop"] as ArrayList;
-				if (arrpop != null)
+				ArrayList physObjEntries = data["pop"] as ArrayList;
+				if (physObjEntries != null)
 				{
-					foreach (object o in arrpop)
+					foreach (object o in physObjEntries)
 					{
-						Hashtable recommendpop = o as Hashtable;
-						physObjProperties.Add(int.Parse(recommendpop["u"].ToString()), int.Parse(recommendpop["l"].ToString()));
+						Hashtable physObjEntry = o as Hashtable;
+						physObjProperties.Add(int.Parse(physObjEntry["u"].ToString()), int.Parse(physObjEntry["l"].ToString()));
 					}
 				}
 
@@ -195,26 +195,26 @@ namespace ZenraTra
 				recommendUsers.Add(recommendUser);
 			}
 			
-			ArrayList recommendpop = new ArrayList();
+			ArrayList physObjEntries = new ArrayList();
 			for (int i=0; i<physObjProperties.Count; i++)
 			{
-				KeyValuePair<int, int> user = physObjProperties.Get(i);
+				KeyValuePair<int, int> property = physObjProperties.Get(i);
 				
-				Hashtable recommendUser = new Hashtable();
-				recommendUser["u"] = user.Key.ToString();
-				recommendUser["l"] = user.Value.ToString();
-				recommendpop.Add(recommendUser);
+				Hashtable physObjEntry = new Hashtable();
+				physObjEntry["u"] = property.Key.ToString();
+				physObjEntry["l"] = property.Value.ToString();
+				physObjEntries.Add(physObjEntry);
 			}
-			ArrayList ratedLevels = new ArrayList();
+			ArrayList favouriteLevels = new ArrayList();
 			foreach (string fl in favourites)
 			{
-				ratedLevels.Add(fl);
+				favouriteLevels.Add(fl);
 			}
 			
 			data["r"] = ratedUsers;
 			data["re"] = recommendUsers;
-			data["f"] = ratedLevels;
-			data["pop"] = recommendpop;
+			data["f"] = favouriteLevels;
+			data["pop"] = physObjEntries;
 			
 			data["n"] = name;
 			data["i"] = id.ToString();

@@ -121,14 +121,14 @@ namespace ZenraTra
             // For episode 2 with blur this loads
             // "episode_2/blur/zenratra_background_episode2_blur", falling back to
             // "style2_blur"; returns null if neither exists.
-            Texture2D debugtex = (Texture2D)Resources.Load("episode_" + (int)episodeId + (blurred ? "/blur/" : "/simple/") +
+            Texture2D background = (Texture2D)Resources.Load("episode_" + (int)episodeId + (blurred ? "/blur/" : "/simple/") +
                 "zenratra_background_episode" + (int)episodeId + (blurred ? "_blur" : "_simple"),
                 typeof(Texture2D));
 
-            if (debugtex == null)
-                debugtex = (Texture2D)Resources.Load("style" + (int)episodeId + (blurred ? "_blur" : string.Empty), typeof(Texture2D));
+            if (background == null)
+                background = (Texture2D)Resources.Load("style" + (int)episodeId + (blurred ? "_blur" : string.Empty), typeof(Texture2D));
 
-            return debugtex;
+            return background;
         }
 	}
 }

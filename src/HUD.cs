@@ -43,7 +43,7 @@ public class HUD : GUIMenu
     float dPadRad = 80f;
     float dPadThreshold = 20f;
     bool noIap = false;
-    Vector3 editorMouseDownPos = Vector3.zero;
+    Vector3 pressStartPos = Vector3.zero;
     bool isTouching = false;
     bool prevControl2ShowState = true;
     int completedLevelmissionCount = 0;
@@ -109,7 +109,7 @@ public class HUD : GUIMenu
     }
 
     /// <summary>
-    /// Uses the mouse API, which Unity also feeds from the first touch. editorMouseDownPos equal to
+    /// Uses the mouse API, which Unity also feeds from the first touch. pressStartPos equal to
     /// Vector3.zero means no press is active, so a press exactly at the screen origin counts as no
     /// press.
     /// </summary>
@@ -118,20 +118,20 @@ public class HUD : GUIMenu
         if (Input.GetMouseButtonDown(0))
         {
             CGame.gameMode._hud.ShowJoystick(true);
-            editorMouseDownPos = Input.mousePosition;
+            pressStartPos = Input.mousePosition;
         }
 
         if (Input.GetMouseButtonUp(0))
         {
             CGame.gameMode._hud.ShowJoystick(false);
-            editorMouseDownPos = Vector3.zero;
+            pressStartPos = Vector3.zero;
         }
 
-        if (editorMouseDownPos != Vector3.zero)
+        if (pressStartPos != Vector3.zero)
         {
             Vector3 curTouchPos;
             curTouchPos = Input.mousePosition;
-            Vector3 diff = curTouchPos - editorMouseDownPos;
+            Vector3 diff = curTouchPos - pressStartPos;
             diff.z = 0;
             float magn = diff.magnitude;
             Vector3 unitDiff = diff.normalized;
@@ -143,7 +143,7 @@ public class HUD : GUIMenu
             // Force grows linearly up to touchRadius. For example, a 50 px drag with radius 100
             // gives half of GravityForce * sensitivity.
             Physics.gravity = unitDiff * (Mathf.Clamp01(magn / touchRadius) * CGame.gameMode.GravityForce * sensitivity);
-            CGame.gameMode._hud.UpdateJoystick(editorMouseDownPos, diff + editorMouseDownPos);
+            CGame.gameMode._hud.UpdateJoystick(pressStartPos, diff + pressStartPos);
         }
         else
         {
@@ -161,25 +161,25 @@ public class HUD : GUIMenu
     {
         if (Input.GetMouseButtonDown(0))
         {
-            editorMouseDownPos = Input.mousePosition;
-            ShowControl2Buttons(true, CGame.Instance.GUICamera.ScreenToWorldPoint(editorMouseDownPos));
+            pressStartPos = Input.mousePosition;
+            ShowControl2Buttons(true, CGame.Instance.GUICamera.ScreenToWorldPoint(pressStartPos));
         }
 
         if (Input.GetMouseButtonUp(0))
         {
-            editorMouseDownPos = Vector3.zero;
-            ShowControl2Buttons(false, editorMouseDownPos);
+            pressStartPos = Vector3.zero;
+            ShowControl2Buttons(false, pressStartPos);
         }
         Vector3 vec0 = Physics.gravity;
         vec0.x = 0;
         vec0.y = 0;
         Physics.gravity = vec0;
 
-        if (editorMouseDownPos != Vector3.zero)
+        if (pressStartPos != Vector3.zero)
         {
             Vector3 curTouchPos;
             curTouchPos = Input.mousePosition;
-            Vector3 diff = curTouchPos - editorMouseDownPos;
+            Vector3 diff = curTouchPos - pressStartPos;
             diff.z = 0;
             float magn = diff.magnitude;
             Vector3 unitDiff = diff.normalized;

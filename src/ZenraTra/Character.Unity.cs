@@ -32,7 +32,7 @@ public class Character : LevelElement
 
     protected int	pookaLife = 10;
     private float	explodeRadius = Level.blockSize * 3;
-    private float	explodeExplode = 10000000;
+    private float	explodeForce = 10000000;
 
     private const float		MAGNET_RADIUS		= 3;
     private const float		MAGNET_STRENGTH		= 2800;
@@ -801,7 +801,7 @@ public class Character : LevelElement
         {
             // Moving elements are pushed within five times the explosion radius. Ghosts are only
             // removed inside the base radius of three blocks.
-            me.rigidbody.AddExplosionForce(explodeExplode, transform.position, explodeRadius * 5);
+            me.rigidbody.AddExplosionForce(explodeForce, transform.position, explodeRadius * 5);
         }
 
         foreach (Ghost g in CGame.gameMode.Level.ghosts)

@@ -208,17 +208,17 @@ namespace ZenraTra
         /// Only collisions reported from the dratanex side act; the ghost's own callback for the same
         /// contact falls through, so one hit is handled once.
         /// </summary>
-        void OnSceneCollide(GameObject g1, GameObject g2)
+        void OnSceneCollide(GameObject self, GameObject other)
         {
             // Anything without a LevelCompletedTextGUI_ch component is ignored, so only tagged
             // scene pieces react.
-            if (g2.GetComponent<LevelCompletedTextGUI_ch>() == null)
+            if (other.GetComponent<LevelCompletedTextGUI_ch>() == null)
             {
                 return;
             }
 
-            var type1 = g1.GetComponent<LevelCompletedTextGUI_ch>().type;
-            var type2 = g2.GetComponent<LevelCompletedTextGUI_ch>().type;
+            var type1 = self.GetComponent<LevelCompletedTextGUI_ch>().type;
+            var type2 = other.GetComponent<LevelCompletedTextGUI_ch>().type;
             if (type1 == LevelCompletedTextGUI_ch.eType.dratanex)
             {
                 if (type2 == LevelCompletedTextGUI_ch.eType.ghost)
@@ -230,7 +230,7 @@ namespace ZenraTra
                 {
                     SoundManager.Instance.Play(SoundManager.eSoundClip.Game_EatPellet, 1, true);
 
-                    Destroy(g2);
+                    Destroy(other);
                 }
             }
         }

@@ -331,15 +331,15 @@ namespace ZenraTra
             }
         }
 
-        void OnSceneCollide(GameObject g1, GameObject g2)
+        void OnSceneCollide(GameObject self, GameObject other)
         {
-            if (g2.GetComponent<LevelCompletedTextGUI_ch>() == null)
+            if (other.GetComponent<LevelCompletedTextGUI_ch>() == null)
             {
                 return;
             }
 
-            var type1 = g1.GetComponent<LevelCompletedTextGUI_ch>().type;
-            var type2 = g2.GetComponent<LevelCompletedTextGUI_ch>().type;
+            var type1 = self.GetComponent<LevelCompletedTextGUI_ch>().type;
+            var type2 = other.GetComponent<LevelCompletedTextGUI_ch>().type;
             if (type1 == LevelCompletedTextGUI_ch.eType.dratanex)
             {
                 if (type2 == LevelCompletedTextGUI_ch.eType.ghost)
@@ -351,7 +351,7 @@ namespace ZenraTra
                 {
                     SoundManager.Instance.Play(SoundManager.eSoundClip.Game_EatPellet, 1, true);
 
-                    Destroy(g2);
+                    Destroy(other);
                 }
             }
 

@@ -772,7 +772,7 @@ namespace ZenraTra
                     movingElements.Add(movingElement);
                 }
 
-                (wall.transform as Transform).parent = movingElements[movingElements.Count - 1].transform;
+                wall.transform.parent = movingElements[movingElements.Count - 1].transform;
 				Collider[] colliders = movingElements[movingElements.Count - 1].gameObject.GetComponentsInChildren<Collider>();
 
 				foreach (Collider col in colliders)
@@ -887,8 +887,7 @@ namespace ZenraTra
 
             var eGo = new GameObject("moving");
             MovingElement movingElement = eGo.AddComponent<MovingElement>();
-            GameObject obj = movingElement.gameObject;
-            obj.AddComponent<Rigidbody>();
+            movingElement.gameObject.AddComponent<Rigidbody>();
             movingElement.transform.parent = this.transform;
 
             Vector3 center = Vector3.zero;

@@ -257,7 +257,7 @@ public class OP_PhysObj : ObjectPanel {
 				wall.WallColor = (Wall.eWallColor)color;
 
 				if(LEM_EditWall.instance != null){
-					LEM_EditWall.instance.color = (int)color;
+					LEM_EditWall.instance.color = color;
 				}
 
 				break;

@@ -515,7 +515,7 @@ public static class User
 		{
 			if (Lifes == MAX_LIFE)
 			{
-				NextLifeTime = System.DateTime.Now.Ticks + (long)(NEXT_LIFE_TIME_IN_SEC) * 10000000L;
+				NextLifeTime = System.DateTime.Now.Ticks + NEXT_LIFE_TIME_IN_SEC * 10000000L;
 			}
 			Lifes--;
 		}
@@ -560,7 +560,7 @@ public static class User
 				{
 					Lifes = MAX_LIFE;
 				}
-				NextLifeTime += (long)(add * (long)NEXT_LIFE_TIME_IN_SEC) * 10000000L;
+				NextLifeTime += add * NEXT_LIFE_TIME_IN_SEC * 10000000L;
 			}
 		}
 	}

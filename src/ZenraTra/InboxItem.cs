@@ -192,7 +192,7 @@ namespace ZenraTra
                     if (PluginManager.social.IsLoggedIn()
                         && Friend != null)
                     {
-                        PluginManager.social.SendNotification(new List<SocialFriend>{(SocialFriend)this.Friend}, new Dictionary<string, string>{
+                        PluginManager.social.SendNotification(new List<SocialFriend>{this.Friend}, new Dictionary<string, string>{
                                 {"gift", 1.ToString()},
                                 {"iId", ((int)this.ItemID).ToString()}
                             });

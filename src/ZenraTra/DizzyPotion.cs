@@ -46,13 +46,11 @@ namespace ZenraTra
 		}
 		public override System.Collections.Hashtable ToHashtable ()
 		{
-			Hashtable data = base.ToHashtable ();
-			return data;
+			return base.ToHashtable ();
 		}
 		public override LevelElement Copy ()
 		{
-			LevelElement c = base.Copy();
-			return c;
+			return base.Copy();
 		}
 		public void PlayPickupAnim ()
 		{

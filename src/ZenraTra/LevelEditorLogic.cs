@@ -619,7 +619,7 @@ namespace ZenraTra {
 
 			// blockWidth grows with orthographicSize, so the picker keeps the same size on screen
 			// at any zoom.
-			float blockWidth = ( (float)Level.blockSize / (float)865f ) * levelCamera.orthographicSize;
+			float blockWidth = ( (float)Level.blockSize / 865f ) * levelCamera.orthographicSize;
 
 			float startPos = - ( blockWidth/2 ) * (allowedSelectionCount -1);
 

@@ -118,7 +118,7 @@ public class KeyDoor : LevelElement
 	public void CloseDoor()
 	{
 		isOpen = false;
-		sprites[(int)color].renderer.material.SetFloat (ShaderID._Threshold, 1.1f);
+		sprites[color].renderer.material.SetFloat (ShaderID._Threshold, 1.1f);
 		
 		// Colliders turn solid again, undoing the trigger switch made by OpenDoor.
 		Collider[] colliders = GetComponentsInChildren<Collider>();

@@ -108,8 +108,7 @@ public class AnimatedElement : MonoBehaviour
 		}
 		foreach (string item in arrayList)
 		{
-			int item2 = int.Parse(item);
-			blockIndexes.Add(item2);
+			blockIndexes.Add(int.Parse(item));
 		}
 	}
 

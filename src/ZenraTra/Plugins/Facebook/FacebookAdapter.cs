@@ -314,12 +314,11 @@ namespace ZenraTra.Plugins.Facebook
 		public void SendNotification(List<SocialFriend> to, Dictionary<string, string> pars)
 		{
 			string[] recipientIds = to.Select(f => f.id).ToArray();
-			FacebookDelegate callback = onShareReturn;
 			
 			// A missing "message" becomes an empty string, as in Share. Recipients are the friends' ids.
 			FB.AppRequest(message: pars.ContainsKey("message") ? pars["message"] : string.Empty, to: recipientIds, filters: null,
 			              excludeIds: null, maxRecipients: default(int?),data: string.Empty, title: string.Empty,
-			              callback: callback);
+			              callback: onShareReturn);
 		}
 
 		#endregion

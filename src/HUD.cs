@@ -568,8 +568,6 @@ public class HUD : GUIMenu
     /// </summary>
     public IEnumerator PlayCherryUseAnim(Vector3 posFrom, Vector3 posTo)
     {
-        Vector3 p1 = posFrom;
-        Vector3 p2 = posTo;
         cherryUseAnim.gameObject.SetActive(true);
         cherryUseAnim.GetComponent<CherryUseAnim>().Show();
         Transform chTr = cherryUseAnim.GetComponent<CherryUseAnim>().cherry.transform;
@@ -579,7 +577,7 @@ public class HUD : GUIMenu
         while (t < 1)
         {
             t += Time.deltaTime * 3;
-            cherryUseAnim.position = Util.Hermite(p1, Vector3.zero, p2, Vector3.zero, t);
+            cherryUseAnim.position = Util.Hermite(posFrom, Vector3.zero, posTo, Vector3.zero, t);
             // Scale stays at 1 until t reaches 0.5, then shrinks to 0.5 at t = 1.
             float scale = Mathf.Min(1, 1 - t + 0.5f);
             chTr.localScale = Vector3.one * scale;

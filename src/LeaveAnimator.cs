@@ -65,11 +65,10 @@ public class LeaveAnimator : MonoBehaviour
 
 	private void Update()
 	{
-		float num = 1f;
 		// Speed factor slows near the ends of each sweep: t of 0 gives 0.3, t of 1 gives 0.3,
 		// around the middle up to about 1.5.
-		num = ((!(t < 0.5f)) ? Mathf.Lerp(1.5f, 0.3f, t) : Mathf.Lerp(0.3f, 1.5f, t));
-		t += speed * num * Time.deltaTime;
+		float speedFactor = ((!(t < 0.5f)) ? Mathf.Lerp(1.5f, 0.3f, t) : Mathf.Lerp(0.3f, 1.5f, t));
+		t += speed * speedFactor * Time.deltaTime;
 		if (t >= 1f)
 		{
 			t = 0f;

@@ -855,7 +855,7 @@ public class Character : LevelElement
                     if (type == eElementType.Character_Friend_DrataNex)
                         EatPacDot(le);
                 }
-                else if ((int)type >= 100 && (int)type <= 112)
+                else if (type >= eElementType.Character_Friend_DrataNex && type <= eElementType.Character_Friend_MAX)
                     EatPacDot(le);
                 break;
 
@@ -877,12 +877,12 @@ public class Character : LevelElement
                 {
                     if ((le as Ghost).IsInFleeState())
                     {
-                        if ((int)type >= 100 && (int)type <= 112)
+                        if (type >= eElementType.Character_Friend_DrataNex && type <= eElementType.Character_Friend_MAX)
                             EatGhost(le);
                     }
                     else
                     {
-                        if ((int)type >= 100 && (int)type <= 112)
+                        if (type >= eElementType.Character_Friend_DrataNex && type <= eElementType.Character_Friend_MAX)
                             Die();
                     }
                 }

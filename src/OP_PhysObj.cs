@@ -251,7 +251,7 @@ public class OP_PhysObj : ObjectPanel {
 				// wall has no colour at all.
 				do{
 					color ++;
-					if(color >= 13) color = 0;
+					if(color >= (int)Wall.eWallColor.MAX) color = 0;
 				}while(!wall.HasColor(color));
 
 				wall.WallColor = (Wall.eWallColor)color;
@@ -280,7 +280,7 @@ public class OP_PhysObj : ObjectPanel {
 				// colour, or its first one after it that it has.
 				do{
 					selectedColor ++;
-					if(selectedColor >= 13) selectedColor = 0;
+					if(selectedColor >= (int)Wall.eWallColor.MAX) selectedColor = 0;
 				}while(!selectedWall.HasColor(selectedColor));
 
 				foreach(Wall wall in physWalls){
@@ -289,7 +289,7 @@ public class OP_PhysObj : ObjectPanel {
 					while(!wall.HasColor(color)){
 						color ++;
 
-						if(color >= 13) color = 0;
+						if(color >= (int)Wall.eWallColor.MAX) color = 0;
 					}
 
 					wall.WallColor = (Wall.eWallColor)color;

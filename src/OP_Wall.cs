@@ -75,7 +75,7 @@ public class OP_Wall : ObjectPanel
 			// supports is found. If HasColor is false for every index, this never ends.
 			do {
 				colorIndex++;
-				if( colorIndex >= 13 )
+				if( colorIndex >= (int)Wall.eWallColor.MAX )
 					colorIndex = 0;
 			} while( !w.HasColor( colorIndex ) );
 			

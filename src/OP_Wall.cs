@@ -102,7 +102,7 @@ public class OP_Wall : ObjectPanel
                 smutTypeIndex++;
                 // Cycles 0,1,2,3 then -1, so the fifth press removes the smudge; from -1 the next
                 // press gives 0 again.
-                if (smutTypeIndex >= 4)
+                if (smutTypeIndex >= (int)Wall.eSmutType.MAX)
                     smutTypeIndex = -1;
 
                 w.SmutType = (Wall.eSmutType)smutTypeIndex;

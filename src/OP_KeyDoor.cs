@@ -160,9 +160,9 @@ public class OP_KeyDoor : ObjectPanel {
 				int index = (int)((KeyDoor)LevelEditorLogic.instance.SelectedLevelElement).DoorColor;
 
 				index ++;
-				// Cycles 0 to 4 and then back to 0. For example, colour 4 (Yellow) goes to 0
+				// Cycles 0 to 4 and then back to 0. For example, colour 4 (Green) goes to 0
 				// (Blue).
-				if(index >= 5) index = 0;
+				if(index >= (int)KeyDoor.eDoorColor.eMAX) index = 0;
 
 				((KeyDoor)LevelEditorLogic.instance.SelectedLevelElement).DoorColor = (KeyDoor.eDoorColor)index;
 				lbl_subtype_door.Text = subtypes[index];
@@ -205,7 +205,7 @@ public class OP_KeyDoor : ObjectPanel {
 				int index = (int)((Key)LevelEditorLogic.instance.SelectedLevelElement).DoorColor;
 
 				index ++;
-				if(index >= 5) index = 0;
+				if(index >= (int)KeyDoor.eDoorColor.eMAX) index = 0;
 
 				((Key)LevelEditorLogic.instance.SelectedLevelElement).DoorColor = (KeyDoor.eDoorColor)index;
 				lbl_subtype_key.Text = subtypes[index];

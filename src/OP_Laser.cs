@@ -72,7 +72,7 @@ public class OP_Laser : ObjectPanel {
 				color ++;
 				// Cycles through paint colours 1 to 3 and wraps back to 1. Value 0 is never chosen
 				// here.
-				if(color >= 4) color = 1;
+				if(color >= (int)Painter.ePaintColor.MAX) color = 1;
 
 				laser.SetColor((Painter.ePaintColor)color);
 				break;

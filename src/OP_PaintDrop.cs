@@ -37,7 +37,7 @@ public class OP_PaintDrop : ObjectPanel {
 				int color = (int)valve.CurrentColor;
 				color ++;
 				// Same cycle as the laser: 1, 2, 3 and back to 1. For example, 3 goes to 1.
-				if(color >= 4) color = 1;
+				if(color >= (int)Painter.ePaintColor.MAX) color = 1;
 
 				valve.CurrentColor = (Painter.ePaintColor)color;
 				break;

@@ -539,7 +539,7 @@ namespace ZenraTra
 
                     if (!animated)
                     {
-                        (element as Wall).WallColor = (Wall.eWallColor)(6 + (int)CGame.gameMode.LevelSaveData.episodeId - 1);
+                        (element as Wall).WallColor = (Wall.eWallColor)((int)Wall.eWallColor.Ep1 + (int)CGame.gameMode.LevelSaveData.episodeId - 1);
                     }
                 }
             }

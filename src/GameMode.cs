@@ -205,7 +205,7 @@ public class GameMode: MonoBehaviour
 
 				// Control values above 4 are not tilt modes; Physics.gravity is then left
 				// untouched by this block.
-				if ((int)UserSaveData.Control <= 4) {
+				if (UserSaveData.Control <= UserSaveData.eControl.tilt_ceil) {
 					currentTiltType = (eTiltType)UserSaveData.Control;
 					Vector3 neutralPos = Vector3.zero;
 

@@ -216,7 +216,7 @@ namespace ZenraTra
 
 					// Control values above 4 are not treated as tilt types. Gravity then keeps
 					// whatever value it had.
-					if ((int)UserSaveData.Control <= 4)
+					if (UserSaveData.Control <= UserSaveData.eControl.tilt_ceil)
 					{
 						currentTiltType = (eTiltType)UserSaveData.Control;
 

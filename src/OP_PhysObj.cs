@@ -163,13 +163,13 @@ public class OP_PhysObj : ObjectPanel {
 				LevelEditorLogic.instance.loadedLevel.GetMovingObject( ((Wall)LevelEditorLogic.instance.SelectedLevelElement).Parent ).rigidbody.isKinematic = true;
 				// This Add throws if the id already holds properties. The keyed update below then
 				// overwrites the same value.
-				LevelEditorLogic.instance.loadedLevel.physObjProp.Add(physWalls[0].Parent, 56);
+				LevelEditorLogic.instance.loadedLevel.physObjProp.Add(physWalls[0].Parent, (int)(RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY));
 				UpdatePhysVisual();
 
 
 				// 56 is FreezePositionZ, FreezeRotationX and FreezeRotationY. This keeps the body
 				// moving in the 2D plane.
-				RigidbodyConstraints freeze = (RigidbodyConstraints)56;
+				RigidbodyConstraints freeze = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
 
 				if(LevelEditorLogic.instance.loadedLevel.physObjProp.ContainsKey(physWalls[0].Parent)){
 					LevelEditorLogic.instance.loadedLevel.physObjProp[physWalls[0].Parent] = (int)freeze;
@@ -319,7 +319,7 @@ public class OP_PhysObj : ObjectPanel {
 	private void OnToggle_Freeze_Changed(IUIObject uiobj) {
 		// Always starts from the 56 base planar locks and then adds the toggled ones. For example,
 		// with horizontal and rotation locked, 56 + 2 + 64 = 122.
-		RigidbodyConstraints freeze = (RigidbodyConstraints)56;
+		RigidbodyConstraints freeze = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationY;
 
 		if(toggle_FH_phys.StateNum == 0){
 			freeze |= RigidbodyConstraints.FreezePositionX;

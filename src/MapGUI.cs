@@ -637,11 +637,11 @@ public class MapGUI : GUIMenu {
       // ShowNewEpisodePath creates. The reward popups are awaited one after another, and premium
       // users get a second one.
       PlayLevelChangeAnim(false);
-      yield return CGame.popupLayer.ShowDailyRewardGUI(Item.eID.slowtime, 3, null, true);
+      yield return CGame.popupLayer.ShowDailyRewardGUI(Item.eID.slowtime, User.EPISODE_UNLOCK_REWARD_TIMESLOW, null, true);
       
       if (User.IsPremium)
       {
-        yield return CGame.popupLayer.ShowDailyRewardGUI(Item.eID.revive, 5, null, true);
+        yield return CGame.popupLayer.ShowDailyRewardGUI(Item.eID.revive, User.EPISODE_UNLOCK_REWARD_REVIVE, null, true);
       }
       
       IsPlayingEpisodeUnlockAnim = false;

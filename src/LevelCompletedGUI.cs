@@ -858,8 +858,9 @@ public class LevelCompletedGUI : GUIPopup
             // User.actualMapIndex differs from it.
             if (lsd.episodeId > User.actualEpisodeId || (lsd.mapIndex == actualMapIndex && User.actualMapIndex != actualMapIndex))
             {
-                // This is float.MaxValue.
-                UserSaveData.LastPosOnMap = 3.40282347E+38f;
+                // float.MaxValue means no saved map position, so the map centres on the current
+                // level.
+                UserSaveData.LastPosOnMap = float.MaxValue;
                 CGame.IsResultsGUIContinueClick = true;
                 yield return base.StartCoroutine(this.OnMenu());
             }

@@ -454,7 +454,7 @@ namespace Start
 		}
 
 		// The 95 map slots of MapLevel's table.
-		const int MapSlots = 95;
+		const int MapSlots = MapLevel.PUBLIC_LEVEL_COUNT;
 
 		#endregion
 

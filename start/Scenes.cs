@@ -275,11 +275,11 @@ namespace Start
 			int t = (int)type;
 			if (type == LevelElement.eElementType.Character_Friend_Pooka) return typeof(Pooka);
 			if (type == LevelElement.eElementType.Character_Friend_Painter) return typeof(Painter);
-			if (t >= 100 && t < (int)LevelElement.eElementType.Character_Friend_MAX) return typeof(Character);
-			if (t >= 200 && t <= 203) return typeof(Ghost);
+			if (t >= (int)LevelElement.eElementType.Character_Friend_DrataNex && t < (int)LevelElement.eElementType.Character_Friend_MAX) return typeof(Character);
+			if (t >= (int)LevelElement.eElementType.Character_Enemy_Ghost_Blue && t <= (int)LevelElement.eElementType.Character_Enemy_Ghost_Red) return typeof(Ghost);
 			if (type == LevelElement.eElementType.Character_Enemy_Drako) return typeof(Drako);
 			if (type == LevelElement.eElementType.Character_Enemy_NeanderPac) return typeof(Character);
-			if (t >= 300 && t < (int)LevelElement.eElementType.Wall_MAX) return typeof(Wall);
+			if (t >= (int)LevelElement.eElementType.Wall_Turner_1 && t < (int)LevelElement.eElementType.Wall_MAX) return typeof(Wall);
 			switch (type)
 			{
 				case LevelElement.eElementType.Wall_Blockad: return typeof(Blockad);

@@ -87,7 +87,7 @@ public class MapGUINewPacPopup : GUIPopup {
       ps_character.gameObject.SetActive(true);
 
       // Element types for characters are assumed to start at 100, giving portrait index 0.
-      Texture2D texture = Storage.Instance.characterPortraits[ (int)(_characterType-100) ];
+      Texture2D texture = Storage.Instance.characterPortraits[ (int)(_characterType-LevelElement.eElementType.Character_Friend_DrataNex) ];
 
       if(texture != null)
       {

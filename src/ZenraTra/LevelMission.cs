@@ -94,7 +94,7 @@ public class LevelMission
 		pElementType = param;
 		// Portraits are indexed from element type 100, so pElementType must be a character type at
 		// 100 or above, or this index goes out of range.
-		icon = Storage.Instance.characterPortraits[(int)pElementType-100];
+		icon = Storage.Instance.characterPortraits[(int)pElementType-(int)LevelElement.eElementType.Character_Friend_DrataNex];
 		switch( mission )
 		{
 		    case LevelMission.eLevelMission.EatFirstPelletWithPacType:

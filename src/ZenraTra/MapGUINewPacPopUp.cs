@@ -97,7 +97,7 @@ namespace ZenraTra
 			
 				// Portraits are indexed by element type minus 100, so character types are expected
 				// to start at 100.
-				Texture2D characterTexture = Storage.Instance.characterPortraits [(int)_characterType - 100];
+				Texture2D characterTexture = Storage.Instance.characterPortraits [(int)_characterType - (int)LevelElement.eElementType.Character_Friend_DrataNex];
 			
 				if (characterTexture != null) {
 					// Drawn at 1.2 times the texture size; a 100 px portrait becomes 120 px.

@@ -245,7 +245,7 @@ namespace ZenraTra
 				ps_character.gameObject.SetActive (true);
 				ps_character_effect.gameObject.SetActive (true);
 				
-				Texture2D characterTexture = Storage.Instance.characterPortraits [(int)_characterType - 100];
+				Texture2D characterTexture = Storage.Instance.characterPortraits [(int)_characterType - (int)LevelElement.eElementType.Character_Friend_DrataNex];
 				
 				if (characterTexture != null) {
 					// Drawn at 0.4 times the texture size; a 100 px portrait becomes 40 px.

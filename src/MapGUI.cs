@@ -451,7 +451,7 @@ public class MapGUI : GUIMenu {
             }
         }
 
-        int mapIndexFrom = lsd.mapIndex;
+        int mapIndexFrom = User.GetActualLevelSaveDataId();
 
         // If the avatar has not yet walked to the newest level, the path one level earlier stays
         // visible on later inits, so HidePelletsOnWay has pellets to eat. The first init skips

@@ -83,10 +83,10 @@ public class Pooka : Character
             foreach (var sp in lights)
             {
 
-                // Fade step scales with speed: at velocity 20 alpha drops 0.05 per 0.05 s tick; a
-                // standing enemy never fades.
+                // Fade step scales with speed above 20; slower, or standing, alpha drops 0.05 per
+                // 0.05 s tick.
                 sp.SetColor(new Color(sprite.color.r, sprite.color.g, sprite.color.b,
-                        sprite.color.a - 0.05f*rigidbody.velocity.magnitude/20f));
+                        sprite.color.a - 0.05f*Mathf.Max(rigidbody.velocity.magnitude, 20f)/20f));
              
             }
 
@@ -94,7 +94,7 @@ public class Pooka : Character
             {
 
                 sp.SetColor(new Color(sprite.color.r, sprite.color.g, sprite.color.b,
-                        sprite.color.a - 0.05f*rigidbody.velocity.magnitude/20f));
+                        sprite.color.a - 0.05f*Mathf.Max(rigidbody.velocity.magnitude, 20f)/20f));
             }
 
 
@@ -103,8 +103,7 @@ public class Pooka : Character
 
     public override IEnumerator FadeIn()
     {
-        // Same speed dependence as FadeOut; at zero velocity alpha never rises and this loop never
-        // ends.
+        // Same speed dependence as FadeOut, at least 0.05 per tick.
         while (sprite.color.a < 1f)
         {
             yield return new WaitForSeconds(0.01f);
@@ -112,14 +111,14 @@ public class Pooka : Character
             {
 
                 sp.SetColor(new Color(sprite.color.r, sprite.color.g, sprite.color.b,
-                        sprite.color.a + 0.05f*rigidbody.velocity.magnitude/20f));
+                        sprite.color.a + 0.05f*Mathf.Max(rigidbody.velocity.magnitude, 20f)/20f));
             }
 
             foreach (var sp in no_lights)
             {
 
                 sp.SetColor(new Color(sprite.color.r, sprite.color.g, sprite.color.b,
-                        sprite.color.a + 0.05f*rigidbody.velocity.magnitude/20f));
+                        sprite.color.a + 0.05f*Mathf.Max(rigidbody.velocity.magnitude, 20f)/20f));
             }
         }
     }

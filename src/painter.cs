@@ -57,11 +57,11 @@ public class Painter : Character
 			yield return new WaitForSeconds(0.05f);
 			foreach (var item in sprites)
 			{
-				// The fade step grows with speed: at speed 20 alpha drops 0.05 per tick. A body at
-				// rest never fades, so the loop does not finish.
+				// The fade step grows with speed above 20; slower bodies, and one at rest, drop 0.05
+				// per tick.
 				item.SetColor(
 					new Color(sprite.color.r, sprite.color.g, sprite.color.b,
-						sprite.color.a - 0.05f * rigidbody.velocity.magnitude / 20f));
+						sprite.color.a - 0.05f * Mathf.Max(rigidbody.velocity.magnitude, 20f) / 20f));
 			}
 		}
 	}
@@ -73,11 +73,10 @@ public class Painter : Character
 			yield return new WaitForSeconds(0.01f);
 			foreach (var item in sprites)
 			{
-				// Same speed-based step as FadeOut, so at rest alpha never rises and the loop does
-				// not finish.
+				// Same speed-based step as FadeOut, at least 0.05 per tick.
 				item.SetColor(
 					new Color(sprite.color.r, sprite.color.g, sprite.color.b,
-						sprite.color.a + 0.05f * rigidbody.velocity.magnitude / 20f));
+						sprite.color.a + 0.05f * Mathf.Max(rigidbody.velocity.magnitude, 20f) / 20f));
 			}
 		}
 	}

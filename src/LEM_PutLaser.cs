@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ZenraTra;
 
 /// <summary>
-/// Editor mode that places lasers. The button index is an offset from Laser_240.
+/// Editor mode that places lasers. The button index is an offset from Laser.
 /// </summary>
 public class LEM_PutLaser : LevelEditorMode {
 	
@@ -34,7 +34,7 @@ public class LEM_PutLaser : LevelEditorMode {
 	}
 	
 	void SetMode (int index) {
-		// Laser enum values must be contiguous from Laser_240 in button order.
+		// Laser enum values must be contiguous from Laser in button order.
 		currentType = index + (int)LevelElement.eElementType.Laser;
 	}	
 	

@@ -575,7 +575,8 @@ namespace Start
 				case "LEM_putDrako": names = new[] { "Character_Enemy_Drako", "Neander" }; break;
 				case "LEM_putKeyDoor": names = Types(LevelElement.eElementType.Key_Door, LevelElement.eElementType.Key); break;
 				case "LEM_putTeleport": names = Types(LevelElement.eElementType.Teleport, LevelElement.eElementType.TeleportInside); break;
-				case "LEM_putLaser": names = Types(LevelElement.eElementType.Laser, LevelElement.eElementType.Laser2); break;
+				// Laser2 is the wall variant that LEM_PutLaser places on a wall cell, not a button of its own.
+				case "LEM_putLaser": names = Types(LevelElement.eElementType.Laser, LevelElement.eElementType.Laser); break;
 				case "LEM_putBlockad": names = Types(LevelElement.eElementType.Wall_Blockad, LevelElement.eElementType.Wall_Blockad); break;
 				case "LEM_putFruit": names = Types(LevelElement.eElementType.Fruit_Orange, LevelElement.eElementType.Fruit_Banana); break;
 				case "LEM_putMissionTaskKey": names = Types(LevelElement.eElementType.MissionTaskKey, LevelElement.eElementType.MissionTaskKey); break;

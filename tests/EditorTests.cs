@@ -104,7 +104,7 @@ public class EditorTests
 			("btn_putDrako", T.Character_Enemy_Drako), ("btn_putDrako", T.Neander),
 			("btn_putKeyDoor", T.Key_Door), ("btn_putKeyDoor", T.Key),
 			("btn_putTeleport", T.Teleport), ("btn_putTeleport", T.TeleportInside),
-			("btn_putLaser", T.Laser), ("btn_putLaser", T.Laser2), ("btn_putBlockad", T.Wall_Blockad),
+			("btn_putLaser", T.Laser), ("btn_putBlockad", T.Wall_Blockad),
 			("btn_putFruit", T.Fruit_Orange), ("btn_putFruit", T.Fruit_Banana),
 			("btn_putMissionTaskKey", T.MissionTaskKey), ("btn_putPaintDrop", T.PaintDrop),
 		};
@@ -114,6 +114,10 @@ public class EditorTests
 			Put(kinds[i].button, kinds[i].type == T.Neander ? "Neander" : kinds[i].type.ToString(), x, y);
 			Assert.True(At(x, y, kinds[i].type) != null, kinds[i].type + " not placed from " + kinds[i].button);
 		}
+		// On a wall cell the laser tool places its wall variant.
+		Put("btn_editWall", "Wall_Single", 11, 2);
+		Put("btn_putLaser", "Laser", 11, 2);
+		Assert.NotNull(At(11, 2, T.Laser2));
 		// The wall tool's first button removes.
 		Put("btn_editWall", "Wall_remove", 0, 0);
 		Assert.Null(Tile(0, 0).GetWall);

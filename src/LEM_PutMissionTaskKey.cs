@@ -34,7 +34,7 @@ public class LEM_PutMissionTaskKey : LevelEditorMode {
 	}
 	
 	void SetMode (int index) {
-		// Button index is an offset from BeesStory1, so those enum values must be contiguous in
+		// Button index is an offset from MissionTaskKey, so those enum values must be contiguous in
 		// button order.
 		currentType = index + (int)LevelElement.eElementType.MissionTaskKey;
 	}	
